@@ -1,0 +1,35 @@
+using System.Drawing;
+using Belvefen.Drawing;
+
+/// <summary>
+/// Resize adorner for point text that also draws a handle at the text's anchor location.
+/// </summary>
+internal sealed class PointTextOverlay: ResizeAdorner {
+  private Vector location;
+
+  public PointTextOverlay(PointText text, FRectangle bounds)
+    : base(text, bounds, AdornerKind.PointText,
+        CoordMath.RectangleDeviceToPixel(((Element)text).Visible ? (FRectangle)((Element)text).PixelBounds : ((Element)text).DeviceBounds)) {
+    location = ((Element)text).PointElementToDevice(((Element)text).Location);
+  }
+
+  public override Rectangle GetDirtyBounds()
+  {
+    // The dirty area is widened so that the handle is repainted even when it lies outside the
+    // resize bounds.
+    return HandleRenderer.GetHandleClipBounds((FRectangle)base.GetDirtyBounds(), location);
+  }
+
+  public override void Resize(int x, int y)
+  {
+    base.Resize(x, y);
+    // The anchor moves by the same offset as the frame.
+    location += new Vector((float)x, (float)y);
+  }
+
+  public override void Draw(Graphics g)
+  {
+    base.Draw(g);
+    HandleRenderer.DrawHandle(g, location);
+  }
+}

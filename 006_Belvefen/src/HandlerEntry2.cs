@@ -1,0 +1,14 @@
+using Belvefen.Serialization;
+/// <summary>
+/// Pairs a serialization key with its handler. Neither field can change after construction.
+/// </summary>
+internal struct HandlerEntry2
+{
+	public readonly string Key;
+	public readonly ISerializationHandler Handler;
+	public HandlerEntry2(string key,ISerializationHandler handler)
+	{
+		Key=key;
+		Handler=handler;
+	}
+}

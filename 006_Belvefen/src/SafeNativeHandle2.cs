@@ -1,0 +1,16 @@
+using System.Security;
+using Microsoft.Win32.SafeHandles;
+/// <summary>
+/// Handle values of 0 and -1 count as invalid, so ReleaseHandle runs only for other values.
+/// </summary>
+[SecurityCritical]
+internal sealed class SafeNativeHandle2:SafeHandleZeroOrMinusOneIsInvalid
+{
+	[SecurityCritical]
+	public SafeNativeHandle2()
+		:base(true)
+	{
+	}
+	[SecurityCritical]
+	protected override bool ReleaseHandle()=>gb.b(handle);
+}
