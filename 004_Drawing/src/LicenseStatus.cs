@@ -1,0 +1,12 @@
+internal enum LicenseStatus
+{
+	Valid,
+	Invalid,
+	Expired
+}
+
+internal enum KeyKind
+{
+	Personal,
+	MDP
+}

@@ -1,0 +1,9 @@
+namespace Belvefen.VGCombinedInstaller
+{
+    enum MSIAction
+    {
+        Install,
+        Repair,
+        Uninstall
+    }
+}
