@@ -23,9 +23,10 @@ namespace Belvefen.VGCombinedInstaller
             Add("Repair", () => _installer.CanInstallMSI() && _installer.IsMSIInstalled(), done => _installer.BeginMSIAction(MSIAction.Repair, done));
             Add("Uninstall", () => _installer.CanInstallMSI() && _installer.IsMSIInstalled(), done => _installer.BeginMSIAction(MSIAction.Uninstall, done));
             Add("Install VSIX", () => _installer.CanInstallVSIX(), _installer.BeginInstallVsix);
-            Add("Uninstall VSIX", () => _installer.CanInstallVSIX(), _installer.BeginUninstallVsix);
+            // Uninstalling needs no file of the product; a missing VG.net folder is reported by the Installer.
+            Add("Uninstall VSIX", () => true, _installer.BeginUninstallVsix);
             Add("Install Help", () => _installer.CanInstallDocumentation(), _installer.BeginInstallDocumentation);
-            Add("Uninstall Help", () => _installer.CanInstallDocumentation(), _installer.BeginUninstallDocumentation);
+            Add("Uninstall Help", () => true, _installer.BeginUninstallDocumentation);
             UpdateButtons();
         }
 
