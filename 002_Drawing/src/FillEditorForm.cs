@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Drawing;
+using Rectangle = System.Drawing.Rectangle;
 using System.Linq;
 using System.Windows.Forms;
 using Belvefen.Drawing;

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Windows.Forms;
 using Belvefen.Drawing.Styles;
 using System.Drawing;
+using Rectangle = System.Drawing.Rectangle;
 using System.Drawing.Design;
 using Belvefen.Drawing;
 using System.Drawing.Drawing2D;

@@ -1,4 +1,5 @@
 using System.Drawing;
+using Rectangle = System.Drawing.Rectangle;
 using System.Drawing.Drawing2D;
 using Belvefen.Drawing;
 

@@ -1,5 +1,6 @@
 using System.Windows.Forms;
 using System.Drawing;
+using Rectangle = System.Drawing.Rectangle;
 using System;
 using Belvefen.Drawing;
 

@@ -21,7 +21,7 @@ internal static readonly object
 ///</summary>
 protected override 
 	ChainedHashTable
-	CreateNode(
+	CreateTable(
 		int						capacity
 		)
 	{	return new ObjectHashSet( capacity ); }
@@ -564,7 +564,7 @@ internal static
 
 protected override 
 	ChainedHashTable
-	CreateNode(
+	CreateTable(
 		int						capacity
 		)
 	{	return new StringSet( capacity ); }
@@ -693,7 +693,7 @@ public
 	new
 	Belvefen.Drawing.Styles.RenderAppearance
 		GetFill() {
-			return (Belvefen.Drawing.Styles.RenderAppearance)this.style;
+			return (Belvefen.Drawing.Styles.RenderAppearance)this.appearance;
 		}
 
 public
@@ -713,8 +713,8 @@ protected override
 		DrawContextBase			dc
 		)
 	{
-		if( style != null )
-			dc.PushAppearance( this.GetFill() );
+		if( appearance != null )
+			dc.ValidateAppearance( this.GetFill() );
 	}
 
 protected override
@@ -723,7 +723,7 @@ protected override
 		DrawContext				dc
 		)
 	{
-		if( style != null )
+		if( appearance != null )
 			dc.PopRenderAppearance();
 	}
 }
@@ -1252,7 +1252,7 @@ public
 	new
 	Belvefen.Drawing.Styles.Stroke
 		GetFill() {
-			return (Belvefen.Drawing.Styles.Stroke)this.style;
+			return (Belvefen.Drawing.Styles.Stroke)this.appearance;
 		}
 
 public
@@ -1273,7 +1273,7 @@ protected internal
 		Scaling scaling
 		)
 	{
-		if( style == null ) return;
+		if( appearance == null ) return;
 		this.GetFill().Width *= scaling.X;
 	}
 
@@ -1283,8 +1283,8 @@ protected override
 		DrawContextBase					dc
 		)
 	{
-		if( style != null )
-			dc.PushAppearance( this.GetFill() );
+		if( appearance != null )
+			dc.ValidateAppearance( this.GetFill() );
 	}
 
 protected override
@@ -1293,7 +1293,7 @@ protected override
 		DrawContext				dc
 		)
 	{
-		if( style != null )
+		if( appearance != null )
 			dc.PopStroke();
 	}
 }

@@ -787,12 +787,12 @@ internal sealed class ControlHost : ElementLinkedNode
         System.Windows.Forms.Control previous = this.control;
         this.control = a;
         Belvefen.Drawing.Picture picture = base.GetElement() as Belvefen.Drawing.Picture;
-        // Display.b runs when the control is cleared, and Display.a only when a control is set
+        // Display.ReleaseAnimation runs when the control is cleared, and AcquireAnimation only when a control is set
         // where none was. Swapping one control for another calls neither.
         if (a == null)
-            Belvefen.Drawing.Display.b();
+            Belvefen.Drawing.Display.ReleaseAnimation();
         else if (previous == null)
-            Belvefen.Drawing.Display.a();
+            Belvefen.Drawing.Display.AcquireAnimation();
         // The picture is null when the owning element is not a Picture; then only the field and
         // the DPI change.
         if (picture != null)
@@ -800,10 +800,10 @@ internal sealed class ControlHost : ElementLinkedNode
             if (previous != null)
                 picture.DetachControl(previous);
             if (this.control == null)
-                picture.elementState.j(false);
+                picture.elementState.SetOverlayMode(false);
             else
             {
-                picture.elementState.j(true);
+                picture.elementState.SetOverlayMode(true);
                 picture.AttachControl(this.control);
             }
         }
@@ -1124,7 +1124,7 @@ internal sealed class PathGradientFillSerializer : GradientFillSerializer
         if (pathGradient.ShouldSerializeBounds())
             writer.Write("Bounds", pathGradient.Bounds);
         // None is never written, so a new object must start with None.
-        if (pathGradient.PathType != Belvefen.Drawing.Styles.PathType.None)
+        if (pathGradient.PathType != Belvefen.Drawing.Styles.PathType.Element)
             writer.Write("PathType", (byte)pathGradient.PathType);
         if (pathGradient.ShouldSerializePathPoints())
         {

@@ -1,4 +1,5 @@
 using System;
+using Belvefen.Drawing;
 using System.Collections;
 
 internal abstract partial class ChainedHashTable : IEnumerable

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using Rectangle = System.Drawing.Rectangle;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using System.Security;

@@ -21,12 +21,12 @@ internal sealed class FillElement : StyledDrawable
 
 	public new Fill GetFill()
 	{
-		return (Fill)m_inheritedItem;
+		return (Fill)appearance;
 	}
 
 	public void SetFill(Fill fill)
 	{
-		base.SetInheritedItem(fill);
+		base.SetAppearance(fill);
 	}
 
 	public override LinkedNode Duplicate()
@@ -43,18 +43,18 @@ internal sealed class FillElement : StyledDrawable
 	}
 
 	/// <summary>
-	/// Push and pop both test m_inheritedItem, so the pair stays balanced as long as the fill does
+	/// Push and pop both test appearance, so the pair stays balanced as long as the fill does
 	/// not change between them.
 	/// </summary>
 	protected override void DrawBase(DrawContextBase context)
 	{
-		if (m_inheritedItem != null)
-			context.PushFill(GetFill());
+		if (appearance != null)
+			context.ValidateAppearance(GetFill());
 	}
 
 	protected override void Finish(DrawContext context)
 	{
-		if (m_inheritedItem != null) 
+		if (appearance != null) 
 			context.PopFill();
 	}
 }

@@ -16,7 +16,7 @@ internal sealed class GradientCache : ChainedHashTable
 
 	public static void Release(GradientCacheEntry entry)
 	{
-		s_Instance.Remove(entry.f, entry);
+		s_Instance.Remove(entry.Hash, entry);
 	}
 
 	public static GradientCacheEntry Acquire(Shape2 shape, Vector center, PathGradientFill fill)
@@ -42,7 +42,7 @@ internal sealed class GradientCache : ChainedHashTable
 	private GradientCacheEntry Lookup(Shape2 shape, Vector center, PathGradientFill fill)
 	{
 		// Entries with the same hash share one list, which sorts and searches them further.
-		uint hash = GradientCacheEntry.a(shape, fill);
+		uint hash = GradientCacheEntry.ComputeHash(shape, fill);
 		int index = FindOrAdd(hash);
 		PathGradientCollection list = GetValueAt(index) as PathGradientCollection;
 		if (list == null)
@@ -59,9 +59,9 @@ internal sealed class GradientCache : ChainedHashTable
 		return ((PathGradientCollection)value).Count > 0;
 	}
 
-	protected override bool ReplaceOnDuplicate
+	protected override bool ReplaceOnDuplicate()
 	{
-		get { return true; }
+		return true;
 	}
 
 	protected override object CombineValues(object a, object b)

@@ -54,7 +54,7 @@ internal sealed class GradientCacheEntry : IDisposable, IComparable
 	public static uint ComputeHash(Shape2 shape, PathGradientFill fill)
 	{
 		// seeded with the FNV-1a offset basis
-		return ChainedHashTable.FinalizeHash(ChainedHashTable.MixHash(fill.ComputeHash(2166136261u), shape.Kind()));
+		return ChainedHashTable.FinalizeHash(ChainedHashTable.MixHash(fill.ComputeHash(2166136261u), shape.Kind));
 	}
 
 	/// <summary>

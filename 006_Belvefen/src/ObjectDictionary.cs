@@ -1,3 +1,4 @@
+using Belvefen.Drawing;
 /// <summary>
 /// Maps objects to values by reference equality; entries whose value is null are dropped on growth.
 /// </summary>

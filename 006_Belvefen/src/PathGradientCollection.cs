@@ -18,7 +18,7 @@ internal sealed class PathGradientCollection : ObjectCollection
 		bool added = false;
 		foreach (GradientCacheEntry entry in other)
 		{
-			if (entry.b() != null)
+			if (entry.GetBrushEntry() != null)
 			{
 				Add(entry);
 				added = true;
@@ -37,8 +37,8 @@ internal sealed class PathGradientCollection : ObjectCollection
 	{
 		GradientCacheEntry created = null;
 		// Entries are kept sorted by this key; equal keys form a run found by the binary search.
-		float key = GradientCacheEntry.a(shape, center);
-		int index = BinarySearchItem(GradientCacheEntry.a(key));
+		float key = GradientCacheEntry.ComputeSortKey(shape, center);
+		int index = BinarySearchItem(GradientCacheEntry.GetProbe(key));
 		int lower = -1;
 		int upper = Count + 1;
 
@@ -51,24 +51,24 @@ internal sealed class PathGradientCollection : ObjectCollection
 				for (int i = index; i >= 0; i--)
 				{
 					GradientCacheEntry entry = this[i];
-					if (key != entry.g)
+					if (key != entry.SortKey)
 						break;
 					lower = i;
-					if (entry.e())
+					if (entry.IsCollected())
 						s_HasDeadEntries = true;
-					else if (entry.a(shape, center, fill))
+					else if (entry.Matches(shape, center, fill))
 						return entry;
 				}
 
 				for (int i = index + 1; i < Count; i++)
 				{
 					GradientCacheEntry entry = this[i];
-					if (key != entry.g)
+					if (key != entry.SortKey)
 						break;
 					upper = i;
-					if (entry.e())
+					if (entry.IsCollected())
 						s_HasDeadEntries = true;
-					else if (entry.a(shape, center, fill))
+					else if (entry.Matches(shape, center, fill))
 						return entry;
 				}
 			}
@@ -85,26 +85,26 @@ internal sealed class PathGradientCollection : ObjectCollection
 			for (int i = lower; i >= 0; i--)
 			{
 				GradientCacheEntry entry = this[i];
-				float delta = key - entry.g;
+				float delta = key - entry.SortKey;
 				// Neighbours whose key differs by more than 2 are not tried, and equal keys
 				// already tried are skipped.
 				if (delta > 2f)
 					break;
-				if (entry.e())
+				if (entry.IsCollected())
 					s_HasDeadEntries = true;
-				else if (delta != 0f && entry.a(shape, center, fill))
+				else if (delta != 0f && entry.Matches(shape, center, fill))
 					return entry;
 			}
 
 			for (int i = upper; i < Count; i++)
 			{
 				GradientCacheEntry entry = this[i];
-				float delta = entry.g - key;
+				float delta = entry.SortKey - key;
 				if (delta > 2f)
 					break;
-				if (entry.e())
+				if (entry.IsCollected())
 					s_HasDeadEntries = true;
-				else if (delta != 0f && entry.a(shape, center, fill))
+				else if (delta != 0f && entry.Matches(shape, center, fill))
 					return entry;
 			}
 
@@ -123,7 +123,7 @@ internal sealed class PathGradientCollection : ObjectCollection
 				for (int i = Count - 1; i >= 0; i--)
 				{
 					GradientCacheEntry entry = this[i];
-					if (!object.ReferenceEquals(entry, created) && entry.e())
+					if (!object.ReferenceEquals(entry, created) && entry.IsCollected())
 						RemoveAt(i);
 				}
 				s_HasDeadEntries = false;

@@ -25,6 +25,6 @@ internal sealed class SafeNativeHandle : SafeHandleZeroOrMinusOneIsInvalid
 	protected override bool ReleaseHandle()
 	{
 		// The handle counts as released only when the native call returns a positive value.
-		return gb.c(handle) > 0;
+		return Native.DeleteObject(handle) > 0;
 	}
 }

@@ -12,5 +12,5 @@ internal sealed class SafeNativeHandle2:SafeHandleZeroOrMinusOneIsInvalid
 	{
 	}
 	[SecurityCritical]
-	protected override bool ReleaseHandle()=>gb.b(handle);
+	protected override bool ReleaseHandle()=>Native.DeleteDC(handle);
 }

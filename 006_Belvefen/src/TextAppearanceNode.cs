@@ -24,7 +24,7 @@ internal sealed class TextAppearanceNode : StyledDrawable
 	/// </summary>
 	public new TextAppearance GetFill()
 	{
-		return (TextAppearance) m_appearance;
+		return (TextAppearance) appearance;
 	}
 
 	public void SetTextStyle(TextAppearance value)
@@ -36,7 +36,7 @@ internal sealed class TextAppearanceNode : StyledDrawable
 
 	protected internal override void Rescale(Scaling sc)
 	{
-		if (m_appearance == null)
+		if (appearance == null)
 		{
 			return;
 		}
@@ -49,15 +49,15 @@ internal sealed class TextAppearanceNode : StyledDrawable
 	/// </summary>
 	protected override void DrawBase(DrawContextBase dc)
 	{
-		if (m_appearance != null)
+		if (appearance != null)
 		{
-			dc.PushTextAppearance(GetFill());
+			dc.ValidateAppearance(GetFill());
 		}
 	}
 
 	protected override void Finish(DrawContext dc)
 	{
-		if (m_appearance != null)
+		if (appearance != null)
 		{
 			dc.PopTextAppearance();
 		}

@@ -62,7 +62,7 @@ internal sealed class TextureBrushEntry : IDisposable
 		{
 			// On the last reference the owner is notified and the brush disposed; the caller now
 			// owns the returned bitmap.
-			m_Owner.a();
+			m_Owner.Detach();
 			m_Owner = null;
 			if (m_Brush != null)
 			{
@@ -89,9 +89,9 @@ internal sealed class TextureBrushEntry : IDisposable
 			// The tile case uses the constructor without a wrap mode, since tiling is the brush
 			// default.
 			if (wrapMode != WrapMode.Tile)
-				m_Brush = new TextureBrush(m_Bitmap, wrapMode, (RectangleF)m_Owner.d());
+				m_Brush = new TextureBrush(m_Bitmap, wrapMode, (RectangleF)m_Owner.GetBounds());
 			else
-				m_Brush = new TextureBrush(m_Bitmap, (RectangleF)m_Owner.d(), null);
+				m_Brush = new TextureBrush(m_Bitmap, (RectangleF)m_Owner.GetBounds(), null);
 		}
 		else
 		{

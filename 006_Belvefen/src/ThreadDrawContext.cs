@@ -93,7 +93,7 @@ internal sealed class ThreadDrawContext : DrawContextBase
 	{
 		return m_Fill;
 	}
-	internal override void auymfg5eqmm9x5rhg4u2gked5t2c64k5qfa(Fill fill)
+	internal override void ValidateAppearance(Fill fill)
 	{
 		// The new value is merged with the current one before the current one is disposed, since
 		// the merge reads it.
@@ -107,7 +107,7 @@ internal sealed class ThreadDrawContext : DrawContextBase
 	{
 		return m_Stroke;
 	}
-	internal override void auymfg5eqmm9x5rhg4u2gked5t2c64k5qfa(Stroke stroke)
+	internal override void ValidateAppearance(Stroke stroke)
 	{
 		// Merged before disposal, for the same reason as the fill.
 		Stroke newInheritStroke = stroke.MergeWith(GetStroke(), this);
@@ -120,7 +120,7 @@ internal sealed class ThreadDrawContext : DrawContextBase
 	{
 		return m_TextAppearance;
 	}
-	internal override void auymfg5eqmm9x5rhg4u2gked5t2c64k5qfa(TextAppearance textAppearance)
+	internal override void ValidateAppearance(TextAppearance textAppearance)
 	{
 		// Merged before disposal, for the same reason as the fill.
 		TextAppearance newInheritTextStyle = textAppearance.Merge(GetTextAppearance(), this);
@@ -133,7 +133,7 @@ internal sealed class ThreadDrawContext : DrawContextBase
 	{
 		return m_Appearance;
 	}
-	internal override void auymfg5eqmm9x5rhg4u2gked5t2c64k5qfa(RenderAppearance appearance)
+	internal override void ValidateAppearance(RenderAppearance appearance)
 	{
 		// Combined before disposal, for the same reason as the fill.
 		RenderAppearance newAppearance = appearance.Union(GetRenderAppearance());

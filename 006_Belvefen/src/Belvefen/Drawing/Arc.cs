@@ -47,12 +47,12 @@ public sealed class Arc : ArcPieBase, ICloseable
 	/// <seealso cref="ICloseable" />
 	[DefaultValue(false), Category("Geometry"), Description("If true, the two end points of the Arc are connected.")]
 	public bool Closed{
-		get{return elementState.j();}
+		get{return elementState.IsSecondaryModeChecked();}
 		set{
 			if(value == Closed)
 				return;
 
-			elementState.e(value);
+			elementState.SetSecondaryModeChecked(value);
 
 			// The cached path is only invalidated when HasFinitePen is true; the same gate is used
 			// by every change handler below.
@@ -79,7 +79,7 @@ public sealed class Arc : ArcPieBase, ICloseable
 		return graphicsPath;
 	}
 
-	bool HasFinitePen(){return Closed || elementState.k();}
+	bool HasFinitePen(){return Closed || elementState.IsTertiaryMode();}
 
 	internal override void NotifyChange(ChangeKind change)
 	{

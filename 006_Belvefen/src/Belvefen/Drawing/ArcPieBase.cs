@@ -66,7 +66,7 @@ public abstract class ArcPieBase : BoundedShape
 	/// passes, each grown by 0.6 of the line width.
 	/// </summary>
 	internal sealed override FRectangle InflateBoundsForStroke(FRectangle originalBounds, float lineWidth, bool miteredLines, float reductionX0, float reductionY0, float reductionXY){
-		var startPoint = originalBounds.EllipsePoint(StartAngle),
+		Vector startPoint = originalBounds.EllipsePoint(StartAngle),
 			endPoint = originalBounds.EllipsePoint(StartAngle+SweepAngle);
 		FRectangle cbounds = ComputeArcBounds(startPoint, endPoint, lineWidth, miteredLines, reductionX0, reductionY0, reductionXY);
 

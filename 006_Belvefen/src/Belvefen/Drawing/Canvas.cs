@@ -98,7 +98,7 @@ namespace Belvefen.Drawing {
         using (TextureBrush tb = new TextureBrush(c.BackgroundImage, System.Drawing.Drawing2D.WrapMode.Tile)) {
           // compensate for scroll-offset and container-offset, which will be zero unless AutoScroll and user has scrolled
           System.Drawing.Drawing2D.Matrix txf = tb.Transform;
-          Rectangle displayRectangle = c.DisplayRectangle;
+          System.Drawing.Rectangle displayRectangle = c.DisplayRectangle;
           // This shifts the tile origin by the display rectangle offset, so the tiled image moves
           // with the content.
           txf.Translate(displayRectangle.X, displayRectangle.Y);
@@ -157,11 +157,11 @@ namespace Belvefen.Drawing {
     /// and its child controls and optionally releases the managed resources.
     /// </summary>
     protected override void Dispose(bool disposing) {
-      // If a mouse-move or drag-over flush is still queued, Display.b is called with this control
+      // If a mouse-move or drag-over flush is still queued, this control is removed from the Display idle list
       // before teardown. The idle handler is unhooked as well; Application.Idle is static and
       // would otherwise keep this control reachable.
       if (mouseMovePending || dragOverPending)
-        Display.b(this);
+        Display.RemoveIdleMouseProvider(this);
       dragOverPending = false;
       if (mouseMovePending) {
         Application.Idle -= idleHandler;
@@ -301,7 +301,7 @@ namespace Belvefen.Drawing {
       ScrollTo(new Vector(GetScrollPosition().X, y));
     }
 
-    internal Rectangle GetViewPortBounds() {
+    internal System.Drawing.Rectangle GetViewPortBounds() {
       // The viewport excludes the scroll bars. This returns the full client area including them,
       // truncated to whole pixels.
       FRectangle vp = ViewPort;
@@ -309,7 +309,7 @@ namespace Belvefen.Drawing {
         vp.Width += vScrollBar.Width;
         vp.Height += hScrollBar.Height;
       }
-      return new Rectangle((int) vp.X, (int) vp.Y, (int) vp.Width, (int) vp.Height);
+      return new System.Drawing.Rectangle((int) vp.X, (int) vp.Y, (int) vp.Width, (int) vp.Height);
     }
 
     /// <summary>
@@ -753,13 +753,13 @@ namespace Belvefen.Drawing {
       // IdleMouseMove carrying the last position.
       pendingMouseMove = e;
       // The mouseMovePending flag ensures the idle handler is added once; a second subscription
-      // would deliver the same move twice. Display.a is called only when no drag-over has already
+      // would deliver the same move twice. The Display idle registration is made only when no drag-over has already
       // requested it, so both streams share one request.
       if (!mouseMovePending) {
         mouseMovePending = true;
         Application.Idle += idleHandler;
         if (!dragOverPending) {
-          Display.a(this);
+          Display.AddIdleMouseProvider(this);
         }
       }
       base.OnMouseMove(e);
@@ -779,7 +779,7 @@ namespace Belvefen.Drawing {
     /// Flushes both throttled streams at once when Display signals. Drag-over is delivered only
     /// with a recorded position, and its pending flag is cleared even when there is none.
     /// </summary>
-    void IIdleListener.pqfa() {
+    void IIdleListener.CheckMouseIdle() {
       if (mouseMovePending)
         OnApplicationIdle(null, EventArgs.Empty);
       if (dragOverPending) {
@@ -852,7 +852,7 @@ namespace Belvefen.Drawing {
         if (lastDragArgs == null || lastDragArgs.X != nf.X || lastDragArgs.Y != nf.Y) {
           dragOverPending = true;
           if (!mouseMovePending)
-            Display.a(this);
+            Display.AddIdleMouseProvider(this);
         }
       }
       lastDragArgs = nf;

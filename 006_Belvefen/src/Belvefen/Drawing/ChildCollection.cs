@@ -173,20 +173,20 @@ namespace Belvefen.Drawing {
             if (owner != null)
             {
                 int i = Count;
-                Rectangle empty = Rectangle.Empty;
+                System.Drawing.Rectangle empty = System.Drawing.Rectangle.Empty;
                 // Unions the pixel bounds of all children so the owner gets one region covering
                 // them. Empty bounds are skipped so they don't stretch the union toward the
                 // origin.
                 while (i-- > 0)
                 {
                     Element element = ((Element)GetObjectAt(i));
-                    Rectangle rectangle = element.PixelBounds;
+                    System.Drawing.Rectangle rectangle = element.PixelBounds;
                     if (rectangle.IsEmpty == false)
                     {
                         if (empty.IsEmpty)
                             empty = rectangle;
                         else
-                            empty = Rectangle.Union(rectangle, empty);
+                            empty = System.Drawing.Rectangle.Union(rectangle, empty);
                     }
                     element.OnParentDetached(owner);
                 }

@@ -131,7 +131,7 @@ namespace Belvefen.Drawing {
             ResetProperty(11);
         }
 
-        void IAppearanceSampler.kqfa()
+        void IAppearanceSampler.InvalidateStroke()
         {
             this.ResetStroke2();
         }
@@ -141,7 +141,7 @@ namespace Belvefen.Drawing {
             return base.GetDisplayedStroke2(root);
         }
 
-        FRectangle IAppearanceSampler.kqfa(System.Drawing.Graphics graphics, FRectangle bounds, Picture root, out ScalingTranslation scaling)
+        FRectangle IAppearanceSampler.MeasureSampleBounds(System.Drawing.Graphics graphics, FRectangle bounds, Picture root, out ScalingTranslation scaling)
         {
             return Element.RenderStroke(this, graphics, ref bounds, root, out scaling);
         }
@@ -169,7 +169,7 @@ namespace Belvefen.Drawing {
             ResetProperty(4);
         }
 
-        void FillHost.lqfa()
+        void FillHost.InvalidateFill()
         {
             this.ResetFill2();
         }
@@ -207,7 +207,7 @@ namespace Belvefen.Drawing {
             ResetProperty(13);
         }
 
-        void ITextAppearanceDisplay.mqfa()
+        void ITextAppearanceDisplay.InvalidateTextAppearance()
         {
             base.ResetTextAppearance2();
         }

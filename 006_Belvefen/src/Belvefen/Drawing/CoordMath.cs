@@ -47,7 +47,7 @@ namespace Belvefen.Drawing {
             return new Point(DeviceToPixel(point.X), DeviceToPixel(point.Y));
         }
 
-        public static Rectangle RectangleDeviceToPixel(FRectangle rectangle)
+        public static System.Drawing.Rectangle RectangleDeviceToPixel(FRectangle rectangle)
         {
             int x;
             int y;
@@ -72,12 +72,12 @@ namespace Belvefen.Drawing {
                 width = (((int)(Math.Floor(((double)((left + rectangle.Width)))))) - x);
                 height = (((int)(Math.Floor(((double)((top + rectangle.Height)))))) - y);
             }
-            return new Rectangle(x, y, width, height);
+            return new System.Drawing.Rectangle(x, y, width, height);
         }
 
-        public static Rectangle RectangleToClipBounds(FRectangle bounds)
+        public static System.Drawing.Rectangle RectangleToClipBounds(FRectangle bounds)
         {
-            Rectangle result;
+            System.Drawing.Rectangle result;
             result = RectangleDeviceToPixel(bounds);
             // One extra pixel on each axis. For example, 10×5 becomes 11×6.
             result.Width = (result.Width + 1);
@@ -85,7 +85,7 @@ namespace Belvefen.Drawing {
             return result;
         }
 
-        public static FRectangle RectangleToFloat(Rectangle rectangle)
+        public static FRectangle RectangleToFloat(System.Drawing.Rectangle rectangle)
         {
             return new FRectangle(((float)(rectangle.X)), ((float)(rectangle.Y)), ((float)(rectangle.Width)), ((float)(rectangle.Height)));
         }
@@ -146,12 +146,12 @@ namespace Belvefen.Drawing {
             return new FRectangle(left, top, (right - left), (bottom - top));
         }
 
-        public static Rectangle CreateRectangle(Point corner1, Point corner2)
+        public static System.Drawing.Rectangle CreateRectangle(Point corner1, Point corner2)
         {
-            Rectangle result;
+            System.Drawing.Rectangle result;
             // Normalised so width and height are never negative in either corner order. For
             // example, (10,10) and (4,6) give X 4, Y 6, W 6, H 4.
-            result = new Rectangle(corner1, new Size((corner2.X - corner1.X), (corner2.Y - corner1.Y)));
+            result = new System.Drawing.Rectangle(corner1, new Size((corner2.X - corner1.X), (corner2.Y - corner1.Y)));
             if (result.Right < result.Left)
             {
                 result.X = result.Right;

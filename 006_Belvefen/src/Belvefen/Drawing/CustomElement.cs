@@ -136,7 +136,7 @@ namespace Belvefen.Drawing
 			ResetProperty(11);
 		}
 
-		void IAppearanceSampler.StrokeChanged()
+		void IAppearanceSampler.InvalidateStroke()
 		{
 			this.ResetStroke2();
 		}
@@ -146,7 +146,7 @@ namespace Belvefen.Drawing
 			return this.GetDisplayedStroke2(root);
 		}
 
-		FRectangle IAppearanceSampler.StrokeBounds(Graphics g, FRectangle bounds, Picture root, out ScalingTranslation t)
+		FRectangle IAppearanceSampler.MeasureSampleBounds(Graphics g, FRectangle bounds, Picture root, out ScalingTranslation t)
 		{
 			return Element.RenderStroke(this, g, ref bounds, root, out t);
 		}
@@ -174,7 +174,7 @@ namespace Belvefen.Drawing
 			ResetProperty(4);
 		}
 
-		void FillHost.FillChanged()
+		void FillHost.InvalidateFill()
 		{
 			this.ResetFill2();
 		}
@@ -212,7 +212,7 @@ namespace Belvefen.Drawing
 			ResetProperty(13);
 		}
 
-		void ITextAppearanceDisplay.TextAppearanceChanged()
+		void ITextAppearanceDisplay.InvalidateTextAppearance()
 		{
 			this.ResetTextAppearance2();
 		}

@@ -77,7 +77,7 @@ namespace Belvefen.Drawing {
                 }
                 // Runs each time no holder remains, even if animation was already stopped.
                 if (updateLock == 0) {
-                    FontFactory.Clear2();
+                    FontCache.Clear2();
                 }
             }
         }

@@ -30,7 +30,7 @@ namespace Belvefen.Drawing {
         private DisplayTrace() : base("DisplayTrace", "Traces flag operations and display pass.") { }
         private static readonly DisplayTrace trace = new DisplayTrace();
         /// <summary>
-        /// Reused by every FlagSet print. Slot 1 holds FlagSet.EmptyState when only one set is
+        /// Reused by every ElementFlags print. Slot 1 holds ElementFlags.EmptyState when only one set is
         /// passed.
         /// </summary>
         private static readonly object[] printArgs = new object[2];
@@ -93,24 +93,24 @@ namespace Belvefen.Drawing {
         /// the runtime flags.
         /// </summary>
         [Conditional("TRACE_DISPLAY")]
-        internal static void TraceValue(string method, FlagSet args) {
-            // FlagSet prints appear only while TraceFlags is set. The other trace methods check
+        internal static void TraceValue(string method, ElementFlags args) {
+            // ElementFlags prints appear only while TraceFlags is set. The other trace methods check
             // their own flag before printing.
             Print(method, "{0}", args);
         }
         [Conditional("TRACE_DISPLAY")]
-        internal static void TraceTransition(string method, FlagSet flagsIn, FlagSet flagsWritten) {
+        internal static void TraceTransition(string method, ElementFlags flagsIn, ElementFlags flagsWritten) {
             Print(method, "st> {0}  in> {1}", flagsIn, flagsWritten);
         }
         [Conditional("TRACE_DISPLAY")]
-        internal static void TraceCombineValue(string method, FlagSet args) {
+        internal static void TraceCombineValue(string method, ElementFlags args) {
         }
         [Conditional("TRACE_DISPLAY")]
-        internal static void TraceCombine(string method, FlagSet flagsIn, FlagSet flagsWritten) {
+        internal static void TraceCombine(string method, ElementFlags flagsIn, ElementFlags flagsWritten) {
             Print(method, "cmb> {0}  in> {1}", flagsIn, flagsWritten);
         }
         [Conditional("TRACE_DISPLAY")]
-        internal static void TraceState(string method, FlagSet flags) {
+        internal static void TraceState(string method, ElementFlags flags) {
             Print(method, "st> {0}", flags);
         }
 
@@ -125,10 +125,10 @@ namespace Belvefen.Drawing {
         //	the compiler to strip these calls out when
         //	TRACE_DISPLAY is not set.
         //
-        private static void Print(string method, string format, FlagSet pnew) {
-            Print(method, format, pnew, FlagSet.EmptyState);
+        private static void Print(string method, string format, ElementFlags pnew) {
+            Print(method, format, pnew, ElementFlags.EmptyState);
         }
-        private static void Print(string method, string format, FlagSet pnew, FlagSet pold) {
+        private static void Print(string method, string format, ElementFlags pnew, ElementFlags pold) {
             if (trace != null && TraceFlags) {
                 printArgs[0] = pnew;
                 printArgs[1] = pold;
@@ -148,7 +148,7 @@ namespace Belvefen.Drawing {
         internal static void ClearTrace() {
         }
         [Conditional("TRACE_DISPLAY")]
-        internal static void TracePixelBoundsChange(string method, Rectangle stateBounds, Rectangle newBounds) {
+        internal static void TracePixelBoundsChange(string method, System.Drawing.Rectangle stateBounds, System.Drawing.Rectangle newBounds) {
             if (TracePixelBounds)
                 Print(method, "st> {0} in> {1}", new object[] { stateBounds, newBounds });
         }
@@ -158,7 +158,7 @@ namespace Belvefen.Drawing {
                 Print(method, "st> {0} in> {1}", new object[] { pNew, pOld });
         }
         [Conditional("TRACE_DISPLAY")]
-        internal static void TracePixelBounds2(string method, Rectangle pb) {
+        internal static void TracePixelBounds2(string method, System.Drawing.Rectangle pb) {
             if (TracePixelBounds)
                 Print(method, pb.ToString());
         }
@@ -168,7 +168,7 @@ namespace Belvefen.Drawing {
                 PrintNoLevel(method);
         }
         [Conditional("TRACE_DISPLAY")]
-        internal static void TraceClipBounds(string method, Rectangle pb) {
+        internal static void TraceClipBounds(string method, System.Drawing.Rectangle pb) {
             if (TraceClipping)
                 Print(method, pb.ToString());
         }

@@ -182,17 +182,17 @@ namespace Belvefen.Drawing
       clippingData = data;
     }
 
-    internal void AddClipRectangle(Rectangle clipRectangle)
+    internal void AddClipRectangle(System.Drawing.Rectangle clipRectangle)
     {
       clippingData.ClipTo(clipRectangle);
     }
 
-    internal void RemoveClipRectangle(Rectangle clipRectangle)
+    internal void RemoveClipRectangle(System.Drawing.Rectangle clipRectangle)
     {
       clippingData.ClipToOuter(clipRectangle);
     }
 
-    public bool IntersectsClipRegion(Rectangle deviceRectangle)
+    public bool IntersectsClipRegion(System.Drawing.Rectangle deviceRectangle)
     {
       return clippingData.IntersectsClip(deviceRectangle);
     }
@@ -366,7 +366,7 @@ namespace Belvefen.Drawing
       FMatrix world = this.WorldToDeviceMatrix;
       vertical = world.XBasis;
       horizontal = world.YBasis;
-      double theDivisor = CoordMath.epsilon;
+      double theDivisor = CoordMath.Sqrt2;
       tmp = vertical + horizontal;
       double sum = tmp.Length;
       tmp = horizontal - vertical;
@@ -515,19 +515,19 @@ namespace Belvefen.Drawing
       contextFlags.Clear();
     }
 
-    internal Rectangle GetParentPixelBounds()
+    internal System.Drawing.Rectangle GetParentPixelBounds()
     {
       return parentPixelBounds.Peek();
     }
 
-    internal void SetParentPixelBounds(Rectangle deviceParentPixelBounds)
+    internal void SetParentPixelBounds(System.Drawing.Rectangle deviceParentPixelBounds)
     {
       this.parentPixelBounds.Union(deviceParentPixelBounds);
     }
 
     internal void EnterEmptyPixelBounds()
     {
-      this.parentPixelBounds.Push(Rectangle.Empty);
+      this.parentPixelBounds.Push(System.Drawing.Rectangle.Empty);
     }
 
     internal void ExitPixelBounds()
@@ -768,7 +768,7 @@ namespace Belvefen.Drawing
           }
           else
           {
-            this.brush = fill.CreateBrush(this, BitmapSlot.NoAction, out this.brushMustBeDisposed);
+            this.brush = fill.CreateBrush(this, BoundsSource.ElementFill, out this.brushMustBeDisposed);
           }
         }
 
@@ -1087,14 +1087,14 @@ namespace Belvefen.Drawing
       return fillBounds;
     }
 
-    public Rectangle GetTextPixelBounds(string text, FRectangle layoutRectangle, out FRectangle fillBounds)
+    public System.Drawing.Rectangle GetTextPixelBounds(string text, FRectangle layoutRectangle, out FRectangle fillBounds)
     {
       FRectangle strokeBounds;
       this.TextAppearance.LayoutText(this, text, layoutRectangle, out fillBounds, out strokeBounds);
       return GetTextPixelBoundsPrivate(strokeBounds);
     }
 
-    public Rectangle GetTextPixelBounds(string text, Vector point, out FRectangle fillBounds, out FRectangle strokeBounds)
+    public System.Drawing.Rectangle GetTextPixelBounds(string text, Vector point, out FRectangle fillBounds, out FRectangle strokeBounds)
     {
       this.TextAppearance.LayoutTextAt(this, text, GetSnappedReferencePoint(point), out fillBounds, out strokeBounds);
       return GetTextPixelBoundsPrivate(strokeBounds);
@@ -1104,7 +1104,7 @@ namespace Belvefen.Drawing
     /// Pads the device-space bounds by 2.5 device units on each side before rounding to whole
     /// pixels; a 10 by 4 device box becomes 15 by 9 before rounding.
     /// </summary>
-    private Rectangle GetTextPixelBoundsPrivate(FRectangle rectangle)
+    private System.Drawing.Rectangle GetTextPixelBoundsPrivate(FRectangle rectangle)
     {
       FRectangle deviceBounds = WorldToDeviceMatrix.TransformRectangle(rectangle);
       deviceBounds.Inflate(2.5f, 2.5f);
@@ -1133,17 +1133,17 @@ namespace Belvefen.Drawing
     /// Turns fill and outline on or off from the scope flags. A visible stroke with outline off is
     /// replaced by a transparent stroke rather than hidden.
     /// </summary>
-    internal void ApplyTextFlags(LayoutScope filling)
+    internal void ApplyTextFlags(TextFlags filling)
     {
       TextAppearance appearance = this.TextAppearance;
 
-      appearance.FillVisible = ((filling & LayoutScope.FillText) != 0);
+      appearance.FillVisible = ((filling & TextFlags.FillText) != 0);
 
-      if (appearance.StrokeVisible && ((filling & LayoutScope.OutlineText) == 0))
+      if (appearance.StrokeVisible && ((filling & TextFlags.OutlineText) == 0))
       {
         appearance.Stroke = new Belvefen.Drawing.Styles.Stroke(Color.Transparent);
       }
-      else if ((filling & LayoutScope.OutlineText) != 0)
+      else if ((filling & TextFlags.OutlineText) != 0)
       {
         appearance.StrokeVisible = true;
       }
@@ -1265,10 +1265,10 @@ namespace Belvefen.Drawing
     /// restore it exactly. A zero-width or zero-height user rectangle gives an empty region to
     /// remove.
     /// </summary>
-    internal void PushClip(Rectangle deviceBounds, FRectangle userBounds)
+    internal void PushClip(System.Drawing.Rectangle deviceBounds, FRectangle userBounds)
     {
       Check.Operation(this.graphics != null);
-      Rectangle rectangleToRemove = Rectangle.Empty;
+      System.Drawing.Rectangle rectangleToRemove = System.Drawing.Rectangle.Empty;
       if (userBounds.Width != 0 && userBounds.Height != 0)
       {
         rectangleToRemove = CoordMath.RectangleToClipBounds(this.WorldToDeviceMatrix.TransformRectangle(userBounds));
@@ -1287,7 +1287,7 @@ namespace Belvefen.Drawing
     /// Restores the saved region and resets clip tracking to the frame below, or clears it when no
     /// frame is left; returns the rectangle that was removed from the popped frame.
     /// </summary>
-    internal Rectangle PopClip()
+    internal System.Drawing.Rectangle PopClip()
     {
       ClipFrame data = clipManager.Pop();
       graphics.ResetClip();
@@ -1317,13 +1317,13 @@ namespace Belvefen.Drawing
       }
     }
 
-    public Rectangle ClipRectangle
+    public System.Drawing.Rectangle ClipRectangle
     {
       get
       {
         if (clippingData == null)
         {
-          return Rectangle.Empty;
+          return System.Drawing.Rectangle.Empty;
         }
         else
         {

@@ -54,7 +54,7 @@ namespace Belvefen.Drawing
 
                 if (style != null)
                 {
-                    if (style.Precedence == StylePrecedenceType.Inherited)
+                    if (style.Precedence == StylePrecedence.Inherited)
                         return style;
 
                     found = style;
@@ -90,12 +90,12 @@ namespace Belvefen.Drawing
         /// </summary>
         private Stack pictures;
 
-        internal abstract void auymfg5eqmm9x5rhg4u2gked5t2c64k5qfa(Fill a);
+        internal abstract void ValidateAppearance(Fill a);
 
-        internal abstract void auymfg5eqmm9x5rhg4u2gked5t2c64k5qfa(Stroke a);
+        internal abstract void ValidateAppearance(Stroke a);
 
-        internal abstract void auymfg5eqmm9x5rhg4u2gked5t2c64k5qfa(TextAppearance a);
+        internal abstract void ValidateAppearance(TextAppearance a);
 
-        internal abstract void auymfg5eqmm9x5rhg4u2gked5t2c64k5qfa(RenderAppearance a);
+        internal abstract void ValidateAppearance(RenderAppearance a);
     }
 }

@@ -38,7 +38,7 @@ namespace Belvefen.Drawing
         /// <summary>
         /// Gets the background image of the associated Canvas
         /// </summary>
-        public Image BackgroundImage
+        public System.Drawing.Image BackgroundImage
         {
             get
             {
@@ -59,7 +59,7 @@ namespace Belvefen.Drawing
             {
                 // The graphics is fetched from the context on every access rather than cached
                 // here. Handlers should not dispose it, as the summary above notes.
-                return context.GetClipRegionState().q();
+                return context.GetClipRegionState().GetGraphics();
             }
         }
 
@@ -103,14 +103,14 @@ namespace Belvefen.Drawing
         /// </code>
         /// </example>
         /// </remarks>
-        public Rectangle ClipRectangle
+        public System.Drawing.Rectangle ClipRectangle
         {
             get
             {
                 // This is in device coordinates. It is not adjusted by DeviceTranslationX or
                 // DeviceTranslationY, so logical geometry must be offset by those values before
                 // comparing.
-                return context.GetClipRegionState().m();
+                return context.GetClipRegionState().GetClipBounds();
             }
         }
 
@@ -148,7 +148,7 @@ namespace Belvefen.Drawing
         /// This method can be used to designate a very small cull rectangle for detecting hit testing, using TestPicture, and/or used
         /// optimize drawing.  
         /// </remarks>
-        public void UnionClipRegion(Rectangle deviceRectangle)
+        public void UnionClipRegion(System.Drawing.Rectangle deviceRectangle)
         {
             context.AddClipRectangle(deviceRectangle);
             context.RemoveClipRectangle(deviceRectangle);
@@ -159,7 +159,7 @@ namespace Belvefen.Drawing
         /// </summary>
         /// <param name="deviceRectangle">The rectangle to check for intersection</param>
         /// <returns>true if the device rectangle is either wholly or partially visible in the current clipping region</returns>
-        public bool IntersectsClipRegion(Rectangle deviceRectangle)
+        public bool IntersectsClipRegion(System.Drawing.Rectangle deviceRectangle)
         {
             return context.IntersectsClipRegion(deviceRectangle);
         }

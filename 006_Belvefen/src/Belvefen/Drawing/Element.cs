@@ -58,7 +58,7 @@ namespace Belvefen.Drawing
 		/// Device-pixel bounds. This class only reads this field, in PixelBounds and
 		/// PixelBoundsHitTest. An empty rectangle makes PixelBoundsHitTest accept every point.
 		/// </summary>
-		internal Rectangle pixelBounds;
+		internal System.Drawing.Rectangle pixelBounds;
 
 		/// <summary>
 		/// Base constructor for Element.
@@ -549,7 +549,7 @@ namespace Belvefen.Drawing
 			// parent would still list this Element.
 			RemoveFromParent();
 			parentComposite = parent;
-			parentComposite.AddElement(this);
+			parentComposite.AddChildEntry(this);
 
 			// The parent is told of the change before PropertyChanged listeners run, so listeners
 			// see a consistent hierarchy.
@@ -567,7 +567,7 @@ namespace Belvefen.Drawing
 				return;
 			// The pinned flag is passed so the parent can treat pinned children differently on
 			// removal.
-			parentComposite.RemoveChild(this, elementState.IsPinned());
+			parentComposite.UpdateChildEntry(this, elementState.IsPinned());
 			parentComposite = null;
 			// Styles can come from ancestors, so they are refreshed once the Element has no
 			// parent.
@@ -750,7 +750,7 @@ namespace Belvefen.Drawing
 					// it becomes shared. The flag change itself is carried out by NotifyChange
 					// through AdvanceState.
 					if (elementState.IsPinned())	// remove this Element from its current parent
-						this.parentComposite.RemoveElement(this);
+						this.parentComposite.RemoveChildEntry(this);
 					NotifyChange(ChangeKind.Shared);
 				}
 				else
@@ -1058,7 +1058,7 @@ namespace Belvefen.Drawing
 		/// The bounds in Device (pixel) coordinates.
 		/// </summary>
 		[Browsable(false)]
-		public Rectangle PixelBounds
+		public System.Drawing.Rectangle PixelBounds
 		{
 			get
 			{
@@ -2519,7 +2519,7 @@ namespace Belvefen.Drawing
 			if (elementState.AdvanceState(change, out parentChange, out ancestorRegionChange))
 			{
 				if (parentComposite != null)
-					parentComposite.childChange(this, parentChange, ancestorRegionChange);
+					parentComposite.ApplyChildChange(this, parentChange, ancestorRegionChange);
 			}
 			// Only Location and Size changes refresh the transformation cache.
 			if (change == ChangeKind.Location || change == ChangeKind.Size)

@@ -275,7 +275,7 @@ namespace Belvefen.Drawing
       {
          if (parent != null)
          {
-            parent.InvalidateState(ChangeKind.Appearance);
+            parent.NotifyChange(ChangeKind.Appearance);
          }
       }
 

@@ -56,7 +56,7 @@ namespace Belvefen.Drawing
         /// <summary>
         /// Gets the rectangle that represents the pixels affected by drawing this element (in the device's coordinate system), assuming the element has focus.
         /// </summary>
-        internal new Rectangle RefreshTransformCache()
+        internal new System.Drawing.Rectangle RefreshTransformCache()
         {
             // The check and assignment are not locked, so two threads arriving together may each
             // create a bitmap; only the last one is kept.
@@ -124,11 +124,11 @@ namespace Belvefen.Drawing
         /// <summary>
         /// Gets the rectangle that represents the pixels affected by drawing this element (in the device's coordinate system), assuming the element has focus.
         /// </summary>
-        internal virtual Rectangle ComputePixelBounds(DrawContext context)
+        internal virtual System.Drawing.Rectangle ComputePixelBounds(DrawContext context)
         {
             // The base version reports that no pixels are affected; subclasses that draw must
             // override it.
-            return Rectangle.Empty;
+            return System.Drawing.Rectangle.Empty;
         }
 
         internal sealed override bool CanDraw(DrawContext context)
@@ -218,7 +218,7 @@ namespace Belvefen.Drawing
 
         static internal FRectangle FitTextToBounds(
             ElementSource dummy,
-            LayoutScope dummyBounds,
+            Styles.TextFlags dummyBounds,
             Graphics graphics,
             FRectangle destinationBox,
             Picture picture,
@@ -258,7 +258,7 @@ namespace Belvefen.Drawing
                 {
                     sample = textContainer.Text;
                 }
-                box = dummy.GetMeasurementBox(context, dummyBounds, sample);
+                box = dummy.GetShapeMeasuredTextBounds(context, dummyBounds, sample);
                 // An empty box is returned unscaled, leaving metrics as the picture scaling or the
                 // identity.
                 if (box.IsEmpty)
@@ -292,7 +292,7 @@ namespace Belvefen.Drawing
                 // The transform is applied first and the picture scaling second, so the returned
                 // box is in device units.
                 metrics = translation * metrics;
-                dummy.Measure(context, dummyBounds, sample, box);
+                dummy.ShapeClipAndPaint(context, dummyBounds, sample, box);
                 return box * metrics;
             }
             finally

@@ -208,7 +208,7 @@ namespace Belvefen.Drawing
 
         GraphicsPath GetActualPath(DrawContext context)
         {
-            if (context.GetPixelSnapMode() == CoordinateShifting.None)
+            if (context.GetPixelSnapMode() == Styles.PixelSnapMode.None)
                 return this.RefreshTransformCache();
             Shape.SharedGraphicsPath.Reset();
             Shape.SharedGraphicsPath.AddPath(this.RefreshTransformCache(), false);

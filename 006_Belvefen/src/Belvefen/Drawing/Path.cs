@@ -24,7 +24,7 @@ namespace Belvefen.Drawing
         /// </summary>
         /// <seealso cref="Path(PathPoint[])">Constructor methods</seealso>
         public Path()
-            : this(null)
+            : this((PathPoint[])null)
         {
         }
 

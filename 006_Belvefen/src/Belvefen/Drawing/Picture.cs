@@ -76,7 +76,7 @@ namespace Belvefen.Drawing
 			pageUnit = (byte)original.PageUnit;
 			pageScale = original.PageScale;
 			original.CopyStylesTo(this);
-			base.Copy(original);
+			base.OnParentDetached(original);
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -545,7 +545,7 @@ namespace Belvefen.Drawing
 		/// is set but this one is unset, it is serialized so the override survives. Returns false
 		/// when both are set and the caller must compare them.
 		/// </summary>
-		private static bool ShouldSerializeAppearance(Appearance defAppearance, Appearance thisAppearance, out bool value)
+		private static bool ShouldSerializeAppearance(Styles.Appearance defAppearance, Styles.Appearance thisAppearance, out bool value)
 		{
 			value = true;
 			if (defAppearance==null || defAppearance.IsDefault)
@@ -1270,7 +1270,7 @@ namespace Belvefen.Drawing
 			return GetCompositeTransformProperty();
 		}
 
-		internal sealed override void SyncTransformState()
+		internal sealed override void EnsureBounds()
 		{
 			if (elementState.IsLocked())
 				CreateTransformPropertyIfRequired();
@@ -1286,7 +1286,7 @@ namespace Belvefen.Drawing
 			Check.Operation(property != null, "Cannot create CompositeTransformProperty.");
 			if (elementState.IsLocked())
 			{
-				property.SetBounds(base.GetInitialBounds());
+				property.SetBounds(base.ResetTextAppearance2());
 				elementState.SetLocked(false);
 			}
 			return property;
@@ -1448,7 +1448,7 @@ namespace Belvefen.Drawing
 			control.Click -= new EventHandler(control_Click);
 			control.DoubleClick -= new EventHandler(control_DoubleClick);
 			control.Disposed -= new EventHandler(control_Disposed);
-			Display.OnControlReleased(this);
+			Display.RemoveDirtyPicture(this);
 		}
 
 		private void control_MouseEnter(object sender, EventArgs e)
@@ -1715,7 +1715,7 @@ namespace Belvefen.Drawing
 									if (clickedList == null)
 										return;
 								}
-								lastElementClicked = clickedList.Contains(element);
+								lastElementClicked = clickedList.IndexOf(element) >= 0;
 								if (!lastElementClicked)
 									continue;
 							}
@@ -1863,7 +1863,7 @@ namespace Belvefen.Drawing
 				{
 					// The same args list now receives the newly entered elements, and their
 					// MouseEnter events are raised from it below.
-					if (!results.Contains(element))
+					if (results.IndexOf(element) < 0)
 						leftElements.Add(element);
 				}
 				try
@@ -2036,9 +2036,9 @@ namespace Belvefen.Drawing
             if (elementState.AdvanceStateDetailed(change, out parentChange, out notifyParent, out notifyDisplay))
             {
                 if (this.Parent != null)
-                    this.Parent.OnPropertyChanged(this, parentChange, notifyParent);
+                    this.Parent.ApplyChildChange(this, parentChange, notifyParent);
                 else if (this.IsInitializingInternal() & notifyDisplay)
-                    Display.OnControlInvalidated(this);
+                    Display.AddDirtyPicture(this);
             }
 			if (wasLocked != elementState.IsLocked())
 			{
@@ -2057,7 +2057,7 @@ namespace Belvefen.Drawing
 			// EraseRectangle is the transformed area grown by 4 units on each side. Setting it
 			// pins the picture.
 			FRectangle eraseRect;
-			foreach (Element element in this.childList)
+			foreach (Element element in this.Children)
 			{
 				element.Shareable = true;
 			}
@@ -2101,7 +2101,7 @@ namespace Belvefen.Drawing
 			if (control == null)
 				return;
 			// Painting is serialized with other display work through this shared lock.
-			lock (Display.metersCountSync)
+			lock (Display.SyncRoot)
 			{
 				this.Render(control, e);
 			}
@@ -2326,9 +2326,9 @@ namespace Belvefen.Drawing
 				}
 				if (flags.IsOuterBoundary())
 				{
-					for (childCount = childList.Count, j = 0; j < childCount; j++)
+					for (childCount = Children.Count, j = 0; j < childCount; j++)
 					{
-						childList[j].Draw(dc);
+						Children[j].Draw(dc);
 					}
 				}
 				else if (prepareList != null)
@@ -2394,14 +2394,14 @@ namespace Belvefen.Drawing
 					useClipping = dc.IntersectsClipRegion(pixelBounds);
 				}
 
-				count = this.childList.Count;
+				count = this.Children.Count;
 				if (flags.IsDetailRegion() & useClipping || flags.IsPathBased())
 				{
 					try
 					{
 						for (i=0; i<count; i++)
 						{
-							if (! childList[i].CanDraw(dc))
+							if (! Children[i].CanDraw(dc))
 							{
 								draw = false;
 								break;
@@ -2417,7 +2417,7 @@ namespace Belvefen.Drawing
 				{
 					for (j=0; j<count; j++)
 					{
-						childList[j].EndPass();
+						Children[j].EndPass();
 					}
 				}
 

@@ -49,8 +49,8 @@ namespace Belvefen.Drawing
 		{
 			// At least one of the edge and fill flags must stay set, otherwise the DrawAction
 			// getter throws.
-			elementState.SetDrawEdge(true);
-			elementState.SetDrawFill(true);
+			elementState.SetQuaternaryMode(true);
+			elementState.SetTertiaryMode(true);
 		}
 
 		/// <summary>
@@ -59,9 +59,9 @@ namespace Belvefen.Drawing
 		/// <param name="stroke">The stroke to use when drawing this Shape.</param>
 		protected Shape(Stroke stroke)
 		{
-			elementState.SetDrawEdge(true);
+			elementState.SetQuaternaryMode(true);
 			// With only a stroke given, just the edge is drawn (DrawAction Edge).
-			elementState.SetDrawFill(false);
+			elementState.SetTertiaryMode(false);
 			this.Stroke = stroke;
 		}
 
@@ -72,8 +72,8 @@ namespace Belvefen.Drawing
 		protected Shape(Fill fill)
 		{
 			// With only a fill given, just the fill is drawn (DrawAction Fill).
-			elementState.SetDrawEdge(false);
-			elementState.SetDrawFill(true);
+			elementState.SetQuaternaryMode(false);
+			elementState.SetTertiaryMode(true);
 			this.Fill = fill;
 		}
 
@@ -136,14 +136,14 @@ namespace Belvefen.Drawing
 		{
 			get
 			{
-				if (elementState.GetDrawEdge())
+				if (elementState.IsQuaternaryMode())
 				{
-					if (elementState.GetDrawFill())
+					if (elementState.IsTertiaryMode())
 						return ShapeDrawAction.EdgeAndFill;
 					else
 						return ShapeDrawAction.Edge;
 				}
-				if (elementState.GetDrawFill())
+				if (elementState.IsTertiaryMode())
 					return ShapeDrawAction.Fill;
 				// Reached only if both flags are clear, which the constructors and setter never
 				// produce.
@@ -171,11 +171,11 @@ namespace Belvefen.Drawing
 				}
 
 				// Skips the change notification when nothing actually changes.
-				if (elementState.GetDrawEdge() == drawEdge && elementState.GetDrawFill() == drawFill)
+				if (elementState.IsQuaternaryMode() == drawEdge && elementState.IsTertiaryMode() == drawFill)
 					return;
 
-				elementState.SetDrawEdge(drawEdge);
-				elementState.SetDrawFill(drawFill);
+				elementState.SetQuaternaryMode(drawEdge);
+				elementState.SetTertiaryMode(drawFill);
 
 				this.OnDrawActionChanged();
 			}
@@ -449,7 +449,7 @@ namespace Belvefen.Drawing
 		{
 			get
 			{
-				TextLayoutProperty text = (TextLayoutProperty)base.GetPropertyNode(14);
+				TextContentNode text = (TextContentNode)base.GetPropertyNode(14);
 
 				if (text == null)
 					return "";
@@ -458,7 +458,7 @@ namespace Belvefen.Drawing
 			}
 			set
 			{
-				TextLayoutProperty text = (TextLayoutProperty)this.EnsurePropertyNode(14);
+				TextContentNode text = (TextContentNode)this.EnsurePropertyNode(14);
 				if (text == null)
 					return;
 
@@ -519,7 +519,7 @@ namespace Belvefen.Drawing
 		internal sealed override void OffsetPixelBounds(DrawContext context)
 		{
 			base.OffsetPixelBounds(context);
-			HitPath dcs = context.GetHitPath();
+			PathHitRegion dcs = context.GetHitPath();
 			if (dcs == null)
 				return;
 
@@ -530,17 +530,17 @@ namespace Belvefen.Drawing
 
 		internal sealed override void PostRender(DrawContext context)
 		{
-			HitPath dcs = context.GetHitPath();
+			PathHitRegion dcs = context.GetHitPath();
 			if (dcs == null)
 			{
-				dcs = new HitPath();
+				dcs = new PathHitRegion();
 				SetPropertyNode(dcs);
 				context.SetHitPath(dcs);
 			}
 			// Both hit paths are rebuilt from scratch, so the recorded offset goes back to zero.
 			dcs.ResetOffset();
 
-			if (elementState.GetDrawEdge())
+			if (elementState.IsQuaternaryMode())
 			{
 				if (dcs.GetOutlinePath() == null)
 					dcs.SetOutlinePath(new GraphicsPath());
@@ -550,7 +550,7 @@ namespace Belvefen.Drawing
 				SetupEdge(context, dcs.GetOutlinePath());
 			}
 
-			if (elementState.GetDrawFill())
+			if (elementState.IsTertiaryMode())
 			{
 				if (dcs.GetAreaPath() == null)
 					dcs.SetAreaPath(new GraphicsPath());
@@ -697,7 +697,7 @@ namespace Belvefen.Drawing
 
 		internal sealed override void RenderBody(DrawContext context)
 		{
-			if (elementState.GetDrawEdge())
+			if (elementState.IsQuaternaryMode())
 			{
 				Stroke localEdge = context.Stroke;
 
@@ -734,12 +734,12 @@ namespace Belvefen.Drawing
 					}
 				}
 			}
-			else if (elementState.GetDrawFill())
+			else if (elementState.IsTertiaryMode())
 			{
-				HitPath dcs = context.GetHitPath();
+				PathHitRegion dcs = context.GetHitPath();
 				// The cached area path is reused only while the last composition is still valid;
 				// otherwise the fill is rebuilt in the shared path.
-				if (dcs == null || !context.lastComposed.IsValid())
+				if (dcs == null || !context.lastComposed.IsHitPending())
 				{
 					SharedGraphicsPath.Reset();
 					if (SetupFill(context, SharedGraphicsPath) == false)
@@ -758,7 +758,7 @@ namespace Belvefen.Drawing
 				}
 			}
 
-			TextLayoutProperty ql = context.GetTextLayoutProperty();
+			TextContentNode ql = context.GetTextLayoutProperty();
 			if (ql != null && ql.GetText().Length > 0)
 			{
 				FRectangle temp_rectangle;
@@ -766,7 +766,7 @@ namespace Belvefen.Drawing
 				ql.SetFloatBounds(temp_rectangle);
 				// Text may extend beyond the shape, so its bounds are joined into the invalidation
 				// rectangle.
-				this.pixelBounds = System.Drawing.Rectangle.Union(this.pixelBounds, ql.GetBounds());
+				this.pixelBounds = System.Drawing.Rectangle.Union(this.pixelBounds, ql.GetElement());
 			}
 
 		}
@@ -852,11 +852,11 @@ namespace Belvefen.Drawing
 		/// <param name="context"></param>
 		protected sealed override void DrawCore(DrawContext context)
 		{
-			if (elementState.GetDrawFill() && !context.IsFillInvisible())
+			if (elementState.IsTertiaryMode() && !context.IsFillInvisible())
 				DrawFill(context);
-			if (elementState.GetDrawEdge() && !context.IsStrokeInvisible())
+			if (elementState.IsQuaternaryMode() && !context.IsStrokeInvisible())
 				DrawEdge(context);
-			TextLayoutProperty layout = context.GetTextLayoutProperty();
+			TextContentNode layout = context.GetTextLayoutProperty();
 			if (layout == null)
 				return;
 			context.DrawText(layout.GetText(), this.Bounds, layout.GetFloatBounds());
@@ -865,13 +865,13 @@ namespace Belvefen.Drawing
 		internal sealed override bool FindHitElement(Vector deviceLocation, out Element intersectingElement)
 		{
 			intersectingElement = null;
-			HitPath myState = (HitPath)base.GetPropertyNode(5);
+			PathHitRegion myState = (PathHitRegion)base.GetPropertyNode(5);
 
 			if (myState == null)
 				return false;
 
-			if ((elementState.GetDrawEdge() && myState.HitsOutline(deviceLocation))
-				|| (elementState.GetDrawFill() && myState.HitsArea(deviceLocation)))
+			if ((elementState.IsQuaternaryMode() && myState.HitsOutline(deviceLocation))
+				|| (elementState.IsTertiaryMode() && myState.HitsArea(deviceLocation)))
 			{
 				intersectingElement = this;
 				return true;

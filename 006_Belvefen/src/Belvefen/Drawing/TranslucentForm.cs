@@ -33,7 +33,7 @@ namespace Belvefen.Drawing
 
         private DragState m_dragState = DragState.None;
         private Point m_dragPointForm;
-        private Rectangle m_oldFormBounds;
+        private System.Drawing.Rectangle m_oldFormBounds;
 
         #endregion
 
@@ -314,7 +314,7 @@ namespace Belvefen.Drawing
             {
                 if (m_idleMouseMoveRequested)
                 {
-                    Display.UnregisterForIdle(this);
+                    Display.RemoveIdleMouseProvider(this);
                     Application.Idle -= m_idleMouseMoveEventHandler;
                     m_idleMouseMoveRequested = false;
                 }
@@ -666,7 +666,7 @@ namespace Belvefen.Drawing
 
         #region Size
 
-        private Rectangle m_formBounds;
+        private System.Drawing.Rectangle m_formBounds;
         private bool m_formBoundsPending;
         private bool m_formSizing;
 
@@ -702,7 +702,7 @@ namespace Belvefen.Drawing
         /// </summary>
         private bool SetFormBoundsInternal(int x, int y, int width, int height)
         {
-            Rectangle newFormBounds = new Rectangle(x, y, width, height);
+            System.Drawing.Rectangle newFormBounds = new System.Drawing.Rectangle(x, y, width, height);
             if (newFormBounds == m_formBounds)
             {
                 return false;
@@ -715,7 +715,7 @@ namespace Belvefen.Drawing
         /// <summary>
         /// Returns the pending bounds once and clears the flag; later calls fall back to Bounds.
         /// </summary>
-        internal Rectangle ConsumeClientBounds()
+        internal System.Drawing.Rectangle ConsumeClientBounds()
         {
             if (m_formBoundsPending)
             {
@@ -736,7 +736,7 @@ namespace Belvefen.Drawing
 
         #region Bounds
 
-        private Rectangle m_previousBounds;
+        private System.Drawing.Rectangle m_previousBounds;
 
         #endregion
 
@@ -750,7 +750,7 @@ namespace Belvefen.Drawing
         {
             SaveDesktopBounds();
             StartPosition = FormStartPosition.Manual;
-            Rectangle screenBounds = Screen.FromControl(this).WorkingArea;
+            System.Drawing.Rectangle screenBounds = Screen.FromControl(this).WorkingArea;
             SetDesktopBoundsCentered(screenBounds.X, screenBounds.Y, screenBounds.Width, screenBounds.Height);
         }
 
@@ -801,7 +801,7 @@ namespace Belvefen.Drawing
         /// </summary>
         private void ResizeFormToPicture(int x, int y, int width, int height, bool centerIfNeeded)
         {
-            Rectangle formBounds = GetBounds(x, y, width, height, centerIfNeeded, true);
+            System.Drawing.Rectangle formBounds = GetBounds(x, y, width, height, centerIfNeeded, true);
             if (formBounds == DesktopBounds)
             {
             	return;
@@ -825,7 +825,7 @@ namespace Belvefen.Drawing
         /// 1x1 picture plus padding. When a picture exists, the size is snapped to what the scaled
         /// picture needs.
         /// </summary>
-        private Rectangle GetBounds(int x, int y, int width, int height, bool centerIfNeeded, bool modify)
+        private System.Drawing.Rectangle GetBounds(int x, int y, int width, int height, bool centerIfNeeded, bool modify)
         {
             Check.Argument(width > 0, "width", "Must be greater than 0.");
             Check.Argument(height > 0, "height", "Must be greater than 0.");
@@ -838,7 +838,7 @@ namespace Belvefen.Drawing
             {
                 height = minBounds.Height;
             }
-            Rectangle formBounds = new Rectangle(x, y, width, height);
+            System.Drawing.Rectangle formBounds = new System.Drawing.Rectangle(x, y, width, height);
             Size formSize = formBounds.Size;
             Picture picture = Picture;
             if (null != picture)
@@ -890,7 +890,7 @@ namespace Belvefen.Drawing
 
         #region `Operations
 
-        public new Rectangle DesktopBounds
+        public new System.Drawing.Rectangle DesktopBounds
         {
             get
             {
@@ -1127,7 +1127,7 @@ namespace Belvefen.Drawing
             {
                 m_idleMouseMoveRequested = true;
                 Application.Idle += m_idleMouseMoveEventHandler;
-                Display.RegisterForIdle(this);
+                Display.AddIdleMouseProvider(this);
             }
             base.OnMouseMove(e);
         }
@@ -1147,7 +1147,7 @@ namespace Belvefen.Drawing
         /// Forwards only while a request is pending; this guards against a second delivery from
         /// Display after Application.Idle has already served it.
         /// </summary>
-        void IIdleListener.Idle()
+        void IIdleListener.CheckMouseIdle()
         {
             if (m_idleMouseMoveRequested)
                 OnIdleMouseMove(null, EventArgs.Empty);
@@ -1334,7 +1334,7 @@ namespace Belvefen.Drawing
                         // corner, so the picture never flips.
                         float scaleX = Math.Abs(diffDiff.X / initialDiff.X);
                         float scaleY = Math.Abs(diffDiff.Y / initialDiff.Y);
-                        Rectangle formBounds;
+                        System.Drawing.Rectangle formBounds;
                         if (GetFormBounds(new Scaling(scaleX, scaleY), out formBounds))
                         {
                             bool formSizing = m_formSizing;
@@ -1397,7 +1397,7 @@ namespace Belvefen.Drawing
         /// false, with Rectangle.Empty, for operations other than the four resize corners or when
         /// the span collapses.
         /// </summary>
-        private bool GetFormBounds(Scaling scale, out Rectangle formBounds)
+        private bool GetFormBounds(Scaling scale, out System.Drawing.Rectangle formBounds)
         {
             FRectangle formDeviceBounds = m_resizeInitialPictureBounds;
             FRectangle formBoundsF = FRectangle.Empty;
@@ -1418,7 +1418,7 @@ namespace Belvefen.Drawing
             }
             if (formBoundsF == FRectangle.Empty)
             {
-                formBounds = Rectangle.Empty;
+                formBounds = System.Drawing.Rectangle.Empty;
                 return false;
             }
             // The picture keeps its starting location and takes only the new size; the form is
@@ -1429,7 +1429,7 @@ namespace Belvefen.Drawing
             float diffHeight = formBoundsF.Size.Height - m_resizeInitialPictureBounds.Height;
             // Example: starting form bounds (100,100,220,120), with the top-left moved by (-10,-5)
             // and the size grown by (10,5), give (90,95,230,125).
-            formBounds = new Rectangle(CoordMath.Round(m_oldFormBounds.X + topLeftDiff.X),
+            formBounds = new System.Drawing.Rectangle(CoordMath.Round(m_oldFormBounds.X + topLeftDiff.X),
                 CoordMath.Round(m_oldFormBounds.Y + topLeftDiff.Y),
                 CoordMath.Round(m_oldFormBounds.Width + diffWidth),
                 CoordMath.Round(m_oldFormBounds.Height + diffHeight));

@@ -186,7 +186,7 @@ namespace Belvefen.Serialization
 		/// </summary>
 		public void WriteRGB(Color value)
 		{
-			ColorUtility.WriteRGB(this, value);
+			ColorUtility.WriteColor(this, value);
 		}
 
 		#endregion Protected Methods

@@ -12,6 +12,7 @@ using Belvefen.Drawing;
 #nullable disable
 namespace Belvefen.Drawing.Design
 {
+  using Rectangle = System.Drawing.Rectangle;
   /// <summary>
   /// Root view for the designer surface. It keeps the rubber-band selection rectangle, and
   /// Rectangle.Empty means no selection is active.

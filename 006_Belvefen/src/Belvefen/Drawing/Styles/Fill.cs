@@ -58,7 +58,7 @@ namespace Belvefen.Drawing.Styles
 			if (parent != null && this.parent != null)
 			{
 				//not ok to change parents, so existing parent should be removed first
-				((FillHost)this.parent).RemoveChild();
+				((FillHost)this.parent).InvalidateFill();
 			}
 
 			this.parent = parent;

@@ -24,7 +24,7 @@ namespace Belvefen.Drawing.Styles
         /// <summary>
         /// Supplied by each concrete gradient. Nothing in this class reads it.
         /// </summary>
-        internal abstract float GetAngle();
+        internal abstract float GetDefaultBlendFocus();
 
         private FillCoordinateType coordinateType;
         private GradientType gradientType;
@@ -198,8 +198,8 @@ namespace Belvefen.Drawing.Styles
                 return startColor;
             }
             // SetFlag raises a notification on the first assignment even when the colour is
-            // unchanged, and after that only when ColorUtility.SetColor reports a change.
-            set { SetFlag(SetFlags.StartColor, ColorUtility.SetColor(value, ref startColor)); }
+            // unchanged, and after that only when ColorUtility.TryUpdateColor reports a change.
+            set { SetFlag(SetFlags.StartColor, ColorUtility.TryUpdateColor(value, ref startColor)); }
         }
         internal bool ShouldSerializeStartColor()
         {
@@ -228,10 +228,10 @@ namespace Belvefen.Drawing.Styles
 
         public float StartOpacity
         {
-            get { return ColorUtility.GetOpacity(startColor); }
+            get { return ColorUtility.GetAlphaFraction(startColor); }
             set
             {
-                if (ColorUtility.SetOpacity(ref startColor, value))
+                if (ColorUtility.TrySetAlpha(ref startColor, value))
                     NotifyChildChanged(ChangeKind.AlterValue);
             }
         }
@@ -257,7 +257,7 @@ namespace Belvefen.Drawing.Styles
         {
             // Only the alpha can change here. The notification is raised only if the translated
             // colour has a different alpha.
-            Color color = ColorUtility.TranslateOpacityToAlpha(startColor);
+            Color color = ColorUtility.WithOpaqueAlpha(startColor);
             if (color.A != startColor.A)
             {
                 startColor = color;
@@ -282,7 +282,7 @@ namespace Belvefen.Drawing.Styles
 
                 return endColor;
             }
-            set { SetFlag(SetFlags.EndColor, ColorUtility.SetColor(value, ref endColor)); }
+            set { SetFlag(SetFlags.EndColor, ColorUtility.TryUpdateColor(value, ref endColor)); }
         }
         internal bool ShouldSerializeEndColor()
         {
@@ -311,10 +311,10 @@ namespace Belvefen.Drawing.Styles
 
         public float EndOpacity
         {
-            get { return ColorUtility.GetOpacity(endColor); }
+            get { return ColorUtility.GetAlphaFraction(endColor); }
             set
             {
-                if (ColorUtility.SetOpacity(ref endColor, value))
+                if (ColorUtility.TrySetAlpha(ref endColor, value))
                     NotifyChildChanged(ChangeKind.AlterValue);
             }
         }
@@ -338,7 +338,7 @@ namespace Belvefen.Drawing.Styles
 
         public void ResetEndOpacity()
         {
-            Color color = ColorUtility.TranslateOpacityToAlpha(endColor);
+            Color color = ColorUtility.WithOpaqueAlpha(endColor);
             if (color.A != endColor.A)
             {
                 endColor = color;
@@ -386,7 +386,7 @@ namespace Belvefen.Drawing.Styles
                 if (ShouldSerializeGradientColors())
                     return GradientColors.GetOpacity();
 
-                return ColorUtility.GetOpacity(startColor, endColor);
+                return ColorUtility.MaxAlphaFraction(startColor, endColor);
             }
             set
             {
@@ -396,7 +396,7 @@ namespace Belvefen.Drawing.Styles
                 if (GradientType == GradientType.MultipleColor)
                     GradientColors.SetOpacity(value);
 
-                if (ColorUtility.SetOpacity(ref startColor, ref endColor, value))
+                if (ColorUtility.TryBalanceAlpha(ref startColor, ref endColor, value))
                     NotifyChildChanged(ChangeKind.AlterValue);
             }
         }
@@ -792,13 +792,13 @@ namespace Belvefen.Drawing.Styles
               !GradientColors.Equivalent(gradientFill.GradientColors))
                 GradientColors.Clear();
             if (!StartColorIsSet || !gradientFill.StartColorIsSet ||
-              !ColorUtility.ShouldSerializeColor(StartColor, gradientFill.StartColor))
+              !ColorUtility.HasSameRgb(StartColor, gradientFill.StartColor))
                 ResetStartColor();
             // Opacities are compared by value whether or not either fill set them.
             if (StartOpacity != gradientFill.StartOpacity)
                 ResetStartOpacity();
             if (!EndColorIsSet || !gradientFill.EndColorIsSet ||
-              !ColorUtility.ShouldSerializeColor(EndColor, gradientFill.EndColor))
+              !ColorUtility.HasSameRgb(EndColor, gradientFill.EndColor))
                 ResetEndColor();
             if (EndOpacity != gradientFill.EndOpacity)
                 ResetEndOpacity();
@@ -845,7 +845,7 @@ namespace Belvefen.Drawing.Styles
                 return false;
             if (gradientFill.StartColorIsSet != StartColorIsSet)
                 return false;
-            if (StartColorIsSet && !ColorUtility.ShouldSerializeColor(gradientFill.StartColor, StartColor))
+            if (StartColorIsSet && !ColorUtility.HasSameRgb(gradientFill.StartColor, StartColor))
                 return false;
             // Alpha is compared on the raw fields. For MultipleColor fills these are not the
             // colours that StartColor reports.
@@ -853,7 +853,7 @@ namespace Belvefen.Drawing.Styles
                 return false;
             if (gradientFill.EndColorIsSet != EndColorIsSet)
                 return false;
-            if (EndColorIsSet && !ColorUtility.ShouldSerializeColor(gradientFill.EndColor, EndColor))
+            if (EndColorIsSet && !ColorUtility.HasSameRgb(gradientFill.EndColor, EndColor))
                 return false;
             if (gradientFill.endColor.A != endColor.A)
                 return false;

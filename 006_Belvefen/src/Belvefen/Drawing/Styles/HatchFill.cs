@@ -170,7 +170,7 @@ namespace Belvefen.Drawing.Styles
 		{
 			if (!colorSet)
 				colorSet = true;
-			if (ColorUtility.SetColor(value, ref color))
+			if (ColorUtility.TryUpdateColor(value, ref color))
 				NotifyChildChanged(ChangeKind.AlterValue);
 		}
 		#endregion ForeColor
@@ -182,8 +182,8 @@ namespace Belvefen.Drawing.Styles
 		/// </summary>
 		public float BackgroundOpacity
 		{
-			get { return ColorUtility.GetOpacity(backColor); }
-			set { if (ColorUtility.SetOpacity(ref backColor, value)) NotifyChildChanged(ChangeKind.AlterValue); }
+			get { return ColorUtility.GetAlphaFraction(backColor); }
+			set { if (ColorUtility.TrySetAlpha(ref backColor, value)) NotifyChildChanged(ChangeKind.AlterValue); }
 		}
 		internal bool ShouldSerializeBackgroundOpacity()
 		{
@@ -203,7 +203,7 @@ namespace Belvefen.Drawing.Styles
 		/// </summary>
 		public void ResetBackgroundOpacity()
 		{
-			Color color = ColorUtility.TranslateOpacityToAlpha(backColor);
+			Color color = ColorUtility.WithOpaqueAlpha(backColor);
 			if (color.A != backColor.A)
 			{
 				backColor = color;
@@ -218,8 +218,8 @@ namespace Belvefen.Drawing.Styles
 		/// </summary>
 		public float ForegroundOpacity
 		{
-			get { return ColorUtility.GetOpacity(foreColor); }
-			set { if (ColorUtility.SetOpacity(ref foreColor, value)) NotifyChildChanged(ChangeKind.AlterValue); }
+			get { return ColorUtility.GetAlphaFraction(foreColor); }
+			set { if (ColorUtility.TrySetAlpha(ref foreColor, value)) NotifyChildChanged(ChangeKind.AlterValue); }
 		}
 		internal bool ShouldSerializeForegroundOpacity()
 		{
@@ -237,7 +237,7 @@ namespace Belvefen.Drawing.Styles
 		/// </summary>
 		public void ResetForegroundOpacity()
 		{
-			Color color = ColorUtility.TranslateOpacityToAlpha(foreColor);
+			Color color = ColorUtility.WithOpaqueAlpha(foreColor);
 			if (color.A != foreColor.A)
 			{
 				foreColor = color;
@@ -253,10 +253,10 @@ namespace Belvefen.Drawing.Styles
 		public override float Opacity
 		{
 			// Derived from both colours, so it changes whenever either colour's alpha changes.
-			get { return ColorUtility.GetOpacity(backColor, foreColor); }
+			get { return ColorUtility.MaxAlphaFraction(backColor, foreColor); }
 			set
 			{
-				if (ColorUtility.SetOpacity(ref backColor, ref foreColor, value))
+				if (ColorUtility.TryBalanceAlpha(ref backColor, ref foreColor, value))
 					NotifyChildChanged(ChangeKind.AlterValue);
 			}
 		}
@@ -438,13 +438,13 @@ namespace Belvefen.Drawing.Styles
 			// A colour survives only when both fills set it and the colours match. The opacities
 			// below are compared even when unset.
 			if (!ForegroundColorIsSet || !hatch.ForegroundColorIsSet ||
-				!ColorUtility.ShouldSerializeColor(foreColor, hatch.ForegroundColor))
+				!ColorUtility.HasSameRgb(foreColor, hatch.ForegroundColor))
 				ResetForegroundColor();
 			if (ForegroundOpacity != hatch.ForegroundOpacity)
 				ResetForegroundOpacity();
 
 			if (!BackgroundColorIsSet || !hatch.BackgroundColorIsSet ||
-				!ColorUtility.ShouldSerializeColor(backColor, hatch.BackgroundColor))
+				!ColorUtility.HasSameRgb(backColor, hatch.BackgroundColor))
 				ResetBackgroundColor();
 			// On a mismatch the alpha is translated back rather than the value of either fill
 			// being kept.
@@ -485,14 +485,14 @@ namespace Belvefen.Drawing.Styles
 			// one.
 			if (hatch.ForegroundColorIsSet != ForegroundColorIsSet)
 				return false;
-			if (ForegroundColorIsSet && !ColorUtility.ShouldSerializeColor(hatch.ForegroundColor, foreColor))
+			if (ForegroundColorIsSet && !ColorUtility.HasSameRgb(hatch.ForegroundColor, foreColor))
 				return false;
 			// Opacity is compared by value whether or not it was explicitly set.
 			if (hatch.ForegroundOpacity != ForegroundOpacity)
 				return false;
 			if (hatch.BackgroundColorIsSet != BackgroundColorIsSet)
 				return false;
-			if (BackgroundColorIsSet && !ColorUtility.ShouldSerializeColor(hatch.BackgroundColor, backColor))
+			if (BackgroundColorIsSet && !ColorUtility.HasSameRgb(hatch.BackgroundColor, backColor))
 				return false;
 			if (hatch.BackgroundOpacity != BackgroundOpacity)
 				return false;

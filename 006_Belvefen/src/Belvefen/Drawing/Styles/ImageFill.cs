@@ -8,6 +8,7 @@ using Belvefen.Drawing.Styles.Design;
 
 namespace Belvefen.Drawing.Styles
 {
+	using Image = System.Drawing.Image;
     [Serializable]
 	[TypeConverter(typeof(ImageFillConverter))]
 	public sealed class ImageFill : Fill, IImageDataReference
@@ -390,7 +391,7 @@ namespace Belvefen.Drawing.Styles
 				{
 					attributes.SetColorMatrix(matrix);
 
-					Rectangle rectangle = new Rectangle(0, 0, image.Width, image.Height);
+					System.Drawing.Rectangle rectangle = new System.Drawing.Rectangle(0, 0, image.Width, image.Height);
 
 					this.sizedImageRef = new Bitmap(image.Width, image.Height, 
 						PixelFormat.Format32bppPArgb);

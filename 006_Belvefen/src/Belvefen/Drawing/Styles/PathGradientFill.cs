@@ -237,7 +237,7 @@ namespace Belvefen.Drawing.Styles
             base.SetWrapModeBits (System.Drawing.Drawing2D.WrapMode.Tile);
         }
 
-        internal override float StartColorOpaqueOpacity()
+        internal override float GetDefaultBlendFocus()
         {
             return 1;
         }
@@ -380,7 +380,7 @@ namespace Belvefen.Drawing.Styles
         /// <summary>
         /// Anchor edits invalidate the cached Custom bounds before listeners are notified.
         /// </summary>
-        void IPathOwner.AnchorsChanged(ChangeKind change)
+        void IPathOwner.ProcessPathPointChange(ChangeKind change)
         {
             RecalculateBounds = true;
             base.NotifyChildChanged (ChangeKind.Geometry);
@@ -569,9 +569,9 @@ namespace Belvefen.Drawing.Styles
         #endregion Public Methods
 
         #region Methods (Protected)
-        internal override uint CalculateHashCode (uint hash)
+        internal override uint ComputeHash (uint hash)
         {
-            hash = base.CalculateHashCode (hash);
+            hash = base.ComputeHash (hash);
             // Only Quality is mixed in here. Geometry is left to Equivalent.
             if (QualityIsSet)
                 hash = ChainedHashTable.MixByte (hash, (byte)this.quality);
@@ -641,7 +641,7 @@ namespace Belvefen.Drawing.Styles
                         pth = shape.CreateGeometry ();
                         // Geometry that cannot be filled, such as an open line, falls back to the
                         // circumscribed ellipse.
-                        if (pth.IsFillable ())
+                        if (pth.IsFillable)
                         {
                             // The element's geometry is in its fill bounds. It is rescaled to the
                             // validated and possibly inflated gradient bounds.
@@ -765,7 +765,7 @@ namespace Belvefen.Drawing.Styles
             uint end = (uint)this.EndColor.ToArgb();
             for (int i = 0; i < factors.Length; ++i)
             {
-                interpolationColors [i] = ColorUtility.Interpolate (start, end, factors [i]);
+                interpolationColors [i] = ColorUtility.BlendArgb (start, end, factors [i]);
             }
             PathGradientFill.colorBlend.Colors = interpolationColors;
             PathGradientFill.colorBlend.Positions = blend.Positions;
@@ -825,9 +825,9 @@ namespace Belvefen.Drawing.Styles
                 centerPoint = st.TransformPoint (centerPoint);
             }
 
-            RenderCache cacheData = context.GetCacheProperty ();
+            BitmapCache cacheData = context.GetCacheProperty ();
             if (cacheData == null) cacheData = element.ReadValue ();
-            GradientCacheEntry data = cacheData.GetGradientPathData (source);
+            GradientCacheEntry data = cacheData.GetCacheEntry ((BitmapSlot)source);
 
             TextureBrushEntry texData = null;
             System.Drawing.Bitmap newTexture = null;
@@ -836,13 +836,13 @@ namespace Belvefen.Drawing.Styles
             {
                 // On a cache hit the stored texture is reused. On a miss the old bitmap is kept
                 // for possible reuse.
-                if (data.Match (pth, centerPoint, this)) { texData = data.GetEntry (); return this.TextureBrush (context, data, texData, elementBounds); }
-                else { newTexture = cacheData.GetGradientPathTexture (source); data = null; }
+                if (data.Matches (pth, centerPoint, this)) { texData = data.GetBrushEntry (); return this.TextureBrush (context, data, texData, elementBounds); }
+                else { newTexture = cacheData.TakeBitmap ((BitmapSlot)source); data = null; }
             }
 
             data = GradientCache.Acquire (pth, centerPoint, this);
             elementBitmapSize = data.GetSize ();
-            texData = data.GetEntry ();
+            texData = data.GetBrushEntry ();
             if (texData == null)
             {
                 int texWidth = CoordMath.Round (elementBitmapSize.Width);
@@ -865,7 +865,7 @@ namespace Belvefen.Drawing.Styles
                     using (System.Drawing.Drawing2D.PathGradientBrush br = this.PathGradientBrush (centerPoint, pth))
                         graphics.FillRectangle (br, (System.Drawing.RectangleF)pth.GetBounds());
                 }
-                texData = data.Update (newTexture);
+                texData = data.CreateBrushEntry (newTexture);
             }
             else
             {
@@ -873,7 +873,7 @@ namespace Belvefen.Drawing.Styles
                 if (newTexture != null) newTexture.Dispose();
                 newTexture = texData.GetBitmap ();
             }
-            cacheData.SaveGradientPathData (source, texData);
+            cacheData.SetEntry ((BitmapSlot)source, texData);
             return this.TextureBrush (context, data, texData, elementBounds);
         }
 
@@ -935,7 +935,7 @@ namespace Belvefen.Drawing.Styles
             // A transparent start color has no padding, so the cache entry's own texture bounds
             // are used as they are.
             if (StartColor.A == 0)
-                textureBounds = dataPair.GetTextureBounds ();
+                textureBounds = dataPair.GetBounds ();
             else
             {
                 // Must match the 0.5 added in GetRectangleBitmapSize, so the padded edge of the

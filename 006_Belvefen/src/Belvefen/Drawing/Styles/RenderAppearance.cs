@@ -129,11 +129,11 @@ namespace Belvefen.Drawing.Styles
 				return;
 
 			if( parent != null && this.parent != null )
-				( (IRenderAppearanceParentImpl)this.parent ).ReleaseRenderAppearance();
+				( (IAppearanceResetter)this.parent ).Changed();
 
 			this.parent = parent;
 		}
-		internal override void AttachToParent( IAppearanceParent parent )
+		internal override void AttachParent( IAppearanceParent parent )
 		{
 			// A parent that is not an IRenderAppearanceParent becomes null here, which detaches
 			// this object.
@@ -393,7 +393,7 @@ namespace Belvefen.Drawing.Styles
 			}
 
 			// A parented object lets the parent decide how inheritance is resolved.
-			return ( (IRenderAppearanceParentImpl)this.parent ).GetDisplayedRenderAppearance( root );
+			return ( (IAppearanceResetter)this.parent ).GetDisplayedRenderAppearance( root );
 		}
 
 		/// <summary>

@@ -24,7 +24,7 @@ namespace Belvefen.Drawing.Styles
 		{
 			// The color starts unset. The alpha is stripped so that OpacityIsSet (alpha != 255) is
 			// false as well.
-			this.color = ColorUtility.StripAlpha( Color.Empty );
+			this.color = ColorUtility.WithOpaqueAlpha( Color.Empty );
 		}
 
 		/// <summary>
@@ -85,14 +85,14 @@ namespace Belvefen.Drawing.Styles
 			set
 			{
 				// Assigning always marks the color as set. The notification fires only if
-				// ModifyColorIfNeeded reports a change, so assigning the current color sets the
+				// TryUpdateColor reports a change, so assigning the current color sets the
 				// flag silently.
 				if( !this.colorSet )
 				{
 					this.colorSet = true;
 				}
 
-				if( ColorUtility.ModifyColorIfNeeded( value, ref this.color ) )
+				if( ColorUtility.TryUpdateColor( value, ref this.color ) )
 				{
 					this.NotifyChildChanged( ChangeKind.SolidFillColor );
 				}
@@ -138,13 +138,13 @@ namespace Belvefen.Drawing.Styles
 			get
 			{
 				// Opacity has no field of its own; it lives in the color's alpha channel.
-				return ColorUtility.Opacity( this.color );
+				return ColorUtility.GetAlphaFraction( this.color );
 			}
 			set
 			{
 				// Rewrites the alpha of the stored color, so the color and the opacity share one
 				// value and always change together.
-				if( ColorUtility.ModifyOpacityIfNeeded( ref this.color, value ) )
+				if( ColorUtility.TrySetAlpha( ref this.color, value ) )
 				{
 					this.NotifyChildChanged( ChangeKind.SolidFillColor );
 				}
@@ -177,7 +177,7 @@ namespace Belvefen.Drawing.Styles
 		{
 			// Dropping the alpha returns opacity to its unset state. A notification is sent only
 			// if the alpha actually differed.
-			Color newColor = ColorUtility.StripAlpha( this.color );
+			Color newColor = ColorUtility.WithOpaqueAlpha( this.color );
 			if( newColor.A != this.color.A )
 			{
 				this.color = newColor;

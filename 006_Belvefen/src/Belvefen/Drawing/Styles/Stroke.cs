@@ -189,12 +189,12 @@ namespace Belvefen.Drawing.Styles
 			// The old parent is told only when one parent replaces another. Attaching to or
 			// detaching from null sends no notice.
 			if (parent != null && this.parent != null)
-				((IAppearanceSampler)(this.parent)).OnStrokeIsSetChanged();
+				((IAppearanceSampler)(this.parent)).InvalidateStroke();
 			this.parent = parent;
 		}
 
 		#region AppearanceParent Overrides
-		internal override void AssignParent(IAppearanceParent appearanceParent)
+		internal override void AttachParent(IAppearanceParent appearanceParent)
 		{
 			SetParent(appearanceParent as IStrokeParent);
 		}
@@ -413,7 +413,7 @@ namespace Belvefen.Drawing.Styles
 		}
 		internal void InvalidateDashing()
 		{
-			OnChanged(ChangeKind.Shape);
+			NotifyChanged(ChangeKind.Shape);
 		}
 		#endregion
 
@@ -716,7 +716,7 @@ namespace Belvefen.Drawing.Styles
 		}
 		internal void InvalidateStyle()
 		{
-			OnChanged(ChangeKind.Geometry);
+			NotifyChanged(ChangeKind.Geometry);
 		}
 		#endregion
 
@@ -735,7 +735,7 @@ namespace Belvefen.Drawing.Styles
 		}
 		#endregion
 
-		internal override void OnChanged(ChangeKind kind)
+		internal override void NotifyChanged(ChangeKind kind)
 		{
 			if (parent != null)
 				((IAppearanceParent)parent).ChildChanged(kind);
@@ -770,11 +770,11 @@ namespace Belvefen.Drawing.Styles
 		}
 
 		#region AppearanceParent Overrides
-		internal override FRectangle GetDisplayFillBounds(Graphics graphics, FRectangle clipArea, Picture ownerPicture, out ScalingTranslation scalingTranslation)
+		internal override FRectangle MeasureSampleBounds(Graphics graphics, FRectangle clipArea, Picture ownerPicture, out ScalingTranslation scalingTranslation)
 		{
 			scalingTranslation = ScalingTranslation.Identity;
 			if (parent != null)
-				return ((IAppearanceSampler)parent).GetDisplayBounds(graphics, clipArea, ownerPicture, out scalingTranslation);
+				return ((IAppearanceSampler)parent).MeasureSampleBounds(graphics, clipArea, ownerPicture, out scalingTranslation);
 			// With no parent this draws its own preview. The sample square takes 60% of the clip
 			// height and is centered. Example: clip 100x50 at (0,0) gives a 30x30 square at
 			// (35,10).
@@ -1049,7 +1049,7 @@ namespace Belvefen.Drawing.Styles
 			// Base appearance properties are combined first. After that, each stroke property
 			// takes this instance's set value, then the inherited set value, and otherwise stays
 			// unset. Custom caps are always cloned so the result never shares cap objects.
-			Clone(inherited, clone, context);
+			ActualAppearance(inherited, clone, context);
 			if (WidthIsSet)
 				clone.Width = Width;
 			else if (inherited.WidthIsSet)
@@ -1341,7 +1341,7 @@ namespace Belvefen.Drawing.Styles
 			{
 				case StrokeFlag.DashStyle:
 				case StrokeFlag.DashOffset:
-					OnChanged(ChangeKind.Shape);
+					NotifyChanged(ChangeKind.Shape);
 					break;
 				case StrokeFlag.Width:
 				case StrokeFlag.Alignment:
@@ -1350,7 +1350,7 @@ namespace Belvefen.Drawing.Styles
 				case StrokeFlag.EndCap:
 				case StrokeFlag.DashCap:
 				case StrokeFlag.LineJoin:
-					OnChanged(ChangeKind.Geometry);
+					NotifyChanged(ChangeKind.Geometry);
 					break;
 			}
 		}

@@ -289,17 +289,17 @@ namespace Belvefen.Drawing.Styles
 			// claimed elsewhere. Assigning null just detaches without any notice.
 			if( parent != null && _parent != null )
 			{
-				( (ITextAppearanceDisplay)_parent ).AppearanceAlreadyUsed();
+				( (ITextAppearanceDisplay)_parent ).InvalidateTextAppearance();
 			}
 			_parent = parent;
 		}
 
-		internal override void SetParent( IAppearanceParent parent )
+		internal override void AttachParent( IAppearanceParent parent )
 		{
 			SetTextParent( parent as ITextAppearanceParent );
 		}
 
-		internal override Color GetBaseColor()
+		internal override Color GetDefaultColor()
 		{
 			return DefaultColor;
 		}
@@ -399,7 +399,7 @@ namespace Belvefen.Drawing.Styles
 				{
 					// The stroke becomes owned by this appearance, so its own changes are routed
 					// through here.
-					_stroke.AssignParent( this );
+					_stroke.AttachParent( this );
 				}
 				NotifyChanged( ChangeKind.LinearAndFontMetrics );
 			}
@@ -417,7 +417,7 @@ namespace Belvefen.Drawing.Styles
 		/// <exclude/>
 		public bool StrokeIsSet { get { return ( Stroke != null ) && !Stroke.IsDefault; } }
 
-		void IAppearanceSampler.ClearStroke()
+		void IAppearanceSampler.InvalidateStroke()
 		{
 			// This clears the stroke without the Empty check or the ownership handling the Stroke
 			// setter does.
@@ -1324,7 +1324,7 @@ namespace Belvefen.Drawing.Styles
             var source = _parent as ElementSource;
             if( source != null )
             {
-                return source.Draw( TextFlags.Fill, graphics, destination, root, true, out toGraphicsUnit );
+                return source.GetShapeMeasuredBounds( TextFlags.Fill, graphics, destination, root, true, out toGraphicsUnit );
             }
             using( var appearance = GetDisplayedTextAppearance( root ) )
             {
@@ -1334,12 +1334,12 @@ namespace Belvefen.Drawing.Styles
                     true, out toGraphicsUnit );
             }
         }
-        FRectangle IAppearanceSampler.Draw( Graphics graphics, FRectangle destination, Picture root, out ScalingTranslation toGraphicsUnit )
+        FRectangle IAppearanceSampler.MeasureSampleBounds( Graphics graphics, FRectangle destination, Picture root, out ScalingTranslation toGraphicsUnit )
         {
             var source = _parent as ElementSource;
             if( source != null )
             {
-                return source.Draw( TextFlags.Stroke, graphics, destination, root, true, out toGraphicsUnit );
+                return source.GetShapeMeasuredBounds( TextFlags.Stroke, graphics, destination, root, true, out toGraphicsUnit );
             }
             return Draw( TextFlags.Stroke, graphics, destination, root, DefaultSample,
                 true, out toGraphicsUnit );
@@ -1374,7 +1374,7 @@ namespace Belvefen.Drawing.Styles
                 }
                 else
                 {
-                    ( (ElementSource)pointText ).Draw( appearance.DrawMode, graphics, destination, root, false, out toGraphicsUnit );
+                    ( (ElementSource)pointText ).GetShapeMeasuredBounds( appearance.DrawMode, graphics, destination, root, false, out toGraphicsUnit );
                     // Must run after the draw, because it relies on the transform that the draw
                     // produced and then resets it.
                     DrawCenter( graphics, toGraphicsUnit, pointText.Location );
@@ -1496,7 +1496,7 @@ namespace Belvefen.Drawing.Styles
 					// any measuring.
 					destination /= toGraphicsUnit;
 				}
-				drawContext.PushTextAppearance( this );
+				drawContext.ValidateAppearance( this );
                 drawContext.ApplyTextFlags( drawMode );
                 if( fit )
                 {

@@ -26,7 +26,7 @@ namespace Belvefen.Drawing.Styles.Design
 
     internal abstract object GetDefaultAppearance();
 
-    internal abstract void PaintAppearance(Appearance appearance, Graphics graphics, Rectangle bounds);
+    internal abstract void PaintAppearance(Appearance appearance, Graphics graphics, System.Drawing.Rectangle bounds);
 
     internal abstract object ShowAppearanceDialog(
       System.IServiceProvider provider,

@@ -25,7 +25,7 @@ namespace Belvefen.Drawing.Styles.Design
 		{
 			return FillEditor.DefaultValue;
 		}
-		internal override void PaintAppearance(Appearance appearance, Graphics g, Rectangle rect)
+		internal override void PaintAppearance(Appearance appearance, Graphics g, System.Drawing.Rectangle rect)
 		{
 			// The displayed fill is resolved against the root picture and disposed after painting,
 			// so the caller's fill is never painted or disposed directly.

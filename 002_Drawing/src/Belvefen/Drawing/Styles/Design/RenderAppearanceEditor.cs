@@ -20,13 +20,13 @@ namespace Belvefen.Drawing.Styles.Design
 		{
 			return RenderAppearance.Empty;
 		}
-		internal override void PaintAppearance(Appearance appearance, Graphics g, Rectangle rect)
+		internal override void PaintAppearance(Appearance appearance, Graphics g, System.Drawing.Rectangle rect)
 		{
 			// MSDN: Returns a drawing surface used to create graphics for an object. 
 			// The object returned by this method will be disposed when the value of 
 			// the value parameter is changed. It is only valid for the duration of a call 
 			// to the EditValue method.
-			rect = new Rectangle(rect.X + 1, rect.Y + 1, rect.Width - 3, rect.Height - 3);
+			rect = new System.Drawing.Rectangle(rect.X + 1, rect.Y + 1, rect.Width - 3, rect.Height - 3);
 
 			// Too small to draw anything meaningful after the inset, so the preview is skipped.
 			if (rect.Width < 2 || rect.Height < 2)

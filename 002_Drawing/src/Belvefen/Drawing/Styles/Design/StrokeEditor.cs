@@ -30,7 +30,7 @@ namespace Belvefen.Drawing.Styles.Design
 		{
 			return Stroke.Empty;
 		}
-		internal override void PaintAppearance(Appearance appearance, Graphics g, Rectangle rect)
+		internal override void PaintAppearance(Appearance appearance, Graphics g, System.Drawing.Rectangle rect)
 		{
 			Stroke sample = (Stroke)appearance;
 			Picture root = this.RootPicture;

@@ -24,7 +24,7 @@ namespace Belvefen.Drawing.Styles.Design
 		{
 			return TextAppearance.Empty;
 		}
-		internal override void PaintAppearance(Appearance appearance, Graphics g, Rectangle rect)
+		internal override void PaintAppearance(Appearance appearance, Graphics g, System.Drawing.Rectangle rect)
 		{
 			TextAppearance taSample = (TextAppearance)appearance;
 			// The cast passes null through, so a null appearance draws nothing.

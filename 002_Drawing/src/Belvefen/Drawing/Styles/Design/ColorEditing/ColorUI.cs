@@ -18,6 +18,7 @@ using System.Runtime.CompilerServices;
 #nullable disable
 namespace Belvefen.Drawing.Styles.Design.ColorEditing
 {
+  using Rectangle = System.Drawing.Rectangle;
   /// <summary>
   /// Colour picker with custom, web and system tabs. The custom colours are shared through static
   /// state for the whole process, as are the lazily built web and system lists.
