@@ -44,9 +44,9 @@ internal enum ChangeKind
 	/// </summary>
 	ChildDisplay = 3,
 	/// <summary>
-	/// A Picture scrolled by whole pixels.
+	/// A Picture scrolled by whole pixels: its pixel bounds shift, as for a change of children.
 	/// </summary>
-	Scrolling = ChildDisplay,
+	Scrolling = ChildStructure,
 
 	/// <summary>
 	/// The element moved.
