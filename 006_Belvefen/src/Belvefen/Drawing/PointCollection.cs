@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using Belvefen.Collections;
 using Belvefen.Serialization;
 
 namespace Belvefen.Drawing
