@@ -205,7 +205,7 @@ internal sealed class AntiAliasCanvas : UserControl
 			if (actor != null)
 			{
 				var hitTest = actor.HitTest(point);
-				if (hitTest != ElementKind.None2)
+				if (hitTest != ElementKind.PrimaryZero)
 				{
 					if (hitTest.GetPrimary() == HandleKind.Move)
 					{
@@ -215,7 +215,7 @@ internal sealed class AntiAliasCanvas : UserControl
 				}
 			}
 		}
-		return ElementKind.None2;
+		return ElementKind.PrimaryZero;
 	}
 
 	/// <summary>

@@ -202,16 +202,16 @@ internal sealed class CanvasSelectionDesigner : ShapeTool
         MultiPointShape mpshape = this.SelectedElement as MultiPointShape;
         switch (cmd.ControlID)
         {
-            case ControlID.LayoutGroup:
+            case ControlID.Group:
                 cmd.Enabled = this.IsGroupOk;
                 return;
-            case ControlID.LayoutUngroup:
+            case ControlID.Ungroup:
                 cmd.Enabled = (
                                   this.SelectionCount == 1 &&
                                   this.SelectedElement is Group
                               );
                 return;
-            case ControlID.LayoutSelectGroup:
+            case ControlID.MakeActiveGroup:
                 cmd.Enabled = (
                                   this.SingleSelectedGroup
                               );
@@ -219,40 +219,40 @@ internal sealed class CanvasSelectionDesigner : ShapeTool
                 // shown instead.
                 cmd.Visible = (this.designer.GetCurrentParent() == this.designer.Picture);
                 return;
-            case ControlID.LayoutSelectPicture:
+            case ControlID.ExitActiveGroup:
                 cmd.Enabled = (this.designer.GetCurrentParent() != this.designer.Picture);
                 cmd.Visible = cmd.Enabled;
                 cmd.Checked = true;
                 return;
-            case ControlID.LayoutEditPoints:
+            case ControlID.EditPoints:
                 cmd.Enabled = (
                                   (mpshape != null) &&
-                                  MultiPointShapeDesigner.b(mpshape)
+                                  MultiPointShapeDesigner.CanEditPoints(mpshape)
                               );
                 return;
-            case ControlID.LayoutEditBezier:
+            case ControlID.SplitPath:
                 cmd.Enabled = (
                                   this.SelectionCount == 1 &&
                                   (mpshape != null) &&
-                                  MultiPointShapeDesigner.a(mpshape)
+                                  MultiPointShapeDesigner.HasSegments(mpshape)
                               );
                 return;
-            case ControlID.LayoutCombinePaths:
+            case ControlID.JoinShapes:
                 cmd.Enabled = this.IsUnGroupOk;
                 return;
-            case ControlID.LayoutEditTransform:
+            case ControlID.ConvertToPath:
                 cmd.Enabled = this.IsEditTransformOk;
                 return;
-            case ControlID.LayoutApplyTransform:
+            case ControlID.ApplyTransformation:
                 cmd.Enabled = this.IsApplyTransformOk;
                 return;
-            case ControlID.LayoutReversePoints:
+            case ControlID.ReversePoints:
                 cmd.Enabled = this.IsEditPointsOk;
                 return;
-            case ControlID.LayoutBringForward:
-            case ControlID.LayoutSendBackward:
-            case ControlID.LayoutBringToFront:
-            case ControlID.LayoutSendToBack:
+            case ControlID.BringForward:
+            case ControlID.SendBackward:
+            case ControlID.BringToFront:
+            case ControlID.SendToBack:
                 cmd.Enabled = this.QueryZOrderAvailability(cmd.ControlID);
                 return;
             default:
@@ -269,48 +269,48 @@ internal sealed class CanvasSelectionDesigner : ShapeTool
     {
         switch (cmd.ControlID)
         {
-            case ControlID.LayoutGroup:
+            case ControlID.Group:
                 this.ExecuteGroup();
                 return;
-            case ControlID.LayoutUngroup:
+            case ControlID.Ungroup:
                 this.ExecuteUnGroup();
                 return;
-            case ControlID.LayoutSelectGroup:
+            case ControlID.MakeActiveGroup:
                 this.ExecuteSelectGroup();
                 return;
-            case ControlID.LayoutSelectPicture:
+            case ControlID.ExitActiveGroup:
                 this.ExecuteSelectPicture();
                 return;
-            case ControlID.LayoutEditPoints:
+            case ControlID.EditPoints:
                 cmd.Checked = true;
                 this.SwitchTo(SelectionStateId);
                 return;
-            case ControlID.LayoutEditBezier:
+            case ControlID.SplitPath:
                 base.NotifyPointsChanged();
                 return;
-            case ControlID.LayoutCombinePaths:
+            case ControlID.JoinShapes:
                 this.designer.ShowLiteMessage("The Lite version cannot create Paths.");
                 return;
-            case ControlID.LayoutEditTransform:
+            case ControlID.ConvertToPath:
                 this.designer.ShowLiteMessage("The Lite version cannot create Paths.");
                 return;
-            case ControlID.LayoutApplyTransform:
+            case ControlID.ApplyTransformation:
                 this.ExecuteApplyTransform();
                 return;
-            case ControlID.LayoutReversePoints:
+            case ControlID.ReversePoints:
                 base.ReversePoints();
                 return;
-            case ControlID.LayoutBringForward:
-                this.ExecuteZOrder("Bring Forward", ControlID.LayoutBringForward);
+            case ControlID.BringForward:
+                this.ExecuteZOrder("Bring Forward", ControlID.BringForward);
                 return;
-            case ControlID.LayoutSendBackward:
-                this.ExecuteZOrder("Send Backward", ControlID.LayoutSendBackward);
+            case ControlID.SendBackward:
+                this.ExecuteZOrder("Send Backward", ControlID.SendBackward);
                 return;
-            case ControlID.LayoutBringToFront:
-                this.ExecuteZOrder("Bring to Front", ControlID.LayoutBringToFront);
+            case ControlID.BringToFront:
+                this.ExecuteZOrder("Bring to Front", ControlID.BringToFront);
                 return;
-            case ControlID.LayoutSendToBack:
-                this.ExecuteZOrder("Send to Back", ControlID.LayoutSendToBack);
+            case ControlID.SendToBack:
+                this.ExecuteZOrder("Send to Back", ControlID.SendToBack);
                 return;
             default:
                 break;
@@ -401,8 +401,8 @@ internal sealed class CanvasSelectionDesigner : ShapeTool
             List<Element> cachedSelection = new List<Element>();
             foreach (Belvefen.Drawing.Composite group in this.groups)
             {
-                cachedSelection.AddRange(group.Elements);
-                ((this.designer.GetDesignerHost().GetDesigner(group) as GroupDesigner)).c();
+                cachedSelection.AddRange(System.Linq.Enumerable.Cast<Element>(group.Elements));
+                ((this.designer.GetDesignerHost().GetDesigner(group) as GroupDesigner)).Ungroup();
             }
             this.groups.Clear();
             this.designer.GetSelectionService().SetSelectedComponents(
@@ -457,7 +457,7 @@ internal sealed class CanvasSelectionDesigner : ShapeTool
                         GroupDesigner g = this.designer.GetDesignerHost().GetDesigner(group) as GroupDesigner;
                         if (g != null)
                         {
-                            g.d();
+                            g.ApplyPendingTransformation();
                             took_action = true;
                         }
                     }
@@ -470,7 +470,7 @@ internal sealed class CanvasSelectionDesigner : ShapeTool
                         MultiPointShapeDesigner s = this.designer.GetDesignerHost().GetDesigner(shape) as MultiPointShapeDesigner;
                         if (s != null)
                         {
-                            s.a(this, EventArgs.Empty);
+                            s.ApplyTransformation(this, EventArgs.Empty);
                             took_action = true;
                         }
                     }
@@ -549,8 +549,8 @@ internal sealed class CanvasSelectionDesigner : ShapeTool
         int off = col.IndexOf(this.SelectedElement);
         switch (command)
         {
-            case ControlID.LayoutBringForward:
-            case ControlID.LayoutBringToFront:
+            case ControlID.BringForward:
+            case ControlID.BringToFront:
                 return off < col.Count - 1;
             default:
                 return off > 0;
@@ -568,18 +568,18 @@ internal sealed class CanvasSelectionDesigner : ShapeTool
         /**
          * Compute bounds in case of forward or backwards movement.
          */
-        if (command == ControlID.LayoutBringForward || command == ControlID.LayoutSendBackward)
+        if (command == ControlID.BringForward || command == ControlID.SendBackward)
         {
             foreach (Element e in this.designer.GetSelectedElements())
             {
                 if (e.Parent == common)
                 {
                     int index = e.Parent.Elements.IndexOf(e);
-                    if (command == ControlID.LayoutBringForward && index > bound)
+                    if (command == ControlID.BringForward && index > bound)
                     {
                         bound = index;
                     }
-                    else if (command == ControlID.LayoutSendBackward)
+                    else if (command == ControlID.SendBackward)
                     {
                         if (bound == -1 || index < bound)
                         {
@@ -600,8 +600,8 @@ internal sealed class CanvasSelectionDesigner : ShapeTool
             {
                 Element e = (
                                 (
-                                    command == ControlID.LayoutBringForward ||
-                                    command == ControlID.LayoutBringToFront
+                                    command == ControlID.BringForward ||
+                                    command == ControlID.BringToFront
                                 )
                                 ?
                                 this.designer.GetSelectedElements()[i]
@@ -616,7 +616,7 @@ internal sealed class CanvasSelectionDesigner : ShapeTool
                     this.designer.NotifyComponentChanging(common, "Elements");
                     switch (command)
                     {
-                        case ControlID.LayoutBringForward:
+                        case ControlID.BringForward:
                             // Nothing moves when the boundary element is already on top of its
                             // parent's collection.
                             if (bound == -1 || bound == common.Elements.Count - 1)
@@ -630,10 +630,10 @@ internal sealed class CanvasSelectionDesigner : ShapeTool
                             // selected group one step past it.
                             common.Elements.MoveToIndex(e, bound + 1);
                             break;
-                        case ControlID.LayoutBringToFront:
+                        case ControlID.BringToFront:
                             common.Elements.MoveToTail(e);
                             break;
-                        case ControlID.LayoutSendBackward:
+                        case ControlID.SendBackward:
                             if (bound == -1 || bound == 0)
                             {
                                 /**
@@ -643,7 +643,7 @@ internal sealed class CanvasSelectionDesigner : ShapeTool
                             }
                             common.Elements.MoveToIndex(e, bound - 1);
                             break;
-                        case ControlID.LayoutSendToBack:
+                        case ControlID.SendToBack:
                             common.Elements.MoveToHead(e);
                             break;
                         default:
@@ -689,10 +689,10 @@ internal sealed class CanvasSelectionDesigner : ShapeTool
                     MultiPointShapeDesigner myd = (this.designer.GetDesignerHost().GetDesigner(element) as MultiPointShapeDesigner);
                     if (myd != null)
                     {
-                        myd.a(this, EventArgs.Empty);
+                        myd.ApplyTransformation(this, EventArgs.Empty);
                     }
                     FRectangle rb = element.GetRelativeBounds(this.designer.Picture);
-                    Vector p = this.designer.GetGridSettings().b(rb.Location);
+                    Vector p = this.designer.GetGridSettings().AlignToGrid(rb.Location);
                     SizeF snappedSize;
 
                     /**
@@ -702,7 +702,7 @@ internal sealed class CanvasSelectionDesigner : ShapeTool
                     {
                         // The far corner is snapped separately and the size is the difference of
                         // the two snapped corners.
-                        Vector q = this.designer.GetGridSettings().b(rb.Location + new Vector((SizeF)rb.Size));
+                        Vector q = this.designer.GetGridSettings().AlignToGrid(rb.Location + new Vector((SizeF)rb.Size));
                         snappedSize = new SizeF((PointF)(q - p));
                         // A size that snaps to zero in either direction would collapse the
                         // element, so the unsnapped size is kept.
@@ -1400,7 +1400,7 @@ internal sealed class CanvasSelectionDesigner : ShapeTool
                 {
                     // Over a selected element the move cursor shows only if its designer marks it
                     // movable; over an unselected one the select cursor is used.
-                    left = (ElementDesigner.a(hit) & AdornerKind.Movable) != 0;
+                    left = (ElementDesigner.GetEditCapabilities(hit) & AdornerKind.Movable) != 0;
                 }
                 else
                 {
@@ -1410,7 +1410,7 @@ internal sealed class CanvasSelectionDesigner : ShapeTool
             case HandleKind.Adorner:
                 {
                     Adorner grabbed = renderer as Adorner;
-                    left = ((grabbed != null) && grabbed.b());
+                    left = ((grabbed != null) && grabbed.IsMovable());
                     break;
                 }
             case HandleKind.Resize:

@@ -216,8 +216,8 @@ internal sealed class ColorPickerForm : Form {
 		// a color was accepted first.
 		this.Hide();
 
-		// Give the focus back to the owner unless it is already active
-		if (!ReferenceEquals(ActiveForm, this.owner))
+		// Give the focus back to the owner, if there is one, unless it is already active
+		if (this.owner is not null && !ReferenceEquals(ActiveForm, this.owner))
 			this.owner.Activate();
 	}
 

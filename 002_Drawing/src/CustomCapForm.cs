@@ -103,13 +103,13 @@ internal sealed class CustomCapForm : Form
         // UpdateProperties.
         updating = true;
         InitializeComponent();
-        startCapBox.ViewOnlyEnumList = false;
+        startCapBox.IncludeEmptyValue = false;
         startCapBox.EnumType = typeof(LineCap);
         AddLineCapPopulator(startCapBox);
-        endCapBox.ViewOnlyEnumList = false;
+        endCapBox.IncludeEmptyValue = false;
         endCapBox.EnumType = typeof(LineCap);
         AddLineCapPopulator(endCapBox);
-        strokeJoinBox.ViewOnlyEnumList = false;
+        strokeJoinBox.IncludeEmptyValue = false;
         strokeJoinBox.EnumType = typeof(LineJoin);
         updating = false;
     }
@@ -754,9 +754,9 @@ internal sealed class CustomCapForm : Form
             // give (0 - -10) / 20 = 0.5, or value 100 on the 0..200 bar.
             SetPercentage(middleInsetBar, (GetCap().MiddleInset - BaseInset) / range);
 
-            startCapBox.SelectedEnum = ((CustomCap)GetCap()).StartCap;
-            endCapBox.SelectedEnum = ((CustomCap)GetCap()).EndCap;
-            strokeJoinBox.SelectedEnum = ((CustomCap)GetCap()).StrokeJoin;
+            startCapBox.EnumValue = ((CustomCap)GetCap()).StartCap;
+            endCapBox.EnumValue = ((CustomCap)GetCap()).EndCap;
+            strokeJoinBox.EnumValue = ((CustomCap)GetCap()).StrokeJoin;
         }
         finally
         {
@@ -907,21 +907,21 @@ internal sealed class CustomCapForm : Form
 
     private void startCapBox_SelectedIndexChanged(object sender, EventArgs e)
     {
-        object val = startCapBox.SelectedEnum;
+        object val = startCapBox.EnumValue;
         ((CustomCap)GetCap()).StartCap = val == null ? LineCap.Flat : (LineCap)val;
         UpdateProperties();
     }
 
     private void endCapBox_SelectedIndexChanged(object sender, EventArgs e)
     {
-        object val = endCapBox.SelectedEnum;
+        object val = endCapBox.EnumValue;
         ((CustomCap)GetCap()).EndCap = val == null ? LineCap.Flat : (LineCap)val;
         UpdateProperties();
     }
 
     private void strokeJoinBox_SelectedIndexChanged(object sender, EventArgs e)
     {
-        object val = strokeJoinBox.SelectedEnum;
+        object val = strokeJoinBox.EnumValue;
         ((CustomCap)GetCap()).StrokeJoin = val == null ? LineJoin.Miter : (LineJoin)val;
         UpdateProperties();
     }

@@ -44,7 +44,7 @@ sealed class DesignXmlSerializer {
 	/// registered.
 	/// </summary>
 	static readonly Hashtable _typeData = new Hashtable(); // [type, TypeEntry]
-	static readonly StringDictionary namespaces = new StringDictionary(); // namespaceHint, namespaceAlias
+	static readonly System.Collections.Specialized.StringDictionary namespaces = new System.Collections.Specialized.StringDictionary(); // namespaceHint, namespaceAlias
 
 	static readonly string[] manualSerializationPropertyNames = new string[] {
 		"Name",

@@ -134,7 +134,7 @@ internal sealed partial class DesignerView : RootDesignerViewBase
         this.view.Elements.Clear();
         this.view.Elements.Add(picture);
         this.SetForeground(new Picture());
-        this.view.Elements.Add(this.HasSelection());
+        this.view.Elements.Add(this.GetShadowPicture());
         this.AutoScrollPicture = true;
     }
 
@@ -355,7 +355,7 @@ internal sealed partial class DesignerView : RootDesignerViewBase
         }
     }
 
-    public new Picture HasSelection() => this.foreground;
+    public Picture GetShadowPicture() => this.foreground;
 
     private void SetForeground(Picture value) => this.foreground = value;
 
@@ -527,6 +527,15 @@ internal sealed partial class DesignerView : RootDesignerViewBase
             this.viewState = ViewState.Invalidated;
             this.InvalidateScrollableArea();
         }
+    }
+
+    /// <summary>
+    /// Repaints at once, adornments included, so a tool's live changes show while the mouse moves.
+    /// </summary>
+    public void RefreshControl()
+    {
+        this.InvalidateView();
+        this.Update();
     }
 
     internal void InvalidateClient()
@@ -709,7 +718,7 @@ internal sealed partial class DesignerView : RootDesignerViewBase
 
             // Only adornment kinds allowed by every selected element are kept, because the mask is
             // ANDed across the selection.
-            actions &= ElementDesigner.GetAdornerKinds(element);
+            actions &= ElementDesigner.GetEditCapabilities(element);
 
             if (multiComponenet)
             {

@@ -8,7 +8,7 @@ using Belvefen.Drawing.Design;
 using Point = System.Drawing.Point;
 
 /// <summary>
-/// A kind is either a plain handle kind with no cursor state, or the Cursor handle kind paired with
+/// A kind is either a plain handle kind with no cursor state, or the Resize handle kind paired with
 /// a cursor state; equality compares both parts.
 /// </summary>
 internal readonly struct ElementKind {
@@ -23,46 +23,46 @@ internal readonly struct ElementKind {
 	}
 
 	private ElementKind(CursorState state) {
-		this.primary = HandleKind.Cursor;
+		this.primary = HandleKind.Resize;
 		this.secondary = state;
 	}
 
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
 	public static readonly ElementKind PrimaryZero = new ElementKind(HandleKind.None);
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public static readonly ElementKind PrimaryOne = new ElementKind(HandleKind.Frame);
+	public static readonly ElementKind PrimaryOne = new ElementKind(HandleKind.Adorner);
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public static readonly ElementKind PrimaryFive = new ElementKind(HandleKind.Resize);
+	public static readonly ElementKind PrimaryFive = new ElementKind(HandleKind.Element);
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
 	public static readonly ElementKind PrimarySix = new ElementKind(HandleKind.Transform);
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public static readonly ElementKind PrimaryThree = new ElementKind(HandleKind.Point);
+	public static readonly ElementKind PrimaryThree = new ElementKind(HandleKind.Rotate);
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public static readonly ElementKind PrimaryFour = new ElementKind(HandleKind.Text);
+	public static readonly ElementKind PrimaryFour = new ElementKind(HandleKind.Shear);
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public static readonly ElementKind SecondaryOne = new ElementKind(CursorState.Default);
+	public static readonly ElementKind SecondaryOne = new ElementKind(CursorState.TopLeft);
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public static readonly ElementKind SecondaryTwo = new ElementKind(CursorState.Move);
+	public static readonly ElementKind SecondaryTwo = new ElementKind(CursorState.Top);
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public static readonly ElementKind SecondaryThree = new ElementKind(CursorState.Copy);
+	public static readonly ElementKind SecondaryThree = new ElementKind(CursorState.TopRight);
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public static readonly ElementKind SecondaryFour = new ElementKind(CursorState.SizeWE);
+	public static readonly ElementKind SecondaryFour = new ElementKind(CursorState.Left);
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public static readonly ElementKind SecondaryFive = new ElementKind(CursorState.SizeNS);
+	public static readonly ElementKind SecondaryFive = new ElementKind(CursorState.Right);
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public static readonly ElementKind SecondarySix = new ElementKind(CursorState.SizeNWSE);
+	public static readonly ElementKind SecondarySix = new ElementKind(CursorState.BottomLeft);
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public static readonly ElementKind SecondarySeven = new ElementKind(CursorState.SizeNESW);
+	public static readonly ElementKind SecondarySeven = new ElementKind(CursorState.Bottom);
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public static readonly ElementKind SecondaryEight = new ElementKind(CursorState.Rotate);
+	public static readonly ElementKind SecondaryEight = new ElementKind(CursorState.BottomRight);
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public static readonly ElementKind SecondaryNine = new ElementKind(CursorState.Shear);
+	public static readonly ElementKind SecondaryNine = new ElementKind(CursorState.AnchorPoint);
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public static readonly ElementKind SecondaryTen = new ElementKind(CursorState.Hand);
+	public static readonly ElementKind SecondaryTen = new ElementKind(CursorState.PreviousControlPoint);
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public static readonly ElementKind SecondaryEleven = new ElementKind(CursorState.Cross);
+	public static readonly ElementKind SecondaryEleven = new ElementKind(CursorState.NextControlPoint);
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public static readonly ElementKind SecondaryTwelve = new ElementKind(CursorState.No);
+	public static readonly ElementKind SecondaryTwelve = new ElementKind(CursorState.MovePoint);
 
 	public HandleKind GetPrimary() {
 		return this.primary;
@@ -348,7 +348,7 @@ internal sealed class DragDropTool : ContinuousTool {
 		var mainClientRect = (FRectangle)((Control)this.designer.GetDesignSurface()).ClientRectangle;
 		// The zone test area is shrunk by this inset on the top-left and by the inset plus any
 		// visible scrollbar on the bottom-right.
-		int pictureCompensation = this.designer.GetGridSettings().g();
+		int pictureCompensation = this.designer.GetGridSettings().GetRulerInset();
 		mainClientRect.X += pictureCompensation;
 		mainClientRect.Y += pictureCompensation;
 		mainClientRect.Width -= scrollbarWidth + pictureCompensation;

@@ -69,9 +69,9 @@ internal sealed class SegmentControl : ListItemControl
         : base()
     {
         this.InitializeComponent();
-        this._typeBox.DrawBorder = typeof(SegmentType);
+        this._typeBox.EnumType = typeof(SegmentType);
         this._typeBox.SetItems(new object[] { SegmentType.Move, SegmentType.Line, SegmentType.Curve });
-        this._typeBox.HighlightBackground = SegmentType.Line;
+        this._typeBox.EnumValue = SegmentType.Line;
         // Hidden until the owner calls SetClosedBoxVisible.
         this._closedBox.Visible = false;
     }
@@ -136,7 +136,7 @@ internal sealed class SegmentControl : ListItemControl
         this._typeBox.Location = new Point(42, 1);
         this._typeBox.Margin = new Padding(1);
         this._typeBox.Name = "_typeBox";
-        this._typeBox.SamplePadding = false;
+        this._typeBox.IncludeEmptyValue = false;
         this._typeBox.Size = new Size(112, 21);
         this._typeBox.TabIndex = 1;
         this._typeBox.SelectedIndexChanged += new System.EventHandler(this.typeBox_SelectedIndexChanged);
@@ -331,11 +331,11 @@ internal sealed class SegmentControl : ListItemControl
         }
     }
 
-    public SegmentType GetSegmentType() => (SegmentType)_typeBox.HighlightBackground;
+    public SegmentType GetSegmentType() => (SegmentType)_typeBox.EnumValue;
 
     public void SetSegmentType(SegmentType segmentType)
     {
-        _typeBox.HighlightBackground = segmentType;
+        _typeBox.EnumValue = segmentType;
     }
 
     public void SetIndex(int index)
@@ -365,7 +365,7 @@ internal sealed class SegmentControl : ListItemControl
     /// </summary>
     public Segment BuildSegment()
     {
-        var tp = (SegmentType)_typeBox.HighlightBackground;
+        var tp = (SegmentType)_typeBox.EnumValue;
         var c1 = new Vector(Control1X, Control1Y);
         var c2 = new Vector(Control2X, Control2Y);
         var p = new Vector(PointX, PointY);
@@ -388,7 +388,7 @@ internal sealed class SegmentControl : ListItemControl
     public void LoadSegment(Segment value)
     {
         var type = value.Type;
-        _typeBox.HighlightBackground = type;
+        _typeBox.EnumValue = type;
         p1 = value.Control1;
         p2 = value.Control2;
         p0 = value.Point;
@@ -516,7 +516,7 @@ internal sealed class SegmentControl : ListItemControl
 
     private void typeBox_SelectedIndexChanged(object sender, System.EventArgs e)
     {
-        ShowSegment((SegmentType)_typeBox.HighlightBackground);
+        ShowSegment((SegmentType)_typeBox.EnumValue);
         NotifyHost();
     }
 

@@ -204,6 +204,7 @@ internal sealed class FillEditorForm : DesignerFormBase {
 			this.toolTip.Dispose();
 		}
 		this.toolTip = new ToolTip();
+		this.SetToolTip(this.toolTip);
 		// The auto-pop delay is 1.75 times the default; for example, 5000 ms becomes 8750 ms.
 		this.toolTip.AutoPopDelay = (Int32)(this.toolTip.AutoPopDelay * 1.75);
 		this.toolTip.SetToolTip(this.sampleWhite, "A sample of the current Fill");
@@ -715,7 +716,7 @@ internal sealed class FillEditorForm : DesignerFormBase {
 
 		// The drawn bounds and scaling are stored so the editors can map mouse points onto the
 		// sample through GetSampleBounds and GetScaling.
-		this.sampleClientRectangle = this.GetDesignerHost().DrawFillSample(e.Graphics, new FRectangle(inset, inset, width, height), base.GetRootPicture(), ref this.sampleTranslation);
+		this.sampleClientRectangle = this.GetDesignerHost().DrawFillSample(e.Graphics, new FRectangle(inset, inset, width, height), base.GetRootPicture(), out this.sampleTranslation);
 
 		this.GetCurrentEditor().ApplyChanges();
 	}

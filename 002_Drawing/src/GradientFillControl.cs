@@ -28,10 +28,10 @@ internal class GradientFillControl : StyleEditorControl
 
 		InitializeComponent();
 
-		// SamplePadding and DrawBorder are configured for the owner-drawn enum boxes before the
+		// IncludeEmptyValue and EnumType are set for the owner-drawn enum boxes before the
 		// first item paints.
-		this.gradientTypeBox.SamplePadding = false;
-		this.gradientTypeBox.DrawBorder = typeof(GradientType);
+		this.gradientTypeBox.IncludeEmptyValue = false;
+		this.gradientTypeBox.EnumType = typeof(GradientType);
 		// Index 0 must stay Strings.DefaultString, because Reset2 and SaveToAppearance treat that
 		// entry as unset.
 		this.blendFocusBox.Items.AddRange(new object[]{
@@ -41,9 +41,9 @@ internal class GradientFillControl : StyleEditorControl
 		this.blendFocusScaleBox.Items.AddRange(new object[]{
 			Strings.DefaultString, 0.25F, 0.5F, 0.75F, 1.0F});
 		this.blendFocusScaleBox.SelectedIndex = 0;
-		this.coordinateTypeBox.SamplePadding = false;
-		this.coordinateTypeBox.DrawBorder = typeof(FillCoordinateType);
-		this.wrapModeBox.DrawBorder = typeof(WrapMode);
+		this.coordinateTypeBox.IncludeEmptyValue = false;
+		this.coordinateTypeBox.EnumType = typeof(FillCoordinateType);
+		this.wrapModeBox.EnumType = typeof(WrapMode);
 		this.updating = false;
 	}
 
@@ -132,7 +132,7 @@ internal class GradientFillControl : StyleEditorControl
 		{
 			this.table.SuspendLayout();
 
-			this.gradientTypeBox.HighlightBackground = this.GetDesignInstance().GradientType;
+			this.gradientTypeBox.EnumValue = this.GetDesignInstance().GradientType;
 
 			// The blend focus rows apply only to SigmaBell and Triangular gradients, so they are
 			// hidden for every other type.
@@ -141,7 +141,7 @@ internal class GradientFillControl : StyleEditorControl
 			this.blendFocusBar.Visible =  this.blendFocusLabel.Visible =
 				this.blendFocusBox.Visible =  this.blendFocusScaleLabel.Visible =
 				this.blendFocusScaleBar.Visible =  this.blendFocusScaleBox.Visible = blendVisible;
-			this.coordinateTypeBox.HighlightBackground = this.GetDesignInstance().CoordinateType;
+			this.coordinateTypeBox.EnumValue = this.GetDesignInstance().CoordinateType;
 
 			if (this.GetDesignInstance().BlendFocusIsSet)
 			{
@@ -207,8 +207,8 @@ internal class GradientFillControl : StyleEditorControl
 				this.endColorButton.UseColor = false;
 			}
 			
-			this.startOpacityControl.SetValue(this.GetDesignInstance().StartOpacity);
-			this.endOpacityControl.SetValue(this.GetDesignInstance().EndOpacity);
+			this.startOpacityControl.SetOpacity(this.GetDesignInstance().StartOpacity);
+			this.endOpacityControl.SetOpacity(this.GetDesignInstance().EndOpacity);
 
 			// Path gradients take their colours from GradientColors, so the start and end colour
 			// and opacity rows are hidden for them.
@@ -226,7 +226,7 @@ internal class GradientFillControl : StyleEditorControl
 
 			// A null value here means WrapMode is unset. SaveToAppearance maps null back to
 			// ResetWrapMode, so the two methods must agree on this convention.
-			this.wrapModeBox.HighlightBackground = this.GetDesignInstance().WrapModeIsSet ?
+			this.wrapModeBox.EnumValue = this.GetDesignInstance().WrapModeIsSet ?
 				(object) this.GetDesignInstance().WrapMode : null;
 			// The box is repainted so its owner-drawn sample picks up the new selection.
 			this.wrapModeBox.Invalidate();
@@ -246,9 +246,9 @@ internal class GradientFillControl : StyleEditorControl
 	//**********************************************************************
 	protected internal override void RefreshDisplay()
 	{
-		// Opacity controls reload their default design instance when the display is refreshed.
-		this.startOpacityControl.LoadDefaultDesignInstance();
-		this.endOpacityControl.LoadDefaultDesignInstance();
+		// Opacity controls show their values again, dropping text that was not accepted.
+		this.startOpacityControl.UpdateDisplay();
+		this.endOpacityControl.UpdateDisplay();
 	}
 	
 	//**********************************************************************
@@ -517,14 +517,14 @@ internal class GradientFillControl : StyleEditorControl
 	{
 		if (this.updating) return;
 
-		object gradientType = this.gradientTypeBox.HighlightBackground;
+		object gradientType = this.gradientTypeBox.EnumValue;
 		// A null selection is stored as GradientType.Linear.
 		this.GetDesignInstance().GradientType = gradientType == null ? GradientType.Linear :
 			(GradientType) gradientType;
 
 		// Cast without a null check: coordinateTypeBox must always hold a value when this runs.
 		this.GetDesignInstance().CoordinateType =
-			(FillCoordinateType) this.coordinateTypeBox.HighlightBackground;
+			(FillCoordinateType) this.coordinateTypeBox.EnumValue;
 
 		// The default entry resets the property to unset rather than storing a number.
 		if (this.blendFocusBox.Text == Strings.DefaultString)
@@ -569,10 +569,10 @@ internal class GradientFillControl : StyleEditorControl
 			this.GetDesignInstance().ResetEndColor();
 		}
 
-		this.GetDesignInstance().StartOpacity = this.startOpacityControl.GetValue();
-		this.GetDesignInstance().EndOpacity = this.endOpacityControl.GetValue();
+		this.GetDesignInstance().StartOpacity = this.startOpacityControl.GetOpacity();
+		this.GetDesignInstance().EndOpacity = this.endOpacityControl.GetOpacity();
 
-		object wrapMode = this.wrapModeBox.HighlightBackground;
+		object wrapMode = this.wrapModeBox.EnumValue;
 		if (wrapMode == null)
 		{
 			this.GetDesignInstance().ResetWrapMode();
@@ -594,7 +594,7 @@ internal class GradientFillControl : StyleEditorControl
 
 		// The sample is refreshed once, after every property is written, so it reflects the whole
 		// panel state.
-		this.GetParentEditor().RefreshSample();
+		this.GetParentEditor().ShowLiteLimitation();
 	}
 
 	//**********************************************************************
@@ -749,10 +749,10 @@ internal class GradientFillControl : StyleEditorControl
 			this.startOpacityControl.Location = new System.Drawing.Point(326, 48);
 			this.startOpacityControl.Margin = new System.Windows.Forms.Padding(0, 0, 0, 0);
 			this.startOpacityControl.Name = "_startOpacityControl";
-			this.startOpacityControl.SetValue(1F);
+			this.startOpacityControl.SetOpacity(1F);
 			this.startOpacityControl.Size = new System.Drawing.Size(214, 24);
 			this.startOpacityControl.TabIndex = 7;
-			this.startOpacityControl.ValueChanged += new System.EventHandler(this.StartOpacityControlChangedValue);
+			this.startOpacityControl.OpacityChanged += new System.EventHandler(this.StartOpacityControlChangedValue);
 			// 
 			// endColorLabel
 			// 
@@ -788,10 +788,10 @@ internal class GradientFillControl : StyleEditorControl
 			this.endOpacityControl.Location = new System.Drawing.Point(326, 73);
 			this.endOpacityControl.Margin = new System.Windows.Forms.Padding(0, 0, 0, 0);
 			this.endOpacityControl.Name = "_endOpacityControl";
-			this.endOpacityControl.SetValue(1F);
+			this.endOpacityControl.SetOpacity(1F);
 			this.endOpacityControl.Size = new System.Drawing.Size(214, 24);
 			this.endOpacityControl.TabIndex = 11;
-			this.endOpacityControl.ValueChanged += new System.EventHandler(this.EndOpacityControlChangedValue);
+			this.endOpacityControl.OpacityChanged += new System.EventHandler(this.EndOpacityControlChangedValue);
 			// 
 			// endOpacityLabel
 			// 

@@ -30,7 +30,7 @@ internal sealed class HatchFillControl : StyleEditorControl
 	public HatchFillControl()
 	{
 		this.InitializeComponent();
-		this._hatchStyleBox.DrawBorder = typeof(HatchStyle);
+		this._hatchStyleBox.EnumType = typeof(HatchStyle);
 		this._hatchStyleBox.RemoveItems(new object[] { HatchStyle.Cross, HatchStyle.Cross, HatchStyle.Horizontal });
 		this._fill = new HatchFill();
 	}
@@ -90,14 +90,14 @@ internal sealed class HatchFillControl : StyleEditorControl
 		}
 		this._backOpacityControl.SetOpacity(this._fill.BackgroundOpacity);
 		this._foreOpacityControl.SetOpacity(this._fill.ForegroundOpacity);
-		this._hatchStyleBox.HighlightBackground = this._fill.HatchStyleIsSet ? (object)this._fill.HatchStyle : null;
-		this.GetParentEditor().Exec();
+		this._hatchStyleBox.EnumValue = this._fill.HatchStyleIsSet ? (object)this._fill.HatchStyle : null;
+		this.GetParentEditor().ShowLiteLimitation();
 	}
 
 	protected internal override void RefreshDisplay()
 	{
-		this._backOpacityControl.UpdateControl();
-		this._foreOpacityControl.UpdateControl();
+		this._backOpacityControl.UpdateDisplay();
+		this._foreOpacityControl.UpdateDisplay();
 	}
 
 	// Event handlers
@@ -128,7 +128,7 @@ internal sealed class HatchFillControl : StyleEditorControl
 
 	private void OnEditorChanged()
 	{
-		if (this.GetParentEditor().HandleException() || this._fill == null)
+		if (this.GetParentEditor().IsUpdating() || this._fill == null)
 		{
 			return;
 		}
@@ -151,7 +151,7 @@ internal sealed class HatchFillControl : StyleEditorControl
 		}
 		this._fill.BackgroundOpacity = this._backOpacityControl.GetOpacity();
 		this._fill.ForegroundOpacity = this._foreOpacityControl.GetOpacity();
-		object selectedItem = this._hatchStyleBox.HighlightBackground;
+		object selectedItem = this._hatchStyleBox.EnumValue;
 		if (selectedItem == null)
 		{
 			this._fill.ResetHatchStyle();
@@ -160,7 +160,7 @@ internal sealed class HatchFillControl : StyleEditorControl
 		{
 			this._fill.HatchStyle = (HatchStyle)selectedItem;
 		}
-		this.GetParentEditor().Exec();
+		this.GetParentEditor().ShowLiteLimitation();
 	}
 
 	private void _hatchStyleBox_DrawItem(object sender, ItemDrawArgs e)

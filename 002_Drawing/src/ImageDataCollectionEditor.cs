@@ -5,6 +5,7 @@ using System.Drawing;
 using System.Windows.Forms.Design;
 using System.Windows.Forms;
 using Belvefen.Drawing;
+using Image = System.Drawing.Image;
 
 internal sealed class ImageDataCollectionEditor : ListEditorForm
 {
@@ -68,7 +69,7 @@ internal sealed class ImageDataCollectionEditor : ListEditorForm
         for (int i = this.GetItemPanel().Controls.Count - 1; i >= 0; i--)
         {
             ImageDataControl control = (ImageDataControl)this.GetItemPanel().Controls[i];
-            this._collection.Add(control.GetHost());
+            this._collection.Add(control.GetImageData());
         }
         return this._collection;
     }

@@ -277,14 +277,14 @@ internal sealed class ImageFillControl : StyleEditorControl
                 // image in place of the add-image entry.
                 if (string.IsNullOrEmpty(name))
                 {
-                    GetParentEditor().Restart();
+                    GetParentEditor().ShowLiteLimitation();
 
                     return;
                 }
             }
 
             _fill.SetImageDataName(name, names);
-            GetParentEditor().Restart();
+            GetParentEditor().ShowLiteLimitation();
         }
         else
         {
@@ -294,7 +294,7 @@ internal sealed class ImageFillControl : StyleEditorControl
             if (data != null)
             {
                 _fill.SetImageDataName(data.Name, names);
-                GetParentEditor().Restart();
+                GetParentEditor().ShowLiteLimitation();
             }
         }
     }
@@ -370,7 +370,7 @@ internal sealed class ImageFillControl : StyleEditorControl
         }
 
         _fill.SetImageDataName(_imageNameBox.Text, GetAvailableImages());
-        GetParentEditor()?.Restart();
+        GetParentEditor()?.ShowLiteLimitation();
     }
 
     private void _wrapModeBox_SelectedIndexChanged(object sender, System.EventArgs e)
@@ -391,7 +391,7 @@ internal sealed class ImageFillControl : StyleEditorControl
             _fill.WrapMode = (System.Drawing.Drawing2D.WrapMode)value;
         }
 
-        GetParentEditor().Restart();
+        GetParentEditor().ShowLiteLimitation();
     }
 
     private void OnOpacityChanged(object sender, System.EventArgs e)
@@ -402,7 +402,7 @@ internal sealed class ImageFillControl : StyleEditorControl
         }
 
         _fill.Opacity = _opacityControl.GetOpacity();
-        GetParentEditor().Restart();
+        GetParentEditor().ShowLiteLimitation();
     }
 
     private void _boundsTypeBox_SelectedIndexChanged(object sender, EventArgs e)
@@ -429,7 +429,7 @@ internal sealed class ImageFillControl : StyleEditorControl
         }
         // Set after the conversion, since the checks above compare against the old BoundsType.
         _fill.BoundsType = value;
-        GetParentEditor().Restart();
+        GetParentEditor().ShowLiteLimitation();
     }
 
     private void _xBox_Validating(object sender, CancelEventArgs e)
@@ -444,7 +444,7 @@ internal sealed class ImageFillControl : StyleEditorControl
         // The last argument is false for X and Y and true for width and height, so the parse rule
         // differs between position and size. On bad input the current value is kept.
         _fill.Bounds = new FRectangle(ParseFloatOrDefault(sender, bounds.X, false), bounds.Y, bounds.Width, bounds.Height);
-        GetParentEditor().Restart();
+        GetParentEditor().ShowLiteLimitation();
     }
 
     private void _yBox_Validating(object sender, CancelEventArgs e)
@@ -457,7 +457,7 @@ internal sealed class ImageFillControl : StyleEditorControl
         FRectangle bounds = _fill.Bounds;
 
         _fill.Bounds = new FRectangle(bounds.X, ParseFloatOrDefault(sender, bounds.Y, false), bounds.Width, bounds.Height);
-        GetParentEditor().Restart();
+        GetParentEditor().ShowLiteLimitation();
     }
 
     private void _widthBox_Validating(object sender, CancelEventArgs e)
@@ -470,7 +470,7 @@ internal sealed class ImageFillControl : StyleEditorControl
         FRectangle bounds = _fill.Bounds;
 
         _fill.Bounds = new FRectangle(bounds.X, bounds.Y, ParseFloatOrDefault(sender, bounds.Width, true), bounds.Height);
-        GetParentEditor().Restart();
+        GetParentEditor().ShowLiteLimitation();
     }
 
     private void _heightBox_Validating(object sender, CancelEventArgs e)
@@ -483,7 +483,7 @@ internal sealed class ImageFillControl : StyleEditorControl
         FRectangle bounds = _fill.Bounds;
 
         _fill.Bounds = new FRectangle(bounds.X, bounds.Y, bounds.Width, ParseFloatOrDefault(sender, bounds.Height, true));
-        GetParentEditor().Restart();
+        GetParentEditor().ShowLiteLimitation();
     }
 
 
@@ -495,7 +495,7 @@ internal sealed class ImageFillControl : StyleEditorControl
         }
 
         _fill.MatchElementLocation = _matchElementLocationBox.Checked;
-        GetParentEditor().Restart();
+        GetParentEditor().ShowLiteLimitation();
     }
 
     private void _imageNameBox_DrawItem(object sender, ItemDrawArgs e)
@@ -601,7 +601,7 @@ internal sealed class ImageFillControl : StyleEditorControl
         _opacityControl.SetOpacity(1.0f);
         _opacityControl.Size = new Size(210, 24);
         _opacityControl.TabIndex = 4;
-        _opacityControl.Changed+=new EventHandler(OnOpacityChanged);
+        _opacityControl.OpacityChanged+=new EventHandler(OnOpacityChanged);
         //
         // _opacityLabel
         //

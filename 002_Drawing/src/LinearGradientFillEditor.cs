@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using Belvefen.Drawing;
 using Belvefen.Drawing.Design;
 using Belvefen.Drawing.Styles;
+using Appearance = Belvefen.Drawing.Styles.Appearance;
 
 /// <devdoc>
 ///     User Control for viewing and editing the LinearGradientFill type.
@@ -70,8 +71,8 @@ internal sealed class LinearGradientFillEditor : GradientFillControl {
         this.angleBox.Items.AddRange(new object[] { Strings.DefaultString, 0f, 45f, 90f, 135f, 180f, 225f, 270f, 315f });
         this.angleBox.SelectedIndex = 0;
 
-        this.angleTypeBox.SamplePadding = false;
-        this.angleTypeBox.DrawBorder = typeof(GradientAngleType);
+        this.angleTypeBox.IncludeEmptyValue = false;
+        this.angleTypeBox.EnumType = typeof(GradientAngleType);
 
         this.pointAngleTypesOnly = false;
 
@@ -172,7 +173,7 @@ internal sealed class LinearGradientFillEditor : GradientFillControl {
                 this.angleBar.Value = 0;
                 this.angleTypeBox.Enabled = false;
             }
-            this.angleTypeBox.HighlightBackground = this.fill.AngleType;
+            this.angleTypeBox.EnumValue = this.fill.AngleType;
 
             this.UpdateAngleTypeItems();
 
@@ -223,21 +224,21 @@ internal sealed class LinearGradientFillEditor : GradientFillControl {
             this.updating = false;
         }
 
-        ((StyleEditorControl)this).GetParentEditor()?.a();
+        ((StyleEditorControl)this).GetParentEditor()?.ShowLiteLimitation();
     }
 
     private void UpdateAngleTypeItems() {
         // Point-defined fills do not offer the bounds-scaled and global types; the current choice
         // maps to its point counterpart before removal.
         if (this.fill.DefinedByPoints && !this.pointAngleTypesOnly) {
-            GradientAngleType c = (GradientAngleType)this.angleTypeBox.HighlightBackground;
+            GradientAngleType c = (GradientAngleType)this.angleTypeBox.EnumValue;
             if (c == GradientAngleType.ScaledRelativeToBounds) {
                 c = GradientAngleType.ScaledRelativeToElement;
             } else if (c == GradientAngleType.Global) {
                 c = GradientAngleType.Normal;
             }
             this.angleTypeBox.RemoveItems(new object[] { GradientAngleType.ScaledRelativeToBounds, GradientAngleType.Global });
-            this.angleTypeBox.HighlightBackground = c;
+            this.angleTypeBox.EnumValue = c;
             this.pointAngleTypesOnly = true;
             return;
         }
@@ -245,14 +246,14 @@ internal sealed class LinearGradientFillEditor : GradientFillControl {
         // Back in bounds mode, the full type list is restored and the point types mapped back to
         // the bounds ones.
         if (!this.fill.DefinedByPoints && this.pointAngleTypesOnly) {
-            GradientAngleType d = (GradientAngleType)this.angleTypeBox.HighlightBackground;
-            this.angleTypeBox.DrawBorder = typeof(GradientAngleType);
+            GradientAngleType d = (GradientAngleType)this.angleTypeBox.EnumValue;
+            this.angleTypeBox.EnumType = typeof(GradientAngleType);
             if (d == GradientAngleType.ScaledRelativeToElement) {
                 d = GradientAngleType.ScaledRelativeToBounds;
             } else if (d == GradientAngleType.Normal) {
                 d = GradientAngleType.Global;
             }
-            this.angleTypeBox.HighlightBackground = d;
+            this.angleTypeBox.EnumValue = d;
 
             this.pointAngleTypesOnly = false;
         }
@@ -290,7 +291,7 @@ internal sealed class LinearGradientFillEditor : GradientFillControl {
                 this.fill.Angle = (float)angle;
             }
         }
-        ((StyleEditorControl)this).GetParentEditor().a();
+        ((StyleEditorControl)this).GetParentEditor().ShowLiteLimitation();
     }
 
     private void OnAngleBoxSampleDraw(object sender, ItemDrawArgs e) {
@@ -315,14 +316,14 @@ internal sealed class LinearGradientFillEditor : GradientFillControl {
             return;
         }
 
-        this.fill.AngleType = (GradientAngleType)this.angleTypeBox.HighlightBackground;
-        ((StyleEditorControl)this).GetParentEditor().a();
+        this.fill.AngleType = (GradientAngleType)this.angleTypeBox.EnumValue;
+        ((StyleEditorControl)this).GetParentEditor().ShowLiteLimitation();
     }
 
     private void OnCoordinateTypeChanged(object sender, EventArgs e) {
         // Existing values are rescaled by 100 between Normal and Bounds coordinates, so 0.5
         // becomes 50 and back; only the actual switch between those two types does this.
-        FillCoordinateType c = (FillCoordinateType)this.coordinateTypeBox.HighlightBackground;
+        FillCoordinateType c = (FillCoordinateType)this.coordinateTypeBox.EnumValue;
 
         if (this.pointsRadio.Checked) {
             // Scale the start point/end point
@@ -392,10 +393,10 @@ internal sealed class LinearGradientFillEditor : GradientFillControl {
             this.fill.CoordinateType = this.savedBoundsCoordinateType;
         }
 
-        ((StyleEditorControl)this).GetParentEditor().a();
+        ((StyleEditorControl)this).GetParentEditor().ShowLiteLimitation();
         // Labels of the shared X, Y, width and height boxes change meaning with the mode, so their
         // tooltips are replaced too.
-        this.UpdatePointToolTips(((StyleEditorControl)this).GetParentEditor().l());
+        this.UpdatePointToolTips(((StyleEditorControl)this).GetParentEditor().GetToolTip());
     }
 
     private void OnXBoxValidating(object sender, CancelEventArgs e) {
@@ -406,7 +407,7 @@ internal sealed class LinearGradientFillEditor : GradientFillControl {
             FRectangle rect = this.fill.Bounds;
             this.fill.Bounds = new FRectangle(StyleEditorControl.ParseFloatOrDefault(sender, rect.X, false), rect.Y, rect.Width, rect.Height);
         }
-        ((StyleEditorControl)this).GetParentEditor().a();
+        ((StyleEditorControl)this).GetParentEditor().ShowLiteLimitation();
     }
 
     private void OnYBoxValidating(object sender, CancelEventArgs e) {
@@ -417,7 +418,7 @@ internal sealed class LinearGradientFillEditor : GradientFillControl {
             FRectangle rect = this.fill.Bounds;
             this.fill.Bounds = new FRectangle(rect.X, StyleEditorControl.ParseFloatOrDefault(sender, rect.Y, false), rect.Width, rect.Height);
         }
-        ((StyleEditorControl)this).GetParentEditor().a();
+        ((StyleEditorControl)this).GetParentEditor().ShowLiteLimitation();
     }
 
     private void OnWidthBoxValidating(object sender, CancelEventArgs e) {
@@ -431,7 +432,7 @@ internal sealed class LinearGradientFillEditor : GradientFillControl {
             this.fill.Bounds = new FRectangle(rect.X, rect.Y, StyleEditorControl.ParseFloatOrDefault(sender, rect.Width, true), rect.Height);
         }
 
-        ((StyleEditorControl)this).GetParentEditor().a();
+        ((StyleEditorControl)this).GetParentEditor().ShowLiteLimitation();
     }
 
     private void OnHeightBoxValidating(object sender, CancelEventArgs e) {
@@ -443,7 +444,7 @@ internal sealed class LinearGradientFillEditor : GradientFillControl {
             this.fill.Bounds = new FRectangle(rect.X, rect.Y, rect.Width, StyleEditorControl.ParseFloatOrDefault(sender, rect.Height, true));
         }
 
-        ((StyleEditorControl)this).GetParentEditor().a();
+        ((StyleEditorControl)this).GetParentEditor().ShowLiteLimitation();
     }
 
     private void OnLengthBoxValidating(object sender, CancelEventArgs e) {
@@ -455,7 +456,7 @@ internal sealed class LinearGradientFillEditor : GradientFillControl {
         // (3,4), length 10 gives end (6,8).
         this.fill.EndPoint = this.fill.StartPoint + delta.Normal * length;
 
-        ((StyleEditorControl)this).GetParentEditor().a();
+        ((StyleEditorControl)this).GetParentEditor().ShowLiteLimitation();
     }
 
     /// <summary> 

@@ -58,7 +58,7 @@ internal class ListItemControl : UserControl {
         return (ItemListForm)this.ParentForm;
     }
 
-    protected void NotifyHost() {
+    protected internal void NotifyHost() {
         this.GetHost()?.OnCurrentItemChanged(this);
     }
 

@@ -38,8 +38,8 @@ sealed class MultiPointCreateTool : MultiPointShapeTool
 		// Mouse capture and the surface flags stay on until Shutdown clears them on every exit
 		// path.
 		designer.GetDesignSurface().Capture = true;
-		designer.GetDesignSurface().SetInsertingPointWithoutUpdate( true );
-		designer.GetDesignSurface().SetListeningMouseMoveWithoutUpdate( true );
+		designer.GetDesignSurface().SetShowHandles( true );
+		designer.GetDesignSurface().SetInteractiveMode( true );
 		
 		insertingPoints = false;
 		control = false;
@@ -55,7 +55,7 @@ sealed class MultiPointCreateTool : MultiPointShapeTool
 		int locIndex;
 		// A hit on this handle kind marks a control step, handled on the next move instead of
 		// adding a point.
-		if( designer.GetDesignSurface().HitTest( newMouseLocation, out locIndex ) == ElementKind.SecondaryNine )
+		if( designer.GetDesignSurface().HitTestHandle( newMouseLocation, out locIndex ) == ElementKind.SecondaryNine )
 		{
 			control = true;
 			SwitchTo( 0 );
@@ -79,7 +79,7 @@ sealed class MultiPointCreateTool : MultiPointShapeTool
 
 	void MoveLastPoint( Point newMouseLocation )
 	{
-		Vector newMouseLoc = GetMouseLocation( newMouseLocation, shape );
+		Vector newMouseLoc = Local( newMouseLocation, shape );
 
 		// A move onto the first point would add a zero-length segment, so it is ignored.
 		if( firstMouseLoc == newMouseLoc )
@@ -118,7 +118,7 @@ sealed class MultiPointCreateTool : MultiPointShapeTool
 		{
 			if( dragStarted )
 			{
-				firstMouseLoc = GetMouseLocation( newMouseLocation, shape );
+				firstMouseLoc = Local( newMouseLocation, shape );
 				firstRelativeMouseLoc = ToCanvasPoint( newMouseLocation );
 			}
 			
@@ -203,7 +203,7 @@ sealed class MultiPointCreateTool : MultiPointShapeTool
 
 		designer.GetOriginPoints().Clear();
 		designer.GetDesignSurface().Capture = false;
-		designer.GetDesignSurface().SetInsertingPointWithoutUpdate( false );
-		designer.GetDesignSurface().SetListeningMouseMoveWithoutUpdate( false );
+		designer.GetDesignSurface().SetShowHandles( false );
+		designer.GetDesignSurface().SetInteractiveMode( false );
 	}
 }

@@ -27,14 +27,14 @@ internal sealed class PathGradientFillPanel : GradientFillControl
         updating = true;
         InitializeComponent();
 
-        pathTypeBox.SamplePadding = false;
-        pathTypeBox.DrawBorder = typeof (PathType);
-        // PointPath is removed from the choices; the user picks Path instead, and the fill is
-        // turned into a PointPath when the element supplies a path.
-        pathTypeBox.RemoveItems(new object[] {PathType.PointPath});
-        pathTypeBox.HighlightBackground = PathType.Path;
+        pathTypeBox.IncludeEmptyValue = false;
+        pathTypeBox.EnumType = typeof (PathType);
+        // Custom is removed from the choices; the user picks Element instead, and the fill is
+        // turned into a Custom path when the element supplies a path.
+        pathTypeBox.RemoveItems(new object[] {PathType.Custom});
+        pathTypeBox.EnumValue = PathType.Element;
 
-        qualityBox.DrawBorder = typeof (PathGradientQuality);
+        qualityBox.EnumType = typeof (PathGradientQuality);
 
         pointingTracker = new PointHandle();
         updating = false;
@@ -181,7 +181,7 @@ internal sealed class PathGradientFillPanel : GradientFillControl
         updating = true;
         try
         {
-            pathTypeBox.HighlightBackground = pathGradientFill.PathType;
+            pathTypeBox.EnumValue = pathGradientFill.PathType;
             pathTypeBox.Invalidate();
             var bounds = pathGradientFill.Bounds;
             xBox.Text = bounds.X.ToString(System.Globalization.CultureInfo.CurrentCulture);
@@ -197,13 +197,13 @@ internal sealed class PathGradientFillPanel : GradientFillControl
             focusScalingYBox.Text = pathGradientFill.FocusScaling.Y.ToString(System.Globalization.CultureInfo.CurrentCulture);
             // A null selection means no quality was set explicitly, and OnQualityPropertyChanged
             // maps null back to ResetQuality.
-            qualityBox.HighlightBackground = pathGradientFill.QualityIsSet ? (object) pathGradientFill.Quality : null;
+            qualityBox.EnumValue = pathGradientFill.QualityIsSet ? (object) pathGradientFill.Quality : null;
         }
         finally
         {
             updating = false;
         }
-        GetParentEditor()?.UpdateElement();
+        GetParentEditor()?.ShowLiteLimitation();
     }
 
     /// <summary>
@@ -229,15 +229,15 @@ internal sealed class PathGradientFillPanel : GradientFillControl
             newFill.Bounds = modelBounds;
         }
 
-        if (newFill.PathType == PathType.Path)
+        if (newFill.PathType == PathType.Element)
         {
-            // A Path fill without a supplied path falls back to a rectangle; with one, it becomes
-            // a PointPath holding a copy of that path.
+            // An Element fill without a supplied path falls back to a rectangle; with one, it
+            // becomes a Custom fill holding a copy of that path.
             if (pointingPath == null)
                 newFill.PathType = PathType.Rectangle;
             else
             {
-                newFill.PathType = PathType.PointPath;
+                newFill.PathType = PathType.Custom;
                 newFill.PathPoints.CopyFrom(pointingPath);
                 newFill.Bounds = modelBounds;
             }
@@ -263,12 +263,12 @@ internal sealed class PathGradientFillPanel : GradientFillControl
         newFill.CoordinateType = FillCoordinateType.Relative;
         switch (newValue)
         {
-            case PathType.Path:
+            case PathType.Element:
                 if (pointingPath == null)
                     newFill.PathType = PathType.Rectangle;
                 else
                 {
-                    newFill.PathType = PathType.PointPath;
+                    newFill.PathType = PathType.Custom;
                     newFill.CoordinateType = FillCoordinateType.Absolute;
                     newFill.PathPoints.CopyFrom(pointingPath);
                     // The element path is scaled from the fill bounds into the item rectangle so
@@ -279,18 +279,18 @@ internal sealed class PathGradientFillPanel : GradientFillControl
                     newFill.WrapMode = System.Drawing.Drawing2D.WrapMode.Tile;
                 }
                 break;
-            case PathType.PointPath:
+            case PathType.Custom:
                 newFill.PathType = PathType.Rectangle;
                 break;
             default:
                 newFill.PathType = newValue;
                 break;
         }
-        if (newFill.PathType != PathType.PointPath)
+        if (newFill.PathType != PathType.Custom)
         {
             newFill.Bounds = PathGradientFill.DefaultBounds;
             newFill.FocusPoint = PathGradientFill.DefaultFocusPoint;
-            if (newFill.PathType == PathType.Ellipse)
+            if (newFill.PathType == PathType.EnclosedEllipse)
             {
                 var bounds = newFill.Bounds;
                 // Inflating by one pixel's worth in relative units makes the gradient cover the
@@ -303,12 +303,12 @@ internal sealed class PathGradientFillPanel : GradientFillControl
         e.Graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
         using (var brush = newFill.ToBrush((FRectangle) e.Bounds))
         {
-            if (newFill.PathType == PathType.PointPath)
+            if (newFill.PathType == PathType.Custom)
             {
                 using (var path = newFill.PathPoints.ToGraphicsPath())
                     e.Graphics.FillPath(brush, path);
             }
-            else if (newFill.PathType == PathType.Ellipse)
+            else if (newFill.PathType == PathType.EnclosedEllipse)
                 e.Graphics.FillEllipse(brush, e.Bounds);
             else
                 e.Graphics.FillRectangle(brush, e.Bounds);
@@ -318,7 +318,7 @@ internal sealed class PathGradientFillPanel : GradientFillControl
 
     private void OnBoundLocationChanged(object sender, EventArgs e)
     {
-        var coordinateType = (FillCoordinateType) coordinateTypeBox.HighlightBackground;
+        var coordinateType = (FillCoordinateType) coordinateTypeBox.EnumValue;
         var ptBoundLocation = pathGradientFill.Bounds.Location;
         var sizeBoundLocation = pathGradientFill.Bounds.Size;
 
@@ -350,7 +350,7 @@ internal sealed class PathGradientFillPanel : GradientFillControl
         // rule differs from that of position.
         var left = ParseFloatOrDefault(sender, topLeft.X, false);
         pathGradientFill.Bounds = new FRectangle(left, topLeft.Y, topLeft.Width, topLeft.Height);
-        GetParentEditor().UpdateElement();
+        GetParentEditor().ShowLiteLimitation();
     }
 
     private void OnYChanged(object sender, CancelEventArgs e)
@@ -358,7 +358,7 @@ internal sealed class PathGradientFillPanel : GradientFillControl
         var topLeft = pathGradientFill.Bounds;
         var top = ParseFloatOrDefault(sender, topLeft.Y, false);
         pathGradientFill.Bounds = new FRectangle(topLeft.X, top, topLeft.Width, topLeft.Height);
-        GetParentEditor().UpdateElement();
+        GetParentEditor().ShowLiteLimitation();
     }
 
     private void OnWChanged(object sender, CancelEventArgs e)
@@ -366,7 +366,7 @@ internal sealed class PathGradientFillPanel : GradientFillControl
         var topLeft = pathGradientFill.Bounds;
         var right = ParseFloatOrDefault(sender, topLeft.Width, true);
         pathGradientFill.Bounds = new FRectangle(topLeft.X, topLeft.Y, right, topLeft.Height);
-        GetParentEditor().UpdateElement();
+        GetParentEditor().ShowLiteLimitation();
     }
 
     private void OnHChanged(object sender, CancelEventArgs e)
@@ -374,7 +374,7 @@ internal sealed class PathGradientFillPanel : GradientFillControl
         var topLeft = pathGradientFill.Bounds;
         var bottom = ParseFloatOrDefault(sender, topLeft.Height, true);
         pathGradientFill.Bounds = new FRectangle(topLeft.X, topLeft.Y, topLeft.Width, bottom);
-        GetParentEditor().UpdateElement();
+        GetParentEditor().ShowLiteLimitation();
     }
 
     private void OnFXChanged(object sender, CancelEventArgs e)
@@ -382,7 +382,7 @@ internal sealed class PathGradientFillPanel : GradientFillControl
         var focusPoint = pathGradientFill.FocusPoint;
         var right = ParseFloatOrDefault(sender, focusPoint.X, false);
         pathGradientFill.FocusPoint = new Vector(right, focusPoint.Y);
-        GetParentEditor().UpdateElement();
+        GetParentEditor().ShowLiteLimitation();
     }
 
     private void OnFYChanged(object sender, CancelEventArgs e)
@@ -390,14 +390,14 @@ internal sealed class PathGradientFillPanel : GradientFillControl
         var focusPoint = pathGradientFill.FocusPoint;
         var bottom = ParseFloatOrDefault(sender, focusPoint.Y, false);
         pathGradientFill.FocusPoint = new Vector(focusPoint.X, bottom);
-        GetParentEditor().UpdateElement();
+        GetParentEditor().ShowLiteLimitation();
     }
 
     protected override void SaveToAppearance()
     {
         if (updating || pathGradientFill == null)
             return;
-        pathGradientFill.PathType = (PathType) pathTypeBox.HighlightBackground;
+        pathGradientFill.PathType = (PathType) pathTypeBox.EnumValue;
         base.SaveToAppearance();
     }
 
@@ -410,8 +410,8 @@ internal sealed class PathGradientFillPanel : GradientFillControl
     internal override void ApplyChanges()
     {
         pointingTracker.SetPosition(pathGradientFill.CoordinateType == FillCoordinateType.Absolute
-            ? GetParentEditor().GetModelTransformation().TransformPoint(pathGradientFill.FocusPoint)
-            : pathGradientFill.FocusPoint.RelativeToAbsolutePoint(GetParentEditor().GetElementBounds()));
+            ? GetParentEditor().GetScaling().TransformPoint(pathGradientFill.FocusPoint)
+            : pathGradientFill.FocusPoint.RelativeToAbsolutePoint(GetParentEditor().GetSampleBounds()));
     }
 
     /// <summary>
@@ -427,10 +427,10 @@ internal sealed class PathGradientFillPanel : GradientFillControl
         handle.SetPosition((Vector) point);
         Vector focusPoint;
         if (pathGradientFill.CoordinateType != FillCoordinateType.Absolute)
-            focusPoint = handle.GetElement().AbsoluteToRelativePoint(GetParentEditor().GetElementBounds());
+            focusPoint = handle.GetElement().AbsoluteToRelativePoint(GetParentEditor().GetSampleBounds());
         else
         {
-            var transformation = GetParentEditor().GetModelTransformation();
+            var transformation = GetParentEditor().GetScaling();
             transformation = transformation.Inverse;
             focusPoint = transformation.TransformPoint((Vector) point);
         }
@@ -459,7 +459,7 @@ internal sealed class PathGradientFillPanel : GradientFillControl
         // The bar runs in hundredths, so a value of 35 sets both X and Y scaling to 0.35.
         var quality = focusScalingBar.Value/100.0f;
         pathGradientFill.FocusScaling = new Scaling(quality);
-        GetParentEditor().UpdateElement();
+        GetParentEditor().ShowLiteLimitation();
     }
 
     private void OnSXChanged(object sender, CancelEventArgs e)
@@ -470,7 +470,7 @@ internal sealed class PathGradientFillPanel : GradientFillControl
         // ParseFraction keeps the current X value when the text cannot be used, so a bad entry
         // leaves the scaling unchanged.
         pathGradientFill.FocusScaling = new Scaling(ParseFraction(focusScalingXBox.Text, focusScaling.X), focusScaling.Y);
-        GetParentEditor().UpdateElement();
+        GetParentEditor().ShowLiteLimitation();
     }
 
     private void OnSYChanged(object sender, CancelEventArgs e)
@@ -479,19 +479,19 @@ internal sealed class PathGradientFillPanel : GradientFillControl
             return;
         var focusScaling = pathGradientFill.FocusScaling;
         pathGradientFill.FocusScaling = new Scaling(focusScaling.X, ParseFraction(focusScalingYBox.Text, focusScaling.Y));
-        GetParentEditor().UpdateElement();
+        GetParentEditor().ShowLiteLimitation();
     }
 
     private void OnQualityPropertyChanged(object sender, EventArgs e)
     {
         if (updating)
             return;
-        object quality = qualityBox.HighlightBackground;
+        object quality = qualityBox.EnumValue;
         if (quality == null)
             pathGradientFill.ResetQuality();
         else
             pathGradientFill.Quality = (PathGradientQuality) quality;
-        GetParentEditor().UpdateElement();
+        GetParentEditor().ShowLiteLimitation();
     }
 
     protected override void Dispose(bool disposing)

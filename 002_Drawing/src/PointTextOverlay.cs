@@ -14,11 +14,11 @@ internal sealed class PointTextOverlay: ResizeAdorner {
     location = ((Element)text).PointElementToDevice(((Element)text).Location);
   }
 
-  public override Rectangle GetDirtyBounds()
+  public override Rectangle GetBounds()
   {
     // The dirty area is widened so that the handle is repainted even when it lies outside the
     // resize bounds.
-    return HandleRenderer.GetHandleClipBounds((FRectangle)base.GetDirtyBounds(), location);
+    return HandleRenderer.GetHandleClipBounds((FRectangle)base.GetBounds(), location);
   }
 
   public override void Resize(int x, int y)
@@ -28,9 +28,9 @@ internal sealed class PointTextOverlay: ResizeAdorner {
     location += new Vector((float)x, (float)y);
   }
 
-  public override void Draw(Graphics g)
+  public override void Paint(Graphics g)
   {
-    base.Draw(g);
+    base.Paint(g);
     HandleRenderer.DrawHandle(g, location);
   }
 }

@@ -44,13 +44,13 @@ internal sealed class RenderAppearanceDialog : DesignerFormBase
     {
         this.InitializeComponent();
         // Each box lists the values of its enum type; some boxes are limited to the useful values.
-        _smoothingModeBox.DrawBorder = typeof(SmoothingMode);
+        _smoothingModeBox.EnumType = typeof(SmoothingMode);
         _smoothingModeBox.SetItems(new object[] {SmoothingMode.None, SmoothingMode.AntiAlias});
 
-        _pixelOffsetModeBox.DrawBorder = typeof(PixelOffsetMode);
+        _pixelOffsetModeBox.EnumType = typeof(PixelOffsetMode);
         _pixelOffsetModeBox.SetItems(new object[] {PixelOffsetMode.None, PixelOffsetMode.Half});
-        _pixelSnapModeBox.DrawBorder = typeof(PixelSnapMode);
-        _compositingQualityBox.DrawBorder = typeof(CompositingQuality);
+        _pixelSnapModeBox.EnumType = typeof(PixelSnapMode);
+        _compositingQualityBox.EnumType = typeof(CompositingQuality);
         _compositingQualityBox.SetItems(new object[]
                                         {CompositingQuality.AssumeLinear, CompositingQuality.GammaCorrected});
     }
@@ -129,7 +129,7 @@ internal sealed class RenderAppearanceDialog : DesignerFormBase
     // Loads the data displayed in the dialog.
     private void LoadFormData()
     {
-        // Setting HighlightBackground below raises SelectedIndexChanged, whose handlers call back
+        // Setting EnumValue below raises SelectedIndexChanged, whose handlers call back
         // into this method; the flag stops that re-entry.
         if (_sync)
         {
@@ -139,10 +139,10 @@ internal sealed class RenderAppearanceDialog : DesignerFormBase
 
         // A null selection stands for an unset value, so the box shows "not set" rather than the
         // inherited default.
-        _smoothingModeBox.HighlightBackground     = _tmpRenderAppearance.SmoothingModeIsSet     ? (object) _tmpRenderAppearance.SmoothingMode     : null;
-        _pixelOffsetModeBox.HighlightBackground   = _tmpRenderAppearance.PixelOffsetModeIsSet   ? (object) _tmpRenderAppearance.PixelOffsetMode   : null;
-        _pixelSnapModeBox.HighlightBackground     = _tmpRenderAppearance.PixelSnapModeIsSet     ? (object) _tmpRenderAppearance.PixelSnapMode     : null;
-        _compositingQualityBox.HighlightBackground = _tmpRenderAppearance.CompositingQualityIsSet ? (object) _tmpRenderAppearance.CompositingQuality : null;
+        _smoothingModeBox.EnumValue     = _tmpRenderAppearance.SmoothingModeIsSet     ? (object) _tmpRenderAppearance.SmoothingMode     : null;
+        _pixelOffsetModeBox.EnumValue   = _tmpRenderAppearance.PixelOffsetModeIsSet   ? (object) _tmpRenderAppearance.PixelOffsetMode   : null;
+        _pixelSnapModeBox.EnumValue     = _tmpRenderAppearance.PixelSnapModeIsSet     ? (object) _tmpRenderAppearance.PixelSnapMode     : null;
+        _compositingQualityBox.EnumValue = _tmpRenderAppearance.CompositingQualityIsSet ? (object) _tmpRenderAppearance.CompositingQuality : null;
 
         // The preview and Reset are only active once at least one setting is set; with all
         // defaults there is nothing to show or reset.
@@ -199,7 +199,7 @@ internal sealed class RenderAppearanceDialog : DesignerFormBase
     private void SmoothingModeBox_SelectedIndexChanged(object sender, EventArgs e)
     {
         // A null selection resets the setting to unset instead of assigning a value.
-        var tSmoothingMode = ((EnumComboBox) sender).HighlightBackground;
+        var tSmoothingMode = ((EnumComboBox) sender).EnumValue;
         if (tSmoothingMode == null)
         {
             _tmpRenderAppearance.ResetSmoothingMode();
@@ -214,7 +214,7 @@ internal sealed class RenderAppearanceDialog : DesignerFormBase
 
     private void PixelOffsetModeBox_SelectedIndexChanged(object sender, EventArgs e)
     {
-        var tPixelOffsetMode = ((EnumComboBox) sender).HighlightBackground;
+        var tPixelOffsetMode = ((EnumComboBox) sender).EnumValue;
         if (tPixelOffsetMode == null)
         {
             _tmpRenderAppearance.ResetPixelOffsetMode();
@@ -230,7 +230,7 @@ internal sealed class RenderAppearanceDialog : DesignerFormBase
 
     private void CompositingQualityBox_SelectedIndexChanged(object sender, EventArgs e)
     {
-        var tCompositingQuality = ((EnumComboBox) sender).HighlightBackground;
+        var tCompositingQuality = ((EnumComboBox) sender).EnumValue;
         if (tCompositingQuality == null)
         {
             _tmpRenderAppearance.ResetCompositingQuality();
@@ -245,7 +245,7 @@ internal sealed class RenderAppearanceDialog : DesignerFormBase
 
     private void PixelSnapModeBox_SelectedIndexChanged(object sender, EventArgs e)
     {
-        var tPixelSnapMode = ((EnumComboBox) sender).HighlightBackground;
+        var tPixelSnapMode = ((EnumComboBox) sender).EnumValue;
         if (tPixelSnapMode == null)
         {
             _tmpRenderAppearance.ResetPixelSnapMode();

@@ -16,7 +16,7 @@ internal class ResizeAdorner : Adorner
         base(null, CoordMath.RectangleDeviceToPixel(boundsRect))
     {
         this.deviceBounds = deviceBounds;
-        this.currentAxisSystem = currentAxisSystem;
+        this.flags = currentAxisSystem;
     }
 
     public ResizeAdorner(Element element, FRectangle deviceBounds) :
@@ -29,7 +29,7 @@ internal class ResizeAdorner : Adorner
         base(element, boundsRect)
     {
         this.deviceBounds = deviceBounds;
-        this.currentAxisSystem = currentAxisSystem;
+        this.flags = currentAxisSystem;
     }
 
     private static readonly Pen boundsPen = new Pen(Color.FromArgb(128, Color.CornflowerBlue), 5.0f);
@@ -44,7 +44,7 @@ internal class ResizeAdorner : Adorner
     /// One pixel is added on the right and bottom because DrawRectangle paints one pixel past Width
     /// and Height, so the last row and column would otherwise not be repainted.
     /// </summary>
-    public override Rectangle GetDirtyBounds()
+    public override Rectangle GetBounds()
     {
         var r = GetBoundsRect();
         r.Width += 1;
@@ -60,7 +60,7 @@ internal class ResizeAdorner : Adorner
     /// </summary>
     private Rectangle GetBoundsRect()
     {
-        var r = boundsRect;
+        var r = bounds;
         r.Inflate(3, 3);
         return r;
     }
@@ -76,12 +76,12 @@ internal class ResizeAdorner : Adorner
     /// </summary>
     private bool AreaControlsEnabled => WidthControlEnabled && HeightControlEnabled;
 
-    public override void Draw(Graphics g)
+    public override void Paint(Graphics g)
     {
         // Draw Bounds
-        g.DrawRectangle(boundsPen, boundsRect);
+        g.DrawRectangle(boundsPen, bounds);
         // The frame outline is drawn even when hidden; only the handles depend on Visible.
-        if (!Visible) return;
+        if (!IsResizable()) return;
 
         if (HeightControlEnabled)
         {
@@ -111,13 +111,13 @@ internal class ResizeAdorner : Adorner
     public override ElementKind HitTest(Point p)
     {
         if (!GetBoundsRect().Contains(p)) return ElementKind.PrimaryZero;
-        var r = boundsRect;
+        var r = bounds;
         r.Inflate(-3, -3);
         // Points well inside the frame belong to the element, not the frame.
         if (r.Contains(p)) return ElementKind.PrimaryZero;
 
         // On the band but with handles hidden, this reports the frame itself.
-        if (!Visible) return ElementKind.PrimaryOne;
+        if (!IsResizable()) return ElementKind.PrimaryOne;
 
         if (AreaControlsEnabled)
         {
@@ -146,41 +146,41 @@ internal class ResizeAdorner : Adorner
     {
         // Each handle is a 6x6 square centred on its anchor point. For example, Left=100 and
         // Top=50 give (97,47,6,6).
-        return new Rectangle(boundsRect.Left - 3, boundsRect.Top - 3, 6, 6);
+        return new Rectangle(bounds.Left - 3, bounds.Top - 3, 6, 6);
     }
 
     private Rectangle GetHeight1()
     {
-        return new Rectangle(boundsRect.Left + boundsRect.Width / 2 - 3, boundsRect.Top - 3, 6, 6);
+        return new Rectangle(bounds.Left + bounds.Width / 2 - 3, bounds.Top - 3, 6, 6);
     }
 
     private Rectangle GetArea2()
     {
-        return new Rectangle(boundsRect.Right - 3, boundsRect.Top - 3, 6, 6);
+        return new Rectangle(bounds.Right - 3, bounds.Top - 3, 6, 6);
     }
 
     private Rectangle GetWidth1()
     {
-        return new Rectangle(boundsRect.Left - 3, boundsRect.Top + boundsRect.Height / 2 - 3, 6, 6);
+        return new Rectangle(bounds.Left - 3, bounds.Top + bounds.Height / 2 - 3, 6, 6);
     }
 
     private Rectangle GetWidth2()
     {
-        return new Rectangle(boundsRect.Right - 3, boundsRect.Top + boundsRect.Height / 2 - 3, 6, 6);
+        return new Rectangle(bounds.Right - 3, bounds.Top + bounds.Height / 2 - 3, 6, 6);
     }
 
     private Rectangle GetArea3()
     {
-        return new Rectangle(boundsRect.Left - 3, boundsRect.Bottom - 3, 6, 6);
+        return new Rectangle(bounds.Left - 3, bounds.Bottom - 3, 6, 6);
     }
 
     private Rectangle GetHeight2()
     {
-        return new Rectangle(boundsRect.Left + boundsRect.Width / 2 - 3, boundsRect.Bottom - 3, 6, 6);
+        return new Rectangle(bounds.Left + bounds.Width / 2 - 3, bounds.Bottom - 3, 6, 6);
     }
 
     private Rectangle GetArea4()
     {
-        return new Rectangle(boundsRect.Right - 3, boundsRect.Bottom - 3, 6, 6);
+        return new Rectangle(bounds.Right - 3, bounds.Bottom - 3, 6, 6);
     }
 }

@@ -63,7 +63,7 @@ internal class GradientPositionControl : ListItemControl {
 		this.PositionBox.Size = new System.Drawing.Size(48, 20);
 		this.PositionBox.TabIndex = 1;
 		this.PositionBox.Text = "1";
-        ToolTipHelper.SetToolTip(PositionBox, "Enter Position, a number between 0 and 1 specifying the distance along the gradient line. 0 is equal to the beginning of the line, and 1 the end.");
+        this.HoverTips.SetToolTip(PositionBox, "Enter Position, a number between 0 and 1 specifying the distance along the gradient line. 0 is equal to the beginning of the line, and 1 the end.");
         this.PositionBox.Validating += new System.ComponentModel.CancelEventHandler(this.Position_Box_Validating);
 		// 
 		// PositionBar
@@ -74,7 +74,7 @@ internal class GradientPositionControl : ListItemControl {
 		this.PositionBar.Name = "_positionBar";
 		this.PositionBar.Size = new System.Drawing.Size(144, 24);
 		this.PositionBar.TabIndex = 0;
-        ToolTipHelper.SetToolTip(PositionBar, "Select a Position along the gradient line");
+        this.HoverTips.SetToolTip(PositionBar, "Select a Position along the gradient line");
 		this.PositionBar.ValueChanged += new System.EventHandler(this.Position_Bar_PositionChanged);
 		// 
 		// ValueBox
@@ -86,7 +86,7 @@ internal class GradientPositionControl : ListItemControl {
 		this.ValueBox.Size = new System.Drawing.Size(48, 20);
 		this.ValueBox.TabIndex = 5;
 		this.ValueBox.Text = "1";
-        ToolTipHelper.SetToolTip(ValueBox, "Enter the Value, a number between 0 and 1 specifying the fraction of the EndColor mixed in at this Position");
+        this.HoverTips.SetToolTip(ValueBox, "Enter the Value, a number between 0 and 1 specifying the fraction of the EndColor mixed in at this Position");
         this.ValueBox.Validating += new System.ComponentModel.CancelEventHandler(this.OnValueValidating);
 		// 
 		// ValueBar
@@ -97,7 +97,7 @@ internal class GradientPositionControl : ListItemControl {
 		this.ValueBar.Name = "_valueBar";
 		this.ValueBar.Size = new System.Drawing.Size(144, 24);
 		this.ValueBar.TabIndex = 4;
-        ToolTipHelper.SetToolTip(ValueBar, "Select the fraction of EndColor to mix in at this Position");
+        this.HoverTips.SetToolTip(ValueBar, "Select the fraction of EndColor to mix in at this Position");
 		this.ValueBar.ValueChanged += new System.EventHandler(this.OnValueChanged);
 		// 
 		// OpacityControl
@@ -111,7 +111,7 @@ internal class GradientPositionControl : ListItemControl {
         this.OpacityControl.SetOpacity(1.0f);
         this.OpacityControl.Size = new System.Drawing.Size(212, 26);
         this.OpacityControl.TabIndex = 5;
-        this.OpacityControl.Changed += new System.EventHandler(this.OnOpacityChanged);
+        this.OpacityControl.OpacityChanged += new System.EventHandler(this.OnOpacityChanged);
         // 
         // ColorButton
         // 
@@ -124,7 +124,7 @@ internal class GradientPositionControl : ListItemControl {
         this.ColorButton.SetSelectedColor(System.Drawing.Color.Gray);
         this.ColorButton.Size = new System.Drawing.Size(128, 23);
         this.ColorButton.TabIndex = 4;
-        ToolTipHelper.SetToolTip(ColorButton, "Select the Color at this Position");
+        this.HoverTips.SetToolTip(ColorButton, "Select the Color at this Position");
         this.ColorButton.AddSelectedColorChanged(new EventHandler(OnColorButtonClick));
 		// 
 		// _panel

@@ -64,7 +64,7 @@ internal sealed class SegmentListEditorForm : ListEditorForm {
         base.Dispose(disposing);
     }
 
-    protected override string ItemName => "Segment";
+    protected override string ItemName() => "Segment";
 
     public SegmentCollection GetSegments()
     {
@@ -95,7 +95,7 @@ internal sealed class SegmentListEditorForm : ListEditorForm {
             }
             GetItemPanel().ResumeLayout(true);
             GetItemPanel().AutoScroll = true;
-            if(!ReferenceEquals(lastSegBox, null)) FocusItem(lastSegBox.GetEditor());
+            if(!ReferenceEquals(lastSegBox, null)) PopulateCaptions(lastSegBox.GetEditor());
             OnListChanged();
         }
         finally {

@@ -74,7 +74,7 @@ sealed class ShapeCreateTool : ElementCreationTool
 		}
 		
 		designer.GetDesignSurface().Capture = true;
-		designer.GetDesignSurface().BeginCreatingElement();
+		designer.GetDesignSurface().Suspend();
 		
 		// Point text needs no drag, so a move is run at once to commit it.
 		if( newElement is PointText )
@@ -121,7 +121,7 @@ sealed class ShapeCreateTool : ElementCreationTool
 			newElement.Bounds = bounds;
 		
 		Microsoft.VisualStudio.Shell.ThreadHelper.ThrowIfNotOnUIThread( "MouseMoveLeft" );
-		designer.GetDesignSurface().Change( newElement );
+		designer.GetDesignSurface().UpdateStatusBar( newElement );
 		designer.GetDesignSurface().RefreshControl();
 	}
 	
@@ -234,7 +234,7 @@ sealed class ShapeCreateTool : ElementCreationTool
 		newElement = null;
 
 		designer.GetDesignSurface().Capture = false;
-		designer.GetDesignSurface().EndCreatingElement();
+		designer.GetDesignSurface().Resume();
 
 		designer.SetLastBounds( FRectangle.Empty );
 

@@ -80,7 +80,7 @@ sealed class SolidFillControl : StyleEditorControl
             }
             _colorButton_.UseColor = false;
         }
-        _opacityControl_.SetValue(this.solidFill_.Opacity);
+        _opacityControl_.SetOpacity(this.solidFill_.Opacity);
         base.Reset2();
     }
 
@@ -104,7 +104,7 @@ sealed class SolidFillControl : StyleEditorControl
 	{
         // Skipped while the parent editor suppresses events. Opacity is written on both paths
         // below.
-        if(this.GetParentEditor().ShouldSuppressEvents() || this.solidFill_ == null)
+        if(this.GetParentEditor().IsUpdating() || this.solidFill_ == null)
             return;
 		if(_colorButton_.UseColor)
 			this.solidFill_.Color = _colorButton_.SelectedColor();
@@ -113,8 +113,8 @@ sealed class SolidFillControl : StyleEditorControl
             this.solidFill_.Color = this.GetColor();
 			this.solidFill_.ResetColor();
         }
-        this.solidFill_.Opacity = _opacityControl_.GetValue();
-        this.GetParentEditor().OnChanged();
+        this.solidFill_.Opacity = _opacityControl_.GetOpacity();
+        this.GetParentEditor().ShowLiteLimitation();
 	}
         
     #region Designer
@@ -183,10 +183,10 @@ sealed class SolidFillControl : StyleEditorControl
 		this._opacityControl_.Location = new System.Drawing.Point(244, 0);
 		this._opacityControl_.Margin = new System.Windows.Forms.Padding(0);
 		this._opacityControl_.Name = "_opacityControl";
-		this._opacityControl_.SetValue(1F);
+		this._opacityControl_.SetOpacity(1F);
 		this._opacityControl_.Size = new System.Drawing.Size(214, 24);
 		this._opacityControl_.TabIndex = 3;
-		this._opacityControl_.ValueChanged += new System.EventHandler(this._opacityControl_ValueChanged);
+		this._opacityControl_.OpacityChanged += new System.EventHandler(this._opacityControl_ValueChanged);
 		// 
 		// _table
 		// 

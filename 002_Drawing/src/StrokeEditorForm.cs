@@ -358,7 +358,7 @@ sealed class StrokeEditorForm : AppearanceEditorBase
 			this._errorProvider.SetError(this._widthBox, "");
 		}
 
-		this._opacityControl.ResetValue();
+		this._opacityControl.UpdateDisplay();
 	}
 	#endregion
 	#region Instance Eventhandlers
@@ -417,7 +417,7 @@ sealed class StrokeEditorForm : AppearanceEditorBase
 			if(form.EditFill(this.GetServiceProvider(), this._workingStroke.Fill, this._workingStroke) == DialogResult.OK)
 			{
 				// The fill is replaced only on OK.
-				this._workingStroke.Fill = form.GetFill();
+				this._workingStroke.Fill = form.GetDesignerHost();
 				this.RefreshControls();
 			}
 		}

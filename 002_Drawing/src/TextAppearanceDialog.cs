@@ -31,27 +31,27 @@ internal sealed class TextAppearanceDialog : AppearanceEditorBase
     public TextAppearanceDialog()
         : base()
     {
-        // While singleSelection is true, every change handler returns at once. Filling the lists
+        // While _updating is true, every change handler returns at once. Filling the lists
         // below raises SelectedIndexChanged while _textAppearance is still null, and without this
         // guard those handlers would dereference it.
-        singleSelection = true;
+        _updating = true;
         InitializeComponent();
         InitializeUI();
         // Index 0 is the default string. _sizeBox_Validating compares against that same string to
         // reset the size, so selecting it means "unset".
         _sizeBox.Items.AddRange(new object[] { Belvefen.Drawing.Design.Strings.DefaultString, 8, 9, 10, 11, 12, 14, 16, 18, 20, 22, 24, 26, 28, 32, 36, 40, 48, 72 });
         _sizeBox.SelectedIndex = 0;
-        _horizontalAlignmentBox.DrawBorder = typeof(StringAlignment);
-        _verticalAlignmentBox.DrawBorder = typeof(StringAlignment);
-        _sizeUnitBox.DrawBorder = typeof(GraphicsUnit);
+        _horizontalAlignmentBox.EnumType = typeof(StringAlignment);
+        _verticalAlignmentBox.EnumType = typeof(StringAlignment);
+        _sizeUnitBox.EnumType = typeof(GraphicsUnit);
         _sizeUnitBox.SetItems(new object[] { GraphicsUnit.Point, GraphicsUnit.World, GraphicsUnit.Pixel, GraphicsUnit.Millimeter, GraphicsUnit.Inch, GraphicsUnit.Document });
-        _renderingHintBox.DrawBorder = typeof(TextRenderingHint);
-        _trimmingBox.DrawBorder = typeof(StringTrimming);
-        _hotkeyDisplayBox.DrawBorder = typeof(HotkeyDisplay);
-        ScaleUnits();
+        _renderingHintBox.EnumType = typeof(TextRenderingHint);
+        _trimmingBox.EnumType = typeof(StringTrimming);
+        _hotkeyDisplayBox.EnumType = typeof(HotkeyDisplay);
+        PopulateWidthUnits();
         // Cleared only after all lists are built, so user selections from here on are written into
         // the appearance.
-        singleSelection = false;
+        _updating = false;
     }
 
     // Set UnitUI Control
@@ -103,7 +103,7 @@ internal sealed class TextAppearanceDialog : AppearanceEditorBase
 
         // The table, the sample panel and the button panel are registered once the form is loaded,
         // after the base class has finished its own Load work.
-        SetSizeableAffinity(_table, _samplePanel, _buttonPanel);
+        LayoutTwoColumns(_table, _samplePanel, _buttonPanel);
     }
 
     /// <summary>
@@ -125,12 +125,12 @@ internal sealed class TextAppearanceDialog : AppearanceEditorBase
             // live edits.
             if (parent != null)
                 parent.TextAppearance = _textAppearance;
-            return SetServiceProvider(provider);
+            return ShowDialog(provider);
         }
         finally
         {
             // The finally block always gives the parent back its original appearance, even when
-            // SetServiceProvider throws. Applying the result is left to the caller after
+            // ShowDialog throws. Applying the result is left to the caller after
             // ReleaseAppearance.
             if (parent != null)
                 parent.TextAppearance = appearance;
@@ -153,14 +153,14 @@ internal sealed class TextAppearanceDialog : AppearanceEditorBase
     /// <summary>
     /// Rebuilds the padding lists for the current size unit.
     /// </summary>
-    protected override void ScaleUnits()
+    protected override void PopulateWidthUnits()
     {
         // The padding step is 5 for Point, Pixel and Display, and for any unit not listed,
         // including World. Document uses 25, Inch 0.05 and Millimeter 1. The step is divided by
-        // _uiScale; for example, Millimeter with _uiScale 2 gives 0.5, so the list offers 0.5, 1 …
+        // DefaultScale; for example, Millimeter with DefaultScale 2 gives 0.5, so the list offers 0.5, 1 …
         // 4.
         double unit = 5;
-        switch (_sizeUnit)
+        switch (DefaultUnit)
         {
             case GraphicsUnit.Document:
                 unit = 25;
@@ -176,7 +176,7 @@ internal sealed class TextAppearanceDialog : AppearanceEditorBase
             case GraphicsUnit.Point:
                 break;
         }
-        unit = unit / _uiScale;
+        unit = unit / DefaultScale;
         SetUnit(_leftPaddingBox, unit);
         SetUnit(_topPaddingBox, unit);
         SetUnit(_rightPaddingBox, unit);
@@ -186,7 +186,7 @@ internal sealed class TextAppearanceDialog : AppearanceEditorBase
     /// <summary>
     /// Updates the UI properties with the values from the current TextAppearance.
     /// </summary>
-    protected override void LoadControls()
+    protected override void LoadFromStroke()
     {
         // Visible
         this._fillVisibleBox.BooleanValue = _textAppearance.FillVisibleIsSet ? (bool?)_textAppearance.FillVisible : null;
@@ -202,7 +202,7 @@ internal sealed class TextAppearanceDialog : AppearanceEditorBase
         }
         else
             _colorButton.UseColor = false;
-        _opacityControl.SetValue(((FillParent)_textAppearance).Opacity);
+        _opacityControl.SetOpacity(((FillParent)_textAppearance).Opacity);
 
         // FaceName
         if (_textAppearance.FaceNameIsSet)
@@ -223,23 +223,23 @@ internal sealed class TextAppearanceDialog : AppearanceEditorBase
             // unit box shows Point and is disabled.
             _sizeUnitLabel.Enabled = true;
             _sizeUnitBox.Enabled = true;
-            _sizeUnitBox.HighlightBackground = this._textAppearance.SizeUnit;
+            _sizeUnitBox.EnumValue = this._textAppearance.SizeUnit;
         }
         else
         {
             _sizeBox.SelectedIndex = 0;
             _sizeUnitLabel.Enabled = false;
             _sizeUnitBox.Enabled = false;
-            _sizeUnitBox.HighlightBackground = GraphicsUnit.Point;
+            _sizeUnitBox.EnumValue = GraphicsUnit.Point;
         }
 
         // Alignment
         if (_textAppearance.HorizontalAlignmentIsSet)
-            _horizontalAlignmentBox.HighlightBackground = this._textAppearance.HorizontalAlignment;
+            _horizontalAlignmentBox.EnumValue = this._textAppearance.HorizontalAlignment;
         else
             _horizontalAlignmentBox.SelectedIndex = 0;
         if (_textAppearance.VerticalAlignmentIsSet)
-            _verticalAlignmentBox.HighlightBackground = this._textAppearance.VerticalAlignment;
+            _verticalAlignmentBox.EnumValue = this._textAppearance.VerticalAlignment;
         else
             _verticalAlignmentBox.SelectedIndex = 0;
 
@@ -257,11 +257,11 @@ internal sealed class TextAppearanceDialog : AppearanceEditorBase
 
         // Etc
         if (_textAppearance.RenderingHintIsSet)
-            _renderingHintBox.HighlightBackground = this._textAppearance.RenderingHint;
+            _renderingHintBox.EnumValue = this._textAppearance.RenderingHint;
         else
             _renderingHintBox.SelectedIndex = 0;
         if (_textAppearance.TrimmingIsSet)
-            _trimmingBox.HighlightBackground = this._textAppearance.Trimming;
+            _trimmingBox.EnumValue = this._textAppearance.Trimming;
         else
             _trimmingBox.SelectedIndex = 0;
         _clipToBoundsBox.BooleanValue = _textAppearance.ClipToBoundsIsSet ? (bool?)_textAppearance.ClipToBounds : null;
@@ -272,7 +272,7 @@ internal sealed class TextAppearanceDialog : AppearanceEditorBase
         _rightToLeftBox.BooleanValue = _textAppearance.RightToLeftIsSet ? (bool?)_textAppearance.RightToLeft : null;
         _allowGlyphOverhangBox.BooleanValue = _textAppearance.AllowGlyphOverhangIsSet ? (bool?)_textAppearance.AllowGlyphOverhang : null;
         if (_textAppearance.HotkeyDisplayIsSet)
-            _hotkeyDisplayBox.HighlightBackground = this._textAppearance.HotkeyDisplay;
+            _hotkeyDisplayBox.EnumValue = this._textAppearance.HotkeyDisplay;
         else
             _hotkeyDisplayBox.SelectedIndex = 0;
 
@@ -296,9 +296,9 @@ internal sealed class TextAppearanceDialog : AppearanceEditorBase
     /// <summary>
     /// Updates the form control properties with the values from the current TextAppearance.
     /// </summary>
-    protected override void RefreshOpacity()
+    protected override void ClearInputErrors()
     {
-        _opacityControl.UpdateControlProperties();
+        _opacityControl.UpdateDisplay();
     }
 
     #region Control Events
@@ -306,10 +306,10 @@ internal sealed class TextAppearanceDialog : AppearanceEditorBase
     // Reset
     void form_ResetClicked(object sender, EventArgs e)
     {
-        // Reset clears every property back to unset, and PerformUpdate then reloads the controls
+        // Reset clears every property back to unset, and RefreshControls then reloads the controls
         // from the cleared appearance.
         _textAppearance.Reset();
-        PerformUpdate();
+        RefreshControls();
     }
 
     // Form Paint
@@ -359,7 +359,7 @@ internal sealed class TextAppearanceDialog : AppearanceEditorBase
         if (fillIsSet && (solidFill != null))
             solidFill.Opacity = opacity;
 
-        PerformUpdate();
+        RefreshControls();
     }
 
     // Fill
@@ -376,7 +376,7 @@ internal sealed class TextAppearanceDialog : AppearanceEditorBase
                 // The fill is replaced only on OK. Live changes made in the editor only refresh
                 // the preview, through form_ValueChanged.
                 this._textAppearance.Fill = form.GetDesignerHost();
-                PerformUpdate();
+                RefreshControls();
             }
         }
     }
@@ -384,21 +384,21 @@ internal sealed class TextAppearanceDialog : AppearanceEditorBase
     // Opacity
     void _opacityControl_ValueChanged(object sender, EventArgs e)
     {
-        _textAppearance.Opacity = _opacityControl.GetValue();
-        PerformUpdate();
+        _textAppearance.Opacity = _opacityControl.GetOpacity();
+        RefreshControls();
     }
 
     // FaceName
     void _faceNameBox_SelectedIndexChanged(object sender, EventArgs e)
     {
-        if (singleSelection)
+        if (_updating)
             return;
         string newFaceName = _faceNameBox.Text;
         if (String.IsNullOrEmpty(newFaceName) || (newFaceName == Belvefen.Drawing.Design.Strings.DefaultString))
             _textAppearance.ResetFaceName();
         else
             _textAppearance.FaceName = newFaceName;
-        PerformUpdate();
+        RefreshControls();
     }
 
     // FaceNameBox DrawItem.
@@ -435,7 +435,7 @@ internal sealed class TextAppearanceDialog : AppearanceEditorBase
     // Size
     void _sizeBox_Validating(object sender, CancelEventArgs e)
     {
-        if (singleSelection)
+        if (_updating)
             return;
         string newSize = _sizeBox.Text;
         if (String.IsNullOrEmpty(newSize) || (newSize == Belvefen.Drawing.Design.Strings.DefaultString))
@@ -450,98 +450,98 @@ internal sealed class TextAppearanceDialog : AppearanceEditorBase
                 _textAppearance.Size = (float)newValue;
             }
         }
-        PerformUpdate();
+        RefreshControls();
     }
 
     // HorizontalAlignmentBox
     void _horizontalAlignmentBox_SelectedIndexChanged(object sender, EventArgs e)
     {
-        if (singleSelection)
+        if (_updating)
             return;
         // A null value from the box means the default entry, so the property is reset rather than
         // set.
-        object value = _horizontalAlignmentBox.HighlightBackground;
+        object value = _horizontalAlignmentBox.EnumValue;
         if (value == null)
             _textAppearance.ResetHorizontalAlignment();
         else
             _textAppearance.HorizontalAlignment = (StringAlignment)value;
-        PerformUpdate();
+        RefreshControls();
     }
 
     // VerticalAlignmentBox
     void _verticalAlignmentBox_SelectedIndexChanged(object sender, EventArgs e)
     {
-        if (singleSelection)
+        if (_updating)
             return;
-        object value = _verticalAlignmentBox.HighlightBackground;
+        object value = _verticalAlignmentBox.EnumValue;
         if (value == null)
             _textAppearance.ResetVerticalAlignment();
         else
             _textAppearance.VerticalAlignment = (StringAlignment)value;
-        PerformUpdate();
+        RefreshControls();
     }
 
     // Bold
     private void _boldBox_CheckedChanged(object sender, EventArgs e)
     {
-        if (singleSelection)
+        if (_updating)
             return;
         _textAppearance.Bold = _boldBox.Checked;
-        PerformUpdate();
+        RefreshControls();
     }
 
     // Italic
     private void _italicBox_CheckedChanged(object sender, EventArgs e)
     {
-        if (singleSelection)
+        if (_updating)
             return;
         _textAppearance.Italic = _italicBox.Checked;
-        PerformUpdate();
+        RefreshControls();
     }
 
     // Underline
     private void _underlineBox_CheckedChanged(object sender, EventArgs e)
     {
-        if (singleSelection)
+        if (_updating)
             return;
 
         _textAppearance.Underline = _underlineBox.Checked;
-        PerformUpdate();
+        RefreshControls();
     }
 
     // Strikeout
     private void _strikeoutBox_CheckedChanged(object sender, EventArgs e)
     {
-        if (singleSelection)
+        if (_updating)
             return;
 
         _textAppearance.Strikeout = _strikeoutBox.Checked;
-        PerformUpdate();
+        RefreshControls();
     }
 
     // LeftPaddingBox
     void _leftPaddingBox_Validating(object sender, CancelEventArgs e)
     {
-         // The Validating handlers do not check singleSelection. Only the SelectedIndexChanged
+         // The Validating handlers do not check _updating. Only the SelectedIndexChanged
          // wrappers do, so focus leaving a padding box always writes its value.
          if (_leftPaddingBox.Text == Belvefen.Drawing.Design.Strings.DefaultString)
             _textAppearance.ResetLeftPadding();
         else
         {
             float value;
-            // Invalid or negative text returns before PerformUpdate. The padding keeps its
+            // Invalid or negative text returns before RefreshControls. The padding keeps its
             // previous value and the typed text stays in the box.
             if (!Validate(_leftPaddingBox, out value))
                 return;
             _textAppearance.LeftPadding = value;
         }
-        PerformUpdate();
+        RefreshControls();
     }
 
     // LeftPaddingBox
     void _leftPaddingBox_SelectedIndexChanged(object sender, EventArgs e)
     {
-        if (singleSelection)
+        if (_updating)
             return;
         _leftPaddingBox_Validating(sender, new CancelEventArgs());
     }
@@ -558,13 +558,13 @@ internal sealed class TextAppearanceDialog : AppearanceEditorBase
                 return;
             _textAppearance.TopPadding = value;
         }
-        PerformUpdate();
+        RefreshControls();
     }
 
     // TopPaddingBox
     void _topPaddingBox_SelectedIndexChanged(object sender, EventArgs e)
     {
-        if (singleSelection)
+        if (_updating)
             return;
         _topPaddingBox_Validating(sender, new CancelEventArgs());
     }
@@ -581,13 +581,13 @@ internal sealed class TextAppearanceDialog : AppearanceEditorBase
                 return;
             _textAppearance.RightPadding = value;
         }
-        PerformUpdate();
+        RefreshControls();
     }
 
     // RightPaddingBox
     void _rightPaddingBox_SelectedIndexChanged(object sender, EventArgs e)
     {
-        if (singleSelection)
+        if (_updating)
             return;
         _rightPaddingBox_Validating(sender, new CancelEventArgs());
     }
@@ -604,13 +604,13 @@ internal sealed class TextAppearanceDialog : AppearanceEditorBase
                 return;
             _textAppearance.BottomPadding = value;
         }
-        PerformUpdate();
+        RefreshControls();
     }
 
     // BottomPaddingBox
     void _bottomPaddingBox_SelectedIndexChanged(object sender, EventArgs e)
     {
-        if (singleSelection)
+        if (_updating)
             return;
         _bottomPaddingBox_Validating(sender, new CancelEventArgs());
     }
@@ -637,52 +637,52 @@ internal sealed class TextAppearanceDialog : AppearanceEditorBase
     // RenderingHintBox
     void _renderingHintBox_SelectedIndexChanged(object sender, EventArgs e)
     {
-        if (singleSelection)
+        if (_updating)
             return;
-        object value = _renderingHintBox.HighlightBackground;
+        object value = _renderingHintBox.EnumValue;
         if (value == null)
             _textAppearance.ResetRenderingHint();
         else
             _textAppearance.RenderingHint = (TextRenderingHint)value;
-        PerformUpdate();
+        RefreshControls();
     }
 
     // SizeUnitBox
     void _sizeUnitBox_SelectedIndexChanged(object sender, EventArgs e)
     {
-        if (singleSelection)
+        if (_updating)
             return;
-        object value = _sizeUnitBox.HighlightBackground;
+        object value = _sizeUnitBox.EnumValue;
         // SizeUnit has no reset here; a null selection leaves the unit unchanged.
         if (value != null)
             _textAppearance.SizeUnit = (GraphicsUnit)value;
-        PerformUpdate();
+        RefreshControls();
     }
 
     // TrimmingBox
     void _trimmingBox_SelectedIndexChanged(object sender, EventArgs e)
     {
-        if (singleSelection)
+        if (_updating)
             return;
-        object value = _trimmingBox.HighlightBackground;
+        object value = _trimmingBox.EnumValue;
         if (value == null)
             _textAppearance.ResetTrimming();
         else
             _textAppearance.Trimming = (StringTrimming)value;
-        PerformUpdate();
+        RefreshControls();
     }
 
     // HotkeyDisplayBox
     private void _hotkeyDisplayBox_SelectedIndexChanged(object sender, EventArgs e)
     {
-        if (singleSelection)
+        if (_updating)
             return;
-        object hsValue = _hotkeyDisplayBox.HighlightBackground;
+        object hsValue = _hotkeyDisplayBox.EnumValue;
         if (hsValue == null)
             _textAppearance.ResetHotkeyDisplay();
         else
             _textAppearance.HotkeyDisplay = (HotkeyDisplay)hsValue;
-        PerformUpdate();
+        RefreshControls();
     }
 
     // BoolBox Samples
@@ -690,7 +690,7 @@ internal sealed class TextAppearanceDialog : AppearanceEditorBase
     {
         // This guard covers both the constructor phase and the time after ReleaseAppearance has
         // set the field to null.
-        if (singleSelection || _textAppearance == null)
+        if (_updating || _textAppearance == null)
             return;
 
         object value;
@@ -738,14 +738,14 @@ internal sealed class TextAppearanceDialog : AppearanceEditorBase
         else
             _textAppearance.AllowGlyphOverhang = (bool)value;
 
-        // This handler calls UpdateEnabled rather than PerformUpdate, so it refreshes only the
+        // This handler calls UpdateEnabled rather than RefreshControls, so it refreshes only the
         // preview and the Reset button.
         UpdateEnabled();
     }
 
     void _pseudoBool_SelectedIndexChanged(object sender, EventArgs e)
     {
-        if (singleSelection || _textAppearance == null)
+        if (_updating || _textAppearance == null)
             return;
 
         object value;
@@ -776,7 +776,7 @@ internal sealed class TextAppearanceDialog : AppearanceEditorBase
             {
                 // The stroke is replaced only on OK, as with the fill.
                 _textAppearance.Stroke = form.TakeStroke();
-                PerformUpdate();
+                RefreshControls();
             }
         }
     }
@@ -1021,10 +1021,10 @@ internal sealed class TextAppearanceDialog : AppearanceEditorBase
         this._opacityControl.Location = new Point(174, 49);
         this._opacityControl.Margin = new Padding(1);
         this._opacityControl.Name = "_opacityControl";
-        this._opacityControl.SetValue(1f);
+        this._opacityControl.SetOpacity(1f);
         this._opacityControl.Size = new Size(214, 24);
         this._opacityControl.TabIndex = 7;
-        this._opacityControl.ValueChanged += new EventHandler(this._opacityControl_ValueChanged);
+        this._opacityControl.OpacityChanged += new EventHandler(this._opacityControl_ValueChanged);
         // 
         // _colorLabel
         // 
@@ -1391,7 +1391,7 @@ internal sealed class TextAppearanceDialog : AppearanceEditorBase
         this._sizeUnitBox.Location = new Point(297, 123);
         this._sizeUnitBox.Margin = new Padding(1);
         this._sizeUnitBox.Name = "_sizeUnitBox";
-        this._sizeUnitBox.SamplePadding = false;
+        this._sizeUnitBox.IncludeEmptyValue = false;
         this._sizeUnitBox.Size = new Size(121, 21);
         this._sizeUnitBox.TabIndex = 17;
         this._toolTip.SetToolTip(this._sizeUnitBox, "Select the unit used to specify Size");

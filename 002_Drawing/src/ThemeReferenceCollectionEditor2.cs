@@ -89,8 +89,8 @@ internal sealed class ThemeReferenceCollectionEditor2 : ItemListForm
     }
 
     // Properties that must be customized
-    protected override string ItemName {
-        get { return "ThemeReference"; }
+    protected override string ItemName() {
+        return "ThemeReference";
     }
 
     // methods that must be customized

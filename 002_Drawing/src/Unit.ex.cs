@@ -14,7 +14,7 @@ abstract class Adorner : ElementHitTestBase
  /// <summary>
  /// True when either resize flag is set.
  /// </summary>
- public bool GetElement()
+ public bool IsResizable()
  {
   return (this.flags & (AdornerKind.ResizeWidth | AdornerKind.ResizeHeight)) != 0;
  }
@@ -23,7 +23,7 @@ abstract class Adorner : ElementHitTestBase
  {
   return (this.flags & AdornerKind.Move) != 0;
  }
- public override void Offset(int x, int y)
+ public override void Resize(int x, int y)
  {
   bounds.Offset(x, y);
  }

@@ -14,7 +14,7 @@ private static string FormatImageData(Theme source){string text="ImageData: ";if
 /// Each call adds another Paint handler, so calling it twice on one control paints the thumbnail
 /// twice per repaint.
 /// </summary>
-protected override void Dispose(bool disposing){if(disposing){this.components?.Dispose();this.thumbnail?.Dispose();this.thumbnail=null;}base.Dispose(disposing);}public ThemeReference NotifyHost(){return themeReference;}public void SetThemeReference(ThemeReference reference){themeReference=reference;this.nameLabel.Text=themeReference.Key;theme=ThemeManager.FindOrCreate(themeReference);this.stylesLabel.Text=FormatStyles(theme);this.imageDataLabel.Text=FormatImageData(theme);this.sampleControl.BackColor=Color.LightGray;this.sampleControl.Paint+=new PaintEventHandler(this.OnSamplePaint);}
+protected override void Dispose(bool disposing){if(disposing){this.components?.Dispose();this.thumbnail?.Dispose();this.thumbnail=null;}base.Dispose(disposing);}public ThemeReference GetThemeReference(){return themeReference;}public void SetThemeReference(ThemeReference reference){themeReference=reference;this.nameLabel.Text=themeReference.Key;theme=ThemeManager.FindOrCreate(themeReference);this.stylesLabel.Text=FormatStyles(theme);this.imageDataLabel.Text=FormatImageData(theme);this.sampleControl.BackColor=Color.LightGray;this.sampleControl.Paint+=new PaintEventHandler(this.OnSamplePaint);}
 /// <summary>
 /// The thumbnail is cached and rebuilt only when the canvas size changes, one pixel smaller than
 /// the canvas each way. The theme is drawn scaled into the bitmap with a 3-pixel inset. For a 54x54

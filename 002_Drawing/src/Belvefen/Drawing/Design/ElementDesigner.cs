@@ -34,7 +34,7 @@ namespace Belvefen.Drawing.Design
 		/// <summary>
 		/// Default constructor.
 		/// </summary>
-		protected ElementDesigner()
+		public ElementDesigner()
 		{
 			elementEnabled = true;
 			elementVisible = true;

@@ -241,13 +241,13 @@ namespace Belvefen.Drawing.Design
                 // afterwards.
                 newItems.AddRange(group.Elements);
 				ISelectionService selSvc = SelectionService;
-				GetElement();
+				Ungroup();
 				selSvc.SetSelectedComponents(newItems, SelectionTypes.Replace);
 				dT.Commit();
 			}
 		}
 
-		internal new void GetElement()
+		internal void Ungroup()
 		{
 			// Pending transformation is baked into the children first, so they keep their rendered
 			// geometry once the group is gone.

@@ -328,11 +328,11 @@ namespace Belvefen.Drawing.Design
 			// to run.
 			switch (LicenseValidator.ValidateProductKey(LicenseValidator.GetVgNetKey()))
 			{
-				case LicenseState.Expired:
+				case LicenseState.ExpiredKey:
 					SetDesignSurface(null);
                     elements = null;
 					return;
-				case LicenseState.Valid:
+				case LicenseState.ValidKey:
 					break;
 				default:
 					SetDesignSurface(null);
@@ -506,7 +506,7 @@ namespace Belvefen.Drawing.Design
 			SelectRootComponent();
 			documentSaveWatcher?.Attach();
             Display.Updating += OnDisplayUpdating;
-			PictureClipboard.Reset("");
+			PictureClipboard.LoadImporters("");
 			TraceMessage("RootDesigner: LoadComplete end");
 		}
 
@@ -1793,7 +1793,7 @@ namespace Belvefen.Drawing.Design
 					}
 					else
 					{
-						(host.GetDesigner(element) as ElementDesigner)?.RestoreEnabled();
+						(host.GetDesigner(element) as ElementDesigner)?.ResetEnabled();
 					}
 				}
 				if (value)
@@ -1831,7 +1831,7 @@ namespace Belvefen.Drawing.Design
 					}
 					else
 					{
-						(host.GetDesigner(element) as ElementDesigner)?.RestoreVisible();
+						(host.GetDesigner(element) as ElementDesigner)?.ResetVisible();
 					}
 				}
 				if (value)
@@ -1950,7 +1950,7 @@ namespace Belvefen.Drawing.Design
             Group group = e.Component as Group;
             if (group != null)
             {
-                (GetDesignerHost().GetDesigner(group) as GroupDesigner)?.UnregisterGroup();
+                (GetDesignerHost().GetDesigner(group) as GroupDesigner)?.DestroyElements();
             }
         }
 
@@ -2096,9 +2096,9 @@ namespace Belvefen.Drawing.Design
 		internal void UpdateCustomCommand(CustomCommand command)
 		{
 			ControlID id = command.ControlID;
-			// Every ControlID up to ZoomSelect, and ActiveGroup, is always enabled. This relies on
+			// Every ControlID up to ZoomLevel, and ActiveGroup, is always enabled. This relies on
 			// the order of the ControlID values.
-			if (id <= ControlID.ZoomSelect || id == ControlID.ActiveGroup)
+			if (id <= ControlID.ZoomLevel || id == ControlID.ActiveGroup)
 			{
 				command.Enabled = true;
 				return;
@@ -2173,10 +2173,10 @@ namespace Belvefen.Drawing.Design
 				case ControlID.ZoomOut:
 					GetDesignSurface().Zoom /= 1.25;
 					return;
-				case ControlID.ZoomActualSize:
+				case ControlID.CenterSelection:
 					GetDesignSurface().CenterOnSelection();
 					return;
-				case ControlID.ZoomSelect:
+				case ControlID.ZoomLevel:
 					if (commandName == ToolbarUtility.ZoomToFit)
 					{
 						GetDesignSurface().ZoomTo(Picture.RectangleDeviceToElement((FRectangle)Picture.PixelBounds));
@@ -2297,8 +2297,8 @@ namespace Belvefen.Drawing.Design
 
 		internal void PasteFromClipboard()
 		{
-			// The result of HasSelection is treated as the target Composite.
-			ChildCollection children = ((Composite)GetDesignSurface().HasSelection()).Elements;
+			// The shadow picture is the target Composite.
+			ChildCollection children = ((Composite)GetDesignSurface().GetShadowPicture()).Elements;
 			if (children.Count > 0)
 			{
 				return;
@@ -2326,7 +2326,7 @@ namespace Belvefen.Drawing.Design
 					GetClipboardRectangles().Add(picture.ClipRectangle);
 				}
 			}
-			Picture.CopyAppearanceTo((Composite)GetDesignSurface().HasSelection());
+			Picture.CopyAppearanceTo((Composite)GetDesignSurface().GetShadowPicture());
 		}
 
 		private void EditStatus(MenuCommand command)
@@ -2422,7 +2422,7 @@ namespace Belvefen.Drawing.Design
 						if (id == StandardCommands.Paste)
 						{
 							IDataObject dataObject = Clipboard.GetDataObject();
-							command.Enabled = (dataObject != null && dataObject.GetDataPresent("Belvefen.Drawing.Binary") || PictureClipboard.ContainsPicture());
+							command.Enabled = (dataObject != null && dataObject.GetDataPresent("Belvefen.Drawing.Binary") || PictureClipboard.HasClipboardImporter());
 						}
 					}
 				}
@@ -2623,7 +2623,7 @@ namespace Belvefen.Drawing.Design
 						Vector location = frectangle.Location;
 						// Moves the pasted block so its top-left corner lands on the grid-snapped
 						// last mouse position. A zero offset skips the move.
-						Vector v = GetGridSettings().Snap(ToChildPoint((Vector)GetLastMousePosition())) - location;
+						Vector v = GetGridSettings().SnapToGrid(ToChildPoint((Vector)GetLastMousePosition())) - location;
 						if (!v.IsEmpty)
 						{
 							IDesignerHost host = GetDesignerHost();
@@ -2658,7 +2658,7 @@ namespace Belvefen.Drawing.Design
 			Picture picture = null;
 			try
 			{
-				picture = PictureClipboard.GetPicture(e);
+				picture = PictureClipboard.TryImportDrop(e);
 			}
 			catch (Exception ex)
 			{
@@ -2772,12 +2772,12 @@ namespace Belvefen.Drawing.Design
 			DuplicatesIn = null;
 			ImageDataObjectsIn = null;
 			StylesIn = null;
-			if (PictureClipboard.ContainsPicture())
+			if (PictureClipboard.HasClipboardImporter())
 			{
 				Picture picture = null;
 				try
 				{
-					picture = PictureClipboard.GetPicture();
+					picture = PictureClipboard.ImportFromClipboard();
 				}
 				catch (Exception ex)
 				{
@@ -2952,7 +2952,7 @@ namespace Belvefen.Drawing.Design
 				while (enumerator.MoveNext())
 				{
 					Element element = enumerator.CurrentElement();
-					if ((ElementDesigner.GetAdornerKinds(element) & AdornerKind.Move) != 0)
+					if ((ElementDesigner.GetEditCapabilities(element) & AdornerKind.Move) != 0)
 					{
 						if (!ElementTool.MoveElement(element, v, picture, this, host))
 						{
@@ -3030,7 +3030,7 @@ namespace Belvefen.Drawing.Design
 				while (enumerator.MoveNext())
 				{
 					Element element = enumerator.CurrentElement();
-					AdornerKind adornerKinds = ElementDesigner.GetAdornerKinds(element);
+					AdornerKind adornerKinds = ElementDesigner.GetEditCapabilities(element);
 					// An element is resized only on axes its adorners allow. A zero component
 					// skips the check for that axis.
 					if ((v.X == 0f || (adornerKinds & AdornerKind.ResizeWidth) != 0) && (v.Y == 0f || (adornerKinds & AdornerKind.ResizeHeight) != 0))
@@ -3050,7 +3050,7 @@ namespace Belvefen.Drawing.Design
 							else
 							{
 								// Bounds are set through the element's designer when it has one.
-								elementDesigner.SetBounds(relativeBounds);
+								elementDesigner.SetRelativeBounds_(relativeBounds);
 							}
 							flag = true;
 						}

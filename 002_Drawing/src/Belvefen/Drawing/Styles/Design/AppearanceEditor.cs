@@ -142,8 +142,8 @@ namespace Belvefen.Drawing.Styles.Design
         Appearance appearance = value as Appearance;
         if (context.Instance is ICollection)
           appearance = AppearanceEditor.GetCommonAppearance(context);
-        rootDesigner?.GetDesignerState().saM7b();
-        rootDesigner?.GetDesignSurface().j();
+        rootDesigner?.GetDesignerState().OnDeactivate();
+        rootDesigner?.GetDesignSurface().Suspend();
         DialogResult result;
         object obj = this.ShowAppearanceDialog(provider, appearance, out result);
         // Any result other than OK, such as Cancel, keeps the original value.
@@ -153,7 +153,7 @@ namespace Belvefen.Drawing.Styles.Design
       {
         this.SetContext((ITypeDescriptorContext) null);
         // The closing call runs in finally, so it happens even if the dialog throws.
-        rootDesigner?.GetDesignSurface().k();
+        rootDesigner?.GetDesignSurface().Resume();
       }
     }
   }

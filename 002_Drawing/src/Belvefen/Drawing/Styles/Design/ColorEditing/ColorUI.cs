@@ -269,7 +269,7 @@ namespace Belvefen.Drawing.Styles.Design.ColorEditing
       ColorUI.GetSystemColors().CopyTo((Array) items2, 0);
       this.systemList.Items.AddRange(items2);
       this.palette = new global::ColorPalette(this, ColorUI.GetCustomColors());
-      this.palette.a(new EventHandler(this.OnPaletteColorChanged));
+      this.palette.AddSelectionChanged(new EventHandler(this.OnPaletteColorChanged));
       this.customPage.Controls.Add((Control) this.palette);
       this.systemPage.Controls.Add((Control) this.systemList);
       this.systemPage.Controls.Add((Control) this.systemNotSetButton);
@@ -286,9 +286,9 @@ namespace Belvefen.Drawing.Styles.Design.ColorEditing
       // bottom edge.
       radioButton.Size = new Size(368, 64 /*0x40*/);
       radioButton.Location = new Point(16, 16);
-      radioButton.c = false;
+      radioButton.IsChecked = false;
       global::ChoiceRadioButton button = radioButton;
-      button.a(new EventHandler(this.OnNotSetChanged));
+      button.AddCheckedChanged(new EventHandler(this.OnNotSetChanged));
       return button;
     }
 
@@ -302,9 +302,9 @@ namespace Belvefen.Drawing.Styles.Design.ColorEditing
       set
       {
         this.colorSelected = value;
-        this.systemNotSetButton.c = !this.colorSelected;
-        this.webNotSetButton.c = !this.colorSelected;
-        this.palette.a(value);
+        this.systemNotSetButton.IsChecked = !this.colorSelected;
+        this.webNotSetButton.IsChecked = !this.colorSelected;
+        this.palette.SetPaletteOpen(value);
       }
     }
 
@@ -329,7 +329,7 @@ namespace Belvefen.Drawing.Styles.Design.ColorEditing
         this.allowNotSet = value;
         this.systemNotSetButton.Visible = value;
         this.webNotSetButton.Visible = value;
-        this.palette.b(value);
+        this.palette.SetDefaultVisible(value);
         if (value)
           return;
         this.ColorSelected = true;
@@ -382,9 +382,9 @@ namespace Belvefen.Drawing.Styles.Design.ColorEditing
       global::ChoiceRadioButton radioButton = (global::ChoiceRadioButton) sender;
       // Ignores notifications where the button already agrees with the current state, which also
       // stops the ColorSelected setter from re-entering this handler.
-      if (radioButton.c == !this.ColorSelected)
+      if (radioButton.IsChecked == !this.ColorSelected)
         return;
-      this.ColorSelected = !radioButton.c;
+      this.ColorSelected = !radioButton.IsChecked;
       if (this.ColorSelected)
       {
         // Choosing a colour again takes the web selection when the web tab is showing, and
@@ -469,8 +469,8 @@ namespace Belvefen.Drawing.Styles.Design.ColorEditing
     {
       // The palette reports its own selected state, so the field is set directly without calling
       // the ColorSelected setter.
-      this.selectedColor = ColorUI.ToKnownColor(this.palette.d());
-      this.colorSelected = this.palette.b();
+      this.selectedColor = ColorUI.ToKnownColor(this.palette.GetSelectedColor());
+      this.colorSelected = this.palette.IsPaletteOpen();
       this.OnSelectedColorChanged();
     }
 
@@ -555,20 +555,20 @@ namespace Belvefen.Drawing.Styles.Design.ColorEditing
       {
         if (this.SelectInList(ColorUI.GetWebColors(), this.webList, this.webPage) || this.SelectInList(ColorUI.GetSystemColors(), this.systemList, this.systemPage))
           return;
-        this.palette.a(this.selectedColor);
+        this.palette.SetSelectedColor(this.selectedColor);
         this.tabControl.SelectedTab = this.customPage;
       }
       else if (this.tabControl.SelectedTab == this.systemPage)
       {
         if (this.SelectInList(ColorUI.GetSystemColors(), this.systemList, this.systemPage) || this.SelectInList(ColorUI.GetWebColors(), this.webList, this.webPage))
           return;
-        this.palette.a(this.selectedColor);
+        this.palette.SetSelectedColor(this.selectedColor);
         this.tabControl.SelectedTab = this.customPage;
       }
       else
       {
-        this.palette.a(this.selectedColor);
-        if (this.palette.b(this.selectedColor) || this.SelectInList(ColorUI.GetWebColors(), this.webList, this.webPage) || this.SelectInList(ColorUI.GetSystemColors(), this.systemList, this.systemPage))
+        this.palette.SetSelectedColor(this.selectedColor);
+        if (this.palette.HasColor(this.selectedColor) || this.SelectInList(ColorUI.GetWebColors(), this.webList, this.webPage) || this.SelectInList(ColorUI.GetSystemColors(), this.systemList, this.systemPage))
           return;
       }
     }

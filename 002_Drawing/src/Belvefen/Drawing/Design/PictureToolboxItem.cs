@@ -1,0 +1,62 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Runtime.Serialization;
+
+namespace Belvefen.Drawing.Design
+{
+	/// <summary>
+	/// Toolbox item for a Picture class. The root designer adds one, linked to the document, for
+	/// the Picture it designs, so the picture can be dropped on a Canvas or into another Picture.
+	/// The private constructor is the deserialization path required by [Serializable].
+	/// </summary>
+	[Serializable]
+	public sealed class PictureToolboxItem : ElementToolboxItem
+	{
+		private PictureToolboxItem(SerializationInfo info, StreamingContext context)
+			: base(info, context)
+		{
+		}
+
+		/// <summary>
+		/// Builds an item from a type name alone, for a class that may not be built yet. Lock()
+		/// freezes the properties, so they are all assigned before it.
+		/// </summary>
+		public PictureToolboxItem(string className)
+		{
+			TypeName = className;
+			DisplayName = RootDesigner.GetShortTypeName(className);
+			Bitmap = LoadToolboxBitmap();
+			Lock();
+		}
+
+		/// <summary>
+		/// Builds an item for a Picture type, as the toolbox does from Picture's ToolboxItem
+		/// attribute.
+		/// </summary>
+		public PictureToolboxItem(Type type)
+			: base(type, type == null ? "" : type.Name)
+		{
+		}
+
+		/// <summary>
+		/// Like the element bitmaps, the icon is the embedded resource "Belvefen.Drawing.Picture.bmp"
+		/// of this assembly; without it the toolbox shows its default icon.
+		/// </summary>
+		private static Bitmap LoadToolboxBitmap()
+		{
+			using (Stream stream = typeof(PictureToolboxItem).Assembly.GetManifestResourceStream("Belvefen.Drawing.Picture.bmp"))
+			{
+				if (stream == null)
+				{
+					return null;
+				}
+				// A copy, because a Bitmap read from a stream needs the stream for its lifetime.
+				using (Bitmap bitmap = new Bitmap(stream))
+				{
+					return new Bitmap(bitmap);
+				}
+			}
+		}
+	}
+}
