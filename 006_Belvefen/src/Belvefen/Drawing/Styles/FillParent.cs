@@ -177,12 +177,21 @@ namespace Belvefen.Drawing.Styles
 		}
 
 		/// <summary>
-		/// Gets the opacity of the fill; 1 when no fill is set.
+		/// Gets or sets the opacity of the fill; 1 when no fill is set. Setting it without a fill
+		/// sets a new <see cref="SolidFill"/> whose color stays unset.
 		/// </summary>
 		[Browsable(false)]
+		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 		public float Opacity
 		{
 			get { return this.fill == null ? 1f : this.fill.Opacity; }
+			set
+			{
+				if (this.fill != null)
+					this.fill.Opacity = value;
+				else
+					this.Fill = new SolidFill(value);
+			}
 		}
 
 		/// <summary>
