@@ -1334,7 +1334,11 @@ internal
 	void
 	Refresh()
 {
-	Unbind(); }
+	Unbind();
+	// The Picture's full redraw does not re-render the children, so the element is redrawn
+	// here and looks its style up again.
+	if( styleName.Length != 0 && base.GetElement() != null )
+		base.GetElement().NotifyChange( ChangeKind.FillAppearance ); }
 
 protected internal
 	override

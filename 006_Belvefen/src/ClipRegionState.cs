@@ -21,6 +21,7 @@ internal sealed class ClipRegionState : LinkedNode
 	private static SafeNativeHandle scrollRegion;
 	[System.ThreadStatic]
 	private static int[] myByteBuffer;
+	private static bool noWindowScroll;
 
 	private Rectangle m_clipBounds;
 	private GraphicsPath m_path;
@@ -219,7 +220,14 @@ internal sealed class ClipRegionState : LinkedNode
 		}
 		else
 		{
-			m_clip.Union(m_path);
+			// Added scan by scan: libgdiplus clips to a path region with the fill rule of the last
+			// path drawn, so overlapping rectangles of an alternate rule would cancel each other.
+			using (Region pathRegion = new Region(m_path))
+			using (Matrix identity = new Matrix())
+			{
+				foreach (RectangleF scan in pathRegion.GetRegionScans(identity))
+					m_clip.Union(scan);
+			}
 		}
 		ResetClipRectangles();
 	}
@@ -649,6 +657,20 @@ internal sealed class ClipRegionState : LinkedNode
 		}
 	}
 
+	/// <summary>
+	/// The window scroll uses Windows' region calls; where they are missing (Mono on X11) the
+	/// scrolled bitmap is painted whole instead.
+	/// </summary>
+	private static bool WindowScrollAvailable()
+	{
+		if (scrollRegion == null && !noWindowScroll)
+		{
+			try { scrollRegion = Native.CreateRectRgn(0, 0, 0, 0); }
+			catch (Exception e) when (e is DllNotFoundException || e is EntryPointNotFoundException) { noWindowScroll = true; }
+		}
+		return !noWindowScroll;
+	}
+
 	[SecuritySafeCritical]
 	public bool PaintTo(DrawContext dc, Control control, bool resetOperation)
 	{
@@ -662,7 +684,7 @@ internal sealed class ClipRegionState : LinkedNode
 			if (m_noScroll)
 			{
 				Canvas c = control as Canvas;
-				if (resetOperation || c == null || m_overlay != null)
+				if (resetOperation || c == null || m_overlay != null || !WindowScrollAvailable())
 				{
 					Flush();
 				}

@@ -57,6 +57,22 @@ internal sealed class DIBSection : IDisposable
 	}
 
 	/// <summary>
+	/// Whether the GDI calls behind a DIB section exist here (not under Mono on X11).
+	/// </summary>
+	public static bool IsAvailable()
+	{
+		try
+		{
+			new DIBSection(new Size(1, 1)).Dispose();
+			return true;
+		}
+		catch (Exception e) when (e is DllNotFoundException || e is EntryPointNotFoundException)
+		{
+			return false;
+		}
+	}
+
+	/// <summary>
 	/// The memory device context that holds the bitmap; a Graphics made from it draws into the
 	/// bitmap.
 	/// </summary>

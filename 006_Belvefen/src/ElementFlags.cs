@@ -244,6 +244,8 @@ internal partial struct ElementFlags:IFormattable
 		case (ChangeKind)1:
 			// Kind 1 sets its bits directly, bypassing suppression, and always reports a change.
 			bits|=(ElementFlagBits)196656u;
+			// A nested Picture's parent redraws it as a child.
+			followUp=(ChangeKind)3;
 			changed=true;
 			break;
 		case (ChangeKind)2:

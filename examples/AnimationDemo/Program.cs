@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Reflection;
 using System.Windows.Forms;
 using Animation.UILibrary;
 using Belvefen.Drawing;
@@ -11,6 +12,10 @@ static class Program
     [STAThread]
     static void Main()
     {
+        // The [Editor] and [TypeConverter] strings name Belvefen.Drawing.Design with its version and key;
+        // as Visual Studio does, the host hands them the built design-time assembly.
+        AppDomain.CurrentDomain.AssemblyResolve += (sender, e) =>
+            new AssemblyName(e.Name).Name == "Belvefen.Drawing.Design" ? typeof(Belvefen.Drawing.Design.RootDesigner).Assembly : null;
         Application.EnableVisualStyles();
 
         var form = new Form { Text = "Animation.UILibrary", Width = 1000, Height = 640 };
@@ -37,8 +42,8 @@ static class Program
         foreach (var picture in new Picture[] { ledBar, meter, morpher, movingBox, movingFocus, pipeFlow,
             progressBar, rotatingGradient, scalingPicture, transparentAlarm })
         {
-            var canvas = new Canvas { Picture = picture, Size = new Size(150, 150), BorderStyle = BorderStyle.FixedSingle };
-            canvas.PictureMouseDown += (sender, e) => grid.SelectedObject = e.Element;
+            var canvas = new Canvas { Picture = picture, Size = new Size(150, 150), BorderStyle = BorderStyle.FixedSingle, AutoSizePicture = true };
+            canvas.PictureMouseDown += (sender, e) => grid.SelectedObject = e.AffectedElements[0];
             panel.Controls.Add(canvas);
         }
 

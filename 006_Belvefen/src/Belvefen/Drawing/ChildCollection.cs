@@ -38,6 +38,12 @@ namespace Belvefen.Drawing {
             for (int num = 0; num < this.Count; num++)
             {
                 Element element = (GetObjectAt(num) as Element);
+                // An element whose type had no handler was read as null; the Deserializer lists it.
+                if (element == null && GetObjectAt(num) == null)
+                {
+                    RemoveAt(num--);
+                    continue;
+                }
                 if (element == null)
                     throw new InvalidOperationException("Object restored is not an Element.");
                 if (element.Parent != owner)

@@ -36,11 +36,13 @@ namespace Belvefen.Drawing
 		}
 
 		/// <summary>
-		/// Records the element the event is being delivered to.
+		/// Called with each element the event is delivered to, innermost first; only the first is
+		/// kept, so the element under the mouse is still known when the event reaches the control.
 		/// </summary>
 		internal void SetAffectedElement(Element value)
 		{
-			element = value;
+			if (element == null)
+				element = value;
 		}
 
 		/// <summary>
@@ -76,8 +78,8 @@ namespace Belvefen.Drawing
 		}
 
 		/// <summary>
-		/// Gets the element the event is currently delivered to, or null when it is delivered to
-		/// the control.
+		/// Gets the innermost element under the mouse (or holding the capture), or null when none
+		/// was hit.
 		/// </summary>
 		public Element Element
 		{

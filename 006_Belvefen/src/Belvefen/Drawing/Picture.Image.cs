@@ -337,6 +337,10 @@ namespace Belvefen.Drawing
 
             this.imageDataName = value;
             SystemImage = null;
+            // With no image held the setter above does nothing, so the old binding is dropped and
+            // the element redrawn here.
+            DisposeImageData();
+            NotifyChange(ChangeKind.Appearance);
          }
       }
 

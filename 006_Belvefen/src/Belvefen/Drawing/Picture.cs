@@ -1735,7 +1735,8 @@ namespace Belvefen.Drawing
 						if (input.Handled)
 							break;
 					}
-					if (lastElementClicked && !input.Handled)
+					// Hover needs no preceding press; it reaches the surface like the elements.
+					if ((lastElementClicked || mouseEvent == ElementMouseEvent.Hover) && !input.Handled)
 					{
 						surface = this.Control as IDisplaySurface;
 						if (surface != null)

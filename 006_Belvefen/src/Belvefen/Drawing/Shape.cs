@@ -841,6 +841,9 @@ namespace Belvefen.Drawing
 			else
 			{
 				FRectangle ballro = (FRectangle)path.GetBounds();
+				// One device pixel on every side, as the edge gets 2.5, for antialiasing and rounding:
+				// libgdiplus shades the pixel left of and above a fill and measures curves loosely.
+				ballro.Inflate(1f, 1f);
 				return CoordMath.RectangleToClipBounds(ballro);
 			}
 		}

@@ -198,7 +198,8 @@ namespace Belvefen.Drawing
 
         #region Static member variables
 
-        private static readonly bool s_trueTransparent = System.Windows.Forms.OSFeature.Feature.IsPresent(System.Windows.Forms.OSFeature.LayeredWindows);
+        // Mono reports layered windows on X11, but the Win32 calls that show one are not there.
+        private static readonly bool s_trueTransparent = System.Windows.Forms.OSFeature.Feature.IsPresent(System.Windows.Forms.OSFeature.LayeredWindows) && DIBSection.IsAvailable();
         private static readonly Size ms_minimumSize = new Size(1, 1);
 
         #endregion
@@ -303,6 +304,16 @@ namespace Belvefen.Drawing
         #endregion
 
         #region Construction/Destruction
+
+        /// <summary>
+        /// A new form is translucent, with the default picture padding.
+        /// </summary>
+        public TranslucentForm()
+        {
+            m_translucent = true;
+            m_picturePadding = DefaultPicturePadding;
+            m_idleMouseMoveEventHandler = new EventHandler(OnIdleMouseMove);
+        }
 
         /// <summary>
         /// Drops any pending idle subscriptions before disposing. Otherwise Application.Idle, a
@@ -678,7 +689,7 @@ namespace Belvefen.Drawing
         {
             get
             {
-                if (m_formBoundsPending)
+                if (m_formBoundsPending && Translucent && TranslucencyAvailable)
                     return m_formBounds.Size;
                 return base.ClientSize;
             }

@@ -133,11 +133,20 @@ namespace Belvefen.Serialization
 			Reader reader = new Reader(input);
 			reader.SetTraceMode(traceMode);
 
-			if (reader.ReadUniqueString() != FileIdentifier)
+			byte serializerVersion, definitionVersion, diagnostic;
+			try
+			{
+				if (reader.ReadUniqueString() != FileIdentifier)
+					return null;
+				serializerVersion = reader.ReadByte();
+				definitionVersion = reader.ReadByte();
+				diagnostic = reader.ReadByte();
+			}
+			catch (Exception e) when (e is IOException || e is FormatException)
+			{
+				// Too short for the header, or no string where the identifier stands.
 				return null;
-			byte serializerVersion = reader.ReadByte();
-			byte definitionVersion = reader.ReadByte();
-			byte diagnostic = reader.ReadByte();
+			}
 			if (serializerVersion != 2 || definitionVersion > 4 || diagnostic > 1)
 			{
 				if (traceMode == SerializationTraceMode.On)

@@ -57,6 +57,7 @@ namespace Belvefen.Serialization
 		internal void SetType(Type type)
 		{
 			this.type = type;
+			this.handler = null;
 			if (type == null)
 			{
 				assemblyName = null;
@@ -72,6 +73,7 @@ namespace Belvefen.Serialization
 		internal void SetSimpleTypeName(string assemblyName, string typeName)
 		{
 			this.type = null;
+			this.handler = null;
 			this.assemblyName = assemblyName;
 			this.typeName = typeName;
 		}

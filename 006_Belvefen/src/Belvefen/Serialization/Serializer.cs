@@ -251,10 +251,13 @@ namespace Belvefen.Serialization
 			if (missingHandlers == null)
 				missingHandlers = MissingHandlerCollection.Empty;
 
-			// With nothing to repair, the output stream gets no bytes at all; the path overload
-			// still copies that empty temp file over the original.
+			// With nothing to repair, the output gets the input unchanged, so the path overload
+			// leaves the file as it was.
 			if (missingFiles.Count == 0 && missingHandlers.Count == 0)
+			{
+				input.CopyTo(output);
 				return;
+			}
 
 			if (TraceMode == SerializationTraceMode.On)
 			{
@@ -275,7 +278,17 @@ namespace Belvefen.Serialization
 				// same arrays.
 				ApplyRepairs(fileCache, missingHandlers, missingFiles);
 
-				WriteFile(fileCache, output);
+				// The data bytes keep the input's markers, so the output states the input's mode.
+				SerializationDiagnosticMode mode = diagnosticMode;
+				diagnosticMode = fileCache.cache.DiagnosticMode;
+				try
+				{
+					WriteFile(fileCache, output);
+				}
+				finally
+				{
+					diagnosticMode = mode;
+				}
 			}
 		}
 

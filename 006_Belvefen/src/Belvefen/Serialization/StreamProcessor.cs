@@ -77,8 +77,7 @@ namespace Belvefen.Serialization
 
 		internal ISerializationHandler FindHandlerForType(Type type)
 		{
-			// A handler found on an earlier lookup can remain in args, so a later lookup that no
-			// subscriber answers may return that stale handler.
+			// Setting the type clears the handler of the previous lookup.
 			args.SetType(type);
 			OnFindSerializationHandler(args);
 			return args.SerializationHandler;

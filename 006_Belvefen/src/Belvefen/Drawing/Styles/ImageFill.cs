@@ -364,6 +364,9 @@ namespace Belvefen.Drawing.Styles
 
 		bool IImageDataReference.Changed()
 		{
+			// The image data holds a new image.
+			if (this.imageDataRef != null)
+				this.imageRef = this.imageDataRef.SystemImage;
 			DataChanged();
 			return true;
 		}
@@ -379,7 +382,7 @@ namespace Belvefen.Drawing.Styles
 		{
 			Image image = this.imageRef;
 			if (this.imageRef == null) image = defaultImage;
-			if (_opacity == 1f) return image;
+			if (image == null || _opacity == 1f) return image;
 
 			if (this.sizedImageRef == null)
 			{
@@ -705,6 +708,9 @@ namespace Belvefen.Drawing.Styles
 		/// </summary>
 		private Brush Brush(FRectangle rectangle, DrawContext context)
 		{
+			// With no image (the default image resource missing) the fill paints nothing.
+			if (GetBaseImage() == null)
+				return new SolidBrush(Color.Transparent);
 			TextureBrush result = new TextureBrush(GetBaseImage());
 			if (WrapModeIsSet)
 				result.WrapMode = _wrapMode;
