@@ -60,10 +60,14 @@ internal static class DesignerEventBinder
             }
 
             //keep current events up-to-date
-            evServ.ActiveDesignerChanged += new ActiveDesignerEventHandler(OnActiveDesignerChanged);
+            if (evServ != null)
+            {
+                evServ.ActiveDesignerChanged += new ActiveDesignerEventHandler(OnActiveDesignerChanged);
+            }
         }
 
-        if (ideEvents == null)
+        // A host other than Visual Studio (a DesignSurface) offers no DTE.
+        if (ideEvents == null && designer.GetDteService() != null)
         {
             ideEvents = designer.GetDteService().Events.DTEEvents;
             ((EnvDTE._dispDTEEvents_Event)ideEvents).OnBeginShutdown += new EnvDTE._dispDTEEvents_OnBeginShutdownEventHandler(OnIDEShutdown);

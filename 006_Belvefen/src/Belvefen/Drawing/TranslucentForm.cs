@@ -180,6 +180,20 @@ namespace Belvefen.Drawing
             }
         }
 
+        /// <summary>
+        /// A translucent form is a layered window; ApplyTranslucency's UpdateStyles reads this again.
+        /// </summary>
+        protected override CreateParams CreateParams
+        {
+            get
+            {
+                CreateParams cp = base.CreateParams;
+                if (Translucent && TranslucencyAvailable)
+                    cp.ExStyle |= 0x00080000; // WS_EX_LAYERED
+                return cp;
+            }
+        }
+
         #endregion
 
         #region Operations

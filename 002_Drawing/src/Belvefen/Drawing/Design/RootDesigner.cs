@@ -596,7 +596,8 @@ namespace Belvefen.Drawing.Design
 		protected override void Dispose(bool disposing)
 		{
 			ThreadHelper.ThrowIfNotOnUIThread("Dispose");
-			if (disposing && !IsDisposing())
+			// A designer refused by the licence check was never initialized and hooked nothing.
+			if (disposing && !IsDisposing() && GetDesignerHost() != null)
 			{
 				PictureToolboxItem2.AddAllPicturesToToolbox(Picture, GetToolboxService());
                 // Only the last designer alive hides the command bar and clears the shared toolbox
