@@ -192,8 +192,8 @@ internal sealed class AntiAliasCanvas : UserControl
 
 	/// <summary>
 	/// Tests elements from last to first, the reverse of paint order, so the topmost element wins.
-	/// Child is set only when the primary handle of the hit is Move; for any other hit it stays
-	/// null while the hit kind is still returned.
+	/// Child is set only when the primary handle of the hit is Move or Resize; for any other hit it
+	/// stays null while the hit kind is still returned.
 	/// </summary>
 	public ElementKind HitTest(Point point, out ItemRendererBase child)
 	{
@@ -207,7 +207,9 @@ internal sealed class AntiAliasCanvas : UserControl
 				var hitTest = actor.HitTest(point);
 				if (hitTest != ElementKind.PrimaryZero)
 				{
-					if (hitTest.GetPrimary() == HandleKind.Move)
+					// A handle hit has the Resize kind (its cursor state tells which handle), as
+					// the PointHandle of the path gradient samples gives; it is dragged too.
+					if (hitTest.GetPrimary() == HandleKind.Move || hitTest.GetPrimary() == HandleKind.Resize)
 					{
 						child = actor;
 					}

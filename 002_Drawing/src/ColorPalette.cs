@@ -407,7 +407,17 @@ sealed class ColorPalette : Control
             dialog.Color = _selectedColor;
             // The dialog moves Win32 focus, so the handle is saved here and restored in the
             // finally block.
-            var hFocusHWnd = NativeFocus.GetFocus();
+            System.IntPtr hFocusHWnd;
+            try
+            {
+                hFocusHWnd = NativeFocus.GetFocus();
+            }
+            catch (TypeLoadException)
+            {
+                // No Win32 GetFocus (Mono on Linux raises EntryPointNotFoundException): there is
+                // no handle to save, and none is restored.
+                hFocusHWnd = System.IntPtr.Zero;
+            }
             try
             {
                 if (dialog.ShowDialog() != DialogResult.Cancel)

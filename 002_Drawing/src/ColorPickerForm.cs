@@ -94,13 +94,15 @@ internal sealed class ColorPickerForm : Form {
 	/// <param name="control">The <see cref="Control"/> below which the form is shown.</param>
 	/// <param name="owner">The <see cref="DesignerFormBase"/> which gets the focus back.</param>
 	public void ShowAt(Control control, DesignerFormBase owner) {
+		// Started first: Start sizes the color UI, and ColorUI_Resize moves Left by the growth,
+		// which would push a form already placed off to the left of the control.
+		this.colorUI.Start();
 		// The position is converted through the parent because Left and Bottom are in the parent's
 		// client coordinates, which puts the form just under the control's bottom edge.
 		this.Location = control.Parent.PointToScreen(new Point(control.Left, control.Bottom));
 		// Cancel is the default result, so any hide that does not pass through OnColorSelected
 		// counts as a cancel.
 		this.DialogResult = DialogResult.Cancel;
-		this.colorUI.Start();
 		// The owner is kept so OnDeactivate can give it the focus back; it is replaced on each
 		// call.
 		this.owner = owner;

@@ -283,8 +283,14 @@ internal sealed class FillEditorForm : DesignerFormBase {
 		Int32 deltaWidth = pathGradient.X - form.X;
 
 		Size size = this.pathGradientFillControl.MeasureContentSize();
+		// A page whose content is larger than that measure, such as a two-colour linear gradient
+		// with its bounds rows, widens the size too, so no page clips its controls.
+		foreach (TabPage page in this.tabControl.TabPages) {
+			Size content = page.Controls[0].PreferredSize;
+			size = new Size(Math.Max(size.Width, content.Width), Math.Max(size.Height, content.Height));
+		}
 
-		// The tab control is sized to the path gradient content plus the header and 5 pixels, so
+		// The tab control is sized to that content plus the header and 5 pixels, so
 		// every page has room for it.
 		Int32 tabHeight = deltaHeight + size.Height + 5;
 		Int32 sampleHeight = Math.Max(this.samplePanel.Height, this.samplePanel.MinimumSize.Height);

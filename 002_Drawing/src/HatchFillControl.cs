@@ -31,7 +31,8 @@ internal sealed class HatchFillControl : StyleEditorControl
 	{
 		this.InitializeComponent();
 		this._hatchStyleBox.EnumType = typeof(HatchStyle);
-		this._hatchStyleBox.RemoveItems(new object[] { HatchStyle.Cross, HatchStyle.Cross, HatchStyle.Horizontal });
+		// EnumType already lists each value once, so the aliases Min, LargeGrid and Max need no
+		// removing; removing 4, 4 and 0 here took Cross and Horizontal out of the list.
 		this._fill = new HatchFill();
 	}
 

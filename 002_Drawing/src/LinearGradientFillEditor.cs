@@ -162,9 +162,9 @@ internal sealed class LinearGradientFillEditor : GradientFillControl {
             this.table.SuspendLayout();
 
             if (this.fill.AngleIsSet || this.fill.DefinedByPoints) {
-                // The trackbar takes the whole part only, 37.5 gives 37; the text box keeps the
-                // exact value.
-                this.angleBar.Value = (int)this.fill.Angle;
+                // The trackbar takes the whole part only, 37.5 gives 37, wrapped into its 0-360
+                // range (438 gives 78, -90 gives 270); the text box keeps the exact value.
+                this.angleBar.Value = ((int)this.fill.Angle % 360 + 360) % 360;
                 this.angleBox.SelectedIndex = -1;
                 this.angleBox.Text = this.fill.Angle.ToString(CultureInfo.CurrentCulture);
                 this.angleTypeBox.Enabled = true;

@@ -29,7 +29,6 @@ internal enum ChangeKind
 	Value = Display,
 	Repaint = Display,
 	ImageData = Display,
-	Invalidate = Display,
 	/// <summary>
 	/// The element's place among its siblings changed, so it must be redrawn.
 	/// </summary>
@@ -47,6 +46,10 @@ internal enum ChangeKind
 	/// A Picture scrolled by whole pixels: its pixel bounds shift, as for a change of children.
 	/// </summary>
 	Scrolling = ChildStructure,
+	/// <summary>
+	/// A Composite's children were added, removed or regrouped: its pixel bounds are gathered again.
+	/// </summary>
+	Invalidate = ChildStructure,
 
 	/// <summary>
 	/// The element moved.

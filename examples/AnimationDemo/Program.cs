@@ -44,6 +44,8 @@ static class Program
         {
             var canvas = new Canvas { Picture = picture, Size = new Size(150, 150), BorderStyle = BorderStyle.FixedSingle, AutoSizePicture = true };
             canvas.PictureMouseDown += (sender, e) => grid.SelectedObject = e.AffectedElements[0];
+            // A press on no element shows the canvas's Picture itself (its Styles, ImageDataObjects, ...).
+            canvas.MouseDown += (sender, e) => { if (!canvas.Picture.HitTest(new Vector(e.X, e.Y), out Element hit)) grid.SelectedObject = canvas.Picture; };
             panel.Controls.Add(canvas);
         }
 

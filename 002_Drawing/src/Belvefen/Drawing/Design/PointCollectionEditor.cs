@@ -17,13 +17,13 @@ namespace Belvefen.Drawing.Design
 			if(context == null || provider == null)
 				return value;
 
+			// Without a designer host (a PropertyGrid in a program) there is no transaction and no
+			// change check: Mono's grid answers OnComponentChanging with false.
 			IDesignerHost host = (IDesignerHost)provider.GetService(typeof(IDesignerHost));
-			if(host == null)
-				return value;
 
 			// Without Commit the transaction is cancelled when disposed, so closing the dialog
 			// without OK leaves no undo entry.
-			using(DesignerTransaction t = host.CreateTransaction("Edit " + context.PropertyDescriptor.DisplayName))
+			using(DesignerTransaction t = host?.CreateTransaction("Edit " + context.PropertyDescriptor.DisplayName))
 			{
 				using(PointEditorForm editor = new PointEditorForm())
 				{
@@ -38,12 +38,12 @@ namespace Belvefen.Drawing.Design
 						{
 							// A false result means the change was refused, so the shape keeps its
 							// points.
-							if(!context.OnComponentChanging())
+							if(host != null && !context.OnComponentChanging())
 								return value;
 								
 							editor.GetPoints().CopyTo(shape.Points);
 							context.OnComponentChanged();
-							t.Commit();
+							t?.Commit();
 						}
 					}
 				}

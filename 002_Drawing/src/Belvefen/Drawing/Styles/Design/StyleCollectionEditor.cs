@@ -79,13 +79,10 @@ namespace Belvefen.Drawing.Styles.Design
 			this.DesignerHost = (IDesignerHost)context.GetService(typeof(IDesignerHost));
 			this.RootPicture = this.DesignerHost?.RootComponent as Picture;
 
-			// Without a change service the editor cannot notify the designer, so the value is
-			// returned unedited.
+			// The change service is used only by Paste, which needs the designer's root picture
+			// too; a host without one (a PropertyGrid in a program) still edits the collection.
 			if (provider != null)
 				_cs = (IComponentChangeService)provider.GetService(typeof(IComponentChangeService));
-
-			if (_cs == null)
-				return value;
 
 			StylesBackup = new Style[cs.Count];
 			for (int i = 0; i < cs.Count; i++)
@@ -131,6 +128,11 @@ namespace Belvefen.Drawing.Styles.Design
 		protected override CollectionForm CreateCollectionForm()
 		{
 			_cms = base.CreateCollectionForm();
+			// EditValue keeps the edit only for DialogResult.OK, which Mono's collection form does
+			// not give its OK button (it closes with Cancel).
+			Button okButton = _cms.AcceptButton as Button;
+			if (okButton != null)
+				okButton.DialogResult = DialogResult.OK;
 			// Without a root picture the clipboard menu and control lookup are skipped, and the
 			// plain collection form is used.
 			if (this.RootPicture == null)
@@ -246,14 +248,14 @@ namespace Belvefen.Drawing.Styles.Design
 			if (imageDataObjects != null && imageDataObjects.Count > 0)
 			{
 				PropertyDescriptor prop = TypeDescriptor.GetProperties(this.RootPicture)["ImageDataObjects"];
-				_cs.OnComponentChanging(this.RootPicture, prop);
+				_cs?.OnComponentChanging(this.RootPicture, prop);
 
 				foreach (ImageData item in imageDataObjects)
 				{
 					if (this.RootPicture.ImageDataObjects[item.Name] == null)
 						this.RootPicture.ImageDataObjects.Add(item);
 				}
-				_cs.OnComponentChanged(this.RootPicture, prop, null, null);
+				_cs?.OnComponentChanged(this.RootPicture, prop, null, null);
 			}
 
 			string newname;
