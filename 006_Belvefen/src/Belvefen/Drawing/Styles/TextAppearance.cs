@@ -2910,7 +2910,7 @@ namespace Belvefen.Drawing.Styles
 				size = DefaultSize;
 			}
 			// Get FontStyle.
-			Font result;
+			Font result = null;
 			// An empty face name falls back to DefaultFaceName.
 			string faceName = GetFaceNameOrDefault();
 			try
@@ -2964,10 +2964,10 @@ namespace Belvefen.Drawing.Styles
 				}
 				finally
 				{
-					if( family != null )
+					// Font keeps its own copy of the family on .NET, so the local family object can
+					// be disposed here; Mono's Font holds this very object, which must stay alive.
+					if( family != null && ( result == null || !ReferenceEquals( result.FontFamily, family ) ) )
 					{
-						// Font keeps its own reference to the family, so the local family object
-						// can be disposed here.
 						family.Dispose();
 					}
 				}
