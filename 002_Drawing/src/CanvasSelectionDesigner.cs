@@ -1221,6 +1221,18 @@ internal sealed class CanvasSelectionDesigner : ShapeTool
     }
 
     /// <summary>
+    /// A toolbox item chosen while selecting hands the mouse to the toolbox state, which picks the
+    /// tool that creates the item on the next press.
+    /// </summary>
+    public override void OnToolboxItemChosen(System.Drawing.Design.ToolboxItem item)
+    {
+        if (item != null)
+        {
+            this.SwitchTo(ContextMenuStateId);
+        }
+    }
+
+    /// <summary>
     /// Abandons a pending drag when the mouse capture is lost.
     /// </summary>
     public override void OnMouseCaptureLost()

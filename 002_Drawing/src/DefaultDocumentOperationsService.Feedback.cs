@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 using Rectangle = System.Drawing.Rectangle;
 using System.Drawing.Drawing2D;
@@ -168,15 +169,10 @@ internal sealed class TransformHandleAdorner: ElementHitTestBase {
   {
     Vector point1 = RotationReferenceDevice;
     // The tests run in order, so the rotation line takes priority over the shear line where the
-    // two overlap.
-    pr_path.Reset();
-    pr_path.AddLine(point1, RotationKnobDevice);
-    pr_path.Widen(raPen2);
-    if(pr_path.IsVisible(point)) return ElementKind.PrimaryThree;
-    pr_path.Reset();
-    pr_path.AddLine(point1, ReferenceKnobDevice);
-    pr_path.Widen(sa_pen2);
-    if(pr_path.IsVisible(point)) return ElementKind.PrimaryFour;
+    // two overlap. A line is hit within its outline pen's width (Mono's GraphicsPath.Widen does
+    // nothing, so the lines are not widened into paths).
+    if(IsNearLine(point, point1, RotationKnobDevice, raPen2.Width)) return ElementKind.PrimaryThree;
+    if(IsNearLine(point, point1, ReferenceKnobDevice, sa_pen2.Width)) return ElementKind.PrimaryFour;
     pr_path.Reset();
     FRectangle rect = ReferenceKnobPosition;
     pr_path.AddEllipse(rect);
@@ -186,6 +182,17 @@ internal sealed class TransformHandleAdorner: ElementHitTestBase {
     pr_path.AddEllipse(rect);
     if(pr_path.IsVisible(point)) return ElementKind.PrimaryThree;
     return ElementKind.PrimaryZero;
+  }
+
+  private static bool IsNearLine(Point point, Vector start, Vector end, float distance)
+  {
+    Vector line = end - start;
+    Vector p = new Vector(point.X, point.Y);
+    double lengthSquared = line.X * line.X + line.Y * line.Y;
+    // The point's projection onto the line, clamped to its ends.
+    double t = lengthSquared == 0 ? 0 : Math.Max(0, Math.Min(1, ((p.X - start.X) * line.X + (p.Y - start.Y) * line.Y) / lengthSquared));
+    double dx = p.X - (start.X + t * line.X), dy = p.Y - (start.Y + t * line.Y);
+    return dx * dx + dy * dy <= distance * distance;
   }
 
   public Vector GetAnchor()

@@ -898,7 +898,8 @@ internal sealed partial class DesignerView : RootDesignerViewBase
         int y = CoordMath.Round(dimension.Y);
         int cx = CoordMath.Round(dimension.Width);
         int cy = CoordMath.Round(dimension.Height);
-        this.rootDesigner.GetDteService().StatusBar.SetXYWidthHeight(x, y, cx, cy);
+        // A host other than Visual Studio (a DesignSurface) offers no DTE and no status bar.
+        this.rootDesigner.GetDteService()?.StatusBar.SetXYWidthHeight(x, y, cx, cy);
     }
 
     private void AddAdornment(ItemRendererBase adornment, DrawEventArgs e)

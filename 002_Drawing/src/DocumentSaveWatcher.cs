@@ -80,6 +80,8 @@ internal sealed class DocumentSaveWatcher: IDisposable {
     ThreadHelper.ThrowIfNotOnUIThread("GetDocument");
     IDesignerHost idh1 = serviceProvider.GetDesignerHost();//idh1 is selected designer host
     var applicationObject = GetDTE();
+    // A host other than Visual Studio (a DesignSurface) offers no DTE, so no document.
+    if(applicationObject == null) return null;
     foreach(Document document in applicationObject.Documents) {
       // Only documents of this kind are searched for the window that hosts this designer.
       if(document.Kind != "{8E7B96A8-E33D-11D0-A6D5-00C04FB67F6A}") continue;

@@ -66,7 +66,9 @@ namespace Belvefen.Drawing
 		/// </summary>
 		internal void a(int childIndex)
 		{
-			indices[AppendSlot()] = childIndex;
+			// The slot is taken first: AppendSlot can replace the array.
+			int slot = AppendSlot();
+			indices[slot] = childIndex;
 		}
 
 		internal override Array GetItemsArray()

@@ -181,7 +181,6 @@ namespace Belvefen.Drawing.Design
 			selectionFlagsDirty = true;
 			CheckLicense();
 			DesignState.InitializeStates(this);
-			instanceCount++;
 			SetDisposing(false);
 			TraceMessage("RootDesigner: constructor end");
             saveBitmapVerb = new DesignerVerb("Save Bitmap", SaveBitmap);
@@ -329,12 +328,16 @@ namespace Belvefen.Drawing.Design
 			switch (LicenseValidator.ValidateProductKey(LicenseValidator.GetVgNetKey()))
 			{
 				case LicenseState.ExpiredKey:
+					// The view made by the constructor is disposed, or it would keep the Display
+					// timer running.
+					GetDesignSurface().Dispose();
 					SetDesignSurface(null);
                     elements = null;
 					return;
 				case LicenseState.ValidKey:
 					break;
 				default:
+					GetDesignSurface().Dispose();
 					SetDesignSurface(null);
 					break;
 			}
@@ -367,6 +370,8 @@ namespace Belvefen.Drawing.Design
 				Picture.Default = PictureDefault.Empty;
 			}
             SetDesignerHost((IDesignerHost)GetService(typeof(IDesignerHost)));
+			// Counted here, past the licence check, as Dispose counts down only a designer with a host.
+			instanceCount++;
 			GetDesignerEventService().ActiveDesignerChanged += OnActiveDesignerChanged;
             SetSelectionService((ISelectionService)GetService(typeof(ISelectionService)));
 			if (GetSelectionService() != null)
@@ -1898,8 +1903,9 @@ namespace Belvefen.Drawing.Design
 
 		internal void NotifyComponentChanged(object component, string property, object oldValue, object newValue)
 		{
-			PropertyDescriptorCollection properties = TypeDescriptor.GetProperties(component);
-			componentChangeSvc.OnComponentChanged(component, properties[property], oldValue, newValue);
+			// As NotifyComponentChanging: no property name means no member.
+			PropertyDescriptor member = property != null ? TypeDescriptor.GetProperties(component)[property] : null;
+			componentChangeSvc.OnComponentChanged(component, member, oldValue, newValue);
 		}
 
 		internal void NotifyComponentModified(object component, string property)
@@ -2553,7 +2559,8 @@ namespace Belvefen.Drawing.Design
 				}
 				else
 				{
-					foreach (Element element in GetSelectedElements())
+					// A copy: each destroyed element leaves the selection, which refills the cached list.
+					foreach (Element element in new List<Element>(GetSelectedElements()))
 					{
 						GetDesignerHost().DestroyComponent(element);
 					}
