@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.ComponentModel;
 using System.ComponentModel.Design;
-using System.ComponentModel.Design.Serialization;
 using System.Drawing;
 using System.Drawing.Design;
 using System.IO;
@@ -29,110 +28,15 @@ using Path = System.IO.Path;
 [Collection("Toolbar")]
 public class DesignerCommandTests
 {
-	static DesignerCommandTests()
+	static DesignerCommandTests() => DesignerTestHost.ResolveDesignAssembly();
+
+	// The shared harness (DesignerHost.cs) under the Visual Studio stand-in.
+	sealed class Host : DesignerTestHost
 	{
-		AppDomain.CurrentDomain.AssemblyResolve += (sender, e) =>
-			new AssemblyName(e.Name).Name == "Belvefen.Drawing.Design" ? typeof(RootDesigner).Assembly : null;
-	}
-
-	sealed class Host : IDisposable
-	{
-		public readonly ShellStandIn Shell = new ShellStandIn();
-		public readonly DesignSurfaceManager Manager;
-		public readonly DesignSurface Surface;
-		public readonly RootDesigner Designer;
-		public readonly Picture Picture;
-		public readonly Toolbox Toolbox = new Toolbox();
-		public readonly Messages UI = new Messages();
-		public readonly Form Form;
-		readonly ServiceContainer services;
-
-		public Host()
-		{
-			Shell.RegisterPackage(typeof(ToolbarPackage));
-			Manager = new DesignSurfaceManager(Shell);
-			services = new ServiceContainer(Manager);
-			services.AddService(typeof(IToolboxService), Toolbox);
-			services.AddService(typeof(IMenuCommandService), new MenuCommandService(services));
-			services.AddService(typeof(INameCreationService), new Names());
-			services.AddService(typeof(IUIService), UI);
-			// What Visual Studio's loader offers for copy and paste.
-			services.AddService(typeof(ComponentSerializationService), new CodeDomComponentSerializationService(services));
-			services.AddService(typeof(ITypeResolutionService), new Types());
-			Surface = new DesignSurface(services);
-			var loader = new Loader();
-			Surface.BeginLoad(loader);
-			Designer = loader.Designer;
-			Picture = Designer.Picture;
-			Manager.ActiveDesignSurface = Surface;
-			Form = new Form { StartPosition = FormStartPosition.Manual, Location = new Point(0, 0), Width = 640, Height = 480 };
-			View.Dock = DockStyle.Fill;
-			Form.Controls.Add(View);
-			Form.Show();
-			// As in Visual Studio, the display's timer runs on this one UI thread (other tests may
-			// have started it on theirs).
-			Display.Animated = false;
-			Display.Animated = true;
-			Pump(200);
-		}
-
-		public IDesignerHost DesignerHost => (IDesignerHost)Surface.GetService(typeof(IDesignerHost));
-		public ISelectionService Selection => (ISelectionService)Surface.GetService(typeof(ISelectionService));
-		public IMenuCommandService Menu => (IMenuCommandService)Surface.GetService(typeof(IMenuCommandService));
-		internal DesignerView View => Designer.GetDesignSurface();
+		public Host() : base(new Point(0, 0), topMost: false, shell: new ShellStandIn()) { }
 
 		// The toolbar package's own menu command service, loaded through the shell stand-in.
 		public OleMenuCommandServiceOf Toolbar => new OleMenuCommandServiceOf((System.IServiceProvider)Shell.LoadedPackages.Single());
-
-		public T Add<T>(FRectangle bounds, string name = null) where T : Element, new()
-		{
-			var element = (T)(name == null ? DesignerHost.CreateComponent(typeof(T)) : DesignerHost.CreateComponent(typeof(T), name));
-			element.Bounds = bounds;
-			return element;
-		}
-
-		public void Paint()
-		{
-			View.InvalidateView();
-			View.Invalidate();
-			Pump(300);
-		}
-
-		public void Select(params object[] components) => Selection.SetSelectedComponents(components, SelectionTypes.Replace);
-
-		public static void Pump(int ms)
-		{
-			for (DateTime end = DateTime.Now.AddMilliseconds(ms); DateTime.Now < end; System.Threading.Thread.Sleep(5))
-				Application.DoEvents();
-		}
-
-		public void Dispose()
-		{
-			Form.Controls.Remove(View);
-			Form.Dispose();
-			Surface.Dispose();
-			services.Dispose();
-			Shell.Dispose();
-		}
-
-		sealed class Loader : DesignerLoader
-		{
-			public RootDesigner Designer;
-
-			public override void BeginLoad(IDesignerLoaderHost host)
-			{
-				var e = Assert.Throws<InvalidOperationException>(() => host.CreateComponent(typeof(Picture)));
-				Assert.Equal("The keycode is invalid.", e.Message);
-				Designer = (RootDesigner)host.GetDesigner(host.RootComponent);
-				typeof(RootDesigner).GetField("designerView", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Designer, new DesignerView(Designer));
-				Designer.Initialize(host.RootComponent);
-				host.EndLoad(typeof(Picture).FullName, true, null);
-			}
-
-			public override void Dispose()
-			{
-			}
-		}
 	}
 
 	// Visual Studio's side of the toolbar: IOleCommandTarget on the package's menu command service.
@@ -176,97 +80,9 @@ public class DesignerCommandTests
 		}
 	}
 
-	sealed class Messages : IUIService
-	{
-		public readonly System.Collections.Generic.List<string> Shown = new System.Collections.Generic.List<string>();
-		public IDictionary Styles { get; } = new Hashtable();
-		public bool CanShowComponentEditor(object component) => false;
-		public IWin32Window GetDialogOwnerWindow() => null;
-		public void SetUIDirty() { }
-		public bool ShowComponentEditor(object component, IWin32Window parent) => false;
-		public Func<Form, DialogResult> OnDialog = form => DialogResult.Cancel;
-		public DialogResult ShowDialog(Form form) { Shown.Add(form.GetType().Name); return OnDialog(form); }
-		public void ShowError(string message) => Shown.Add(message);
-		public void ShowError(Exception ex) => Shown.Add(ex.ToString());
-		public void ShowError(Exception ex, string message) => Shown.Add(message + ex);
-		public void ShowMessage(string message) => Shown.Add(message);
-		public void ShowMessage(string message, string caption) => Shown.Add(message);
-		public DialogResult ShowMessage(string message, string caption, MessageBoxButtons buttons) { Shown.Add(message); return DialogResult.Cancel; }
-		public bool ShowToolWindow(Guid toolWindow) => false;
-	}
-
-	// The project's references: a type name is looked up in the loaded assemblies.
-	sealed class Types : ITypeResolutionService
-	{
-		public Assembly GetAssembly(AssemblyName name) => GetAssembly(name, false);
-		public Assembly GetAssembly(AssemblyName name, bool throwOnError) => AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(a => a.GetName().Name == name.Name);
-		public string GetPathOfAssembly(AssemblyName name) => GetAssembly(name)?.Location;
-		public Type GetType(string name) => GetType(name, false, false);
-		public Type GetType(string name, bool throwOnError) => GetType(name, throwOnError, false);
-		public Type GetType(string name, bool throwOnError, bool ignoreCase) =>
-			Type.GetType(name, false, ignoreCase) ?? AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name.Split(',')[0], false, ignoreCase)).FirstOrDefault(t => t != null);
-		public void ReferenceAssembly(AssemblyName name) { }
-	}
-
-	sealed class Names : INameCreationService
-	{
-		int count;
-		public string CreateName(IContainer container, Type dataType) => dataType.Name + ++count;
-		public bool IsValidName(string name) => !string.IsNullOrEmpty(name);
-		public void ValidateName(string name) { }
-	}
-
-	// The toolbox window: a dragged item travels in a DataObject under its own format.
-	sealed class Toolbox : IToolboxService
-	{
-		public const string Format = "CF_TOOLBOXITEM";
-		readonly ArrayList items = new ArrayList();
-		ToolboxItem selected;
-
-		public CategoryNameCollection CategoryNames => new CategoryNameCollection(new[] { "Drawing" });
-		public string SelectedCategory { get; set; }
-		public void AddCreator(ToolboxItemCreatorCallback creator, string format) { }
-		public void AddCreator(ToolboxItemCreatorCallback creator, string format, IDesignerHost host) { }
-		public void AddLinkedToolboxItem(ToolboxItem toolboxItem, IDesignerHost host) => items.Add(toolboxItem);
-		public void AddLinkedToolboxItem(ToolboxItem toolboxItem, string category, IDesignerHost host) => items.Add(toolboxItem);
-		public void AddToolboxItem(ToolboxItem toolboxItem) => items.Add(toolboxItem);
-		public void AddToolboxItem(ToolboxItem toolboxItem, string category) => items.Add(toolboxItem);
-		public ToolboxItem DeserializeToolboxItem(object serializedObject) => DeserializeToolboxItem(serializedObject, null);
-		public ToolboxItem DeserializeToolboxItem(object serializedObject, IDesignerHost host) =>
-			serializedObject as ToolboxItem ?? (serializedObject as IDataObject)?.GetData(Format) as ToolboxItem;
-		public ToolboxItem GetSelectedToolboxItem() => selected;
-		public ToolboxItem GetSelectedToolboxItem(IDesignerHost host) => selected;
-		public ToolboxItemCollection GetToolboxItems() => new ToolboxItemCollection((ToolboxItem[])items.ToArray(typeof(ToolboxItem)));
-		public ToolboxItemCollection GetToolboxItems(IDesignerHost host) => GetToolboxItems();
-		public ToolboxItemCollection GetToolboxItems(string category) => GetToolboxItems();
-		public ToolboxItemCollection GetToolboxItems(string category, IDesignerHost host) => GetToolboxItems();
-		public bool IsSupported(object serializedObject, IDesignerHost host) => true;
-		public bool IsSupported(object serializedObject, ICollection filterAttributes) => true;
-		public bool IsToolboxItem(object serializedObject) => DeserializeToolboxItem(serializedObject) != null;
-		public bool IsToolboxItem(object serializedObject, IDesignerHost host) => DeserializeToolboxItem(serializedObject) != null;
-		public void Refresh() { }
-		public void RemoveCreator(string format) { }
-		public void RemoveCreator(string format, IDesignerHost host) { }
-		public void RemoveToolboxItem(ToolboxItem toolboxItem) => items.Remove(toolboxItem);
-		public void RemoveToolboxItem(ToolboxItem toolboxItem, string category) => items.Remove(toolboxItem);
-		public void SelectedToolboxItemUsed() => selected = null;
-		public object SerializeToolboxItem(ToolboxItem toolboxItem) => new DataObject(Format, toolboxItem);
-		public bool SetCursor() => false;
-		public void SetSelectedToolboxItem(ToolboxItem toolboxItem) => selected = toolboxItem;
-
-		public ToolboxItem this[string name] => items.Cast<ToolboxItem>().FirstOrDefault(i => i.DisplayName == name);
-	}
-
-	// As in Visual Studio, the designer runs on the shell's one UI thread.
 	static void Run(Action<Host> test)
 	{
-		System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(ShellStandIn).TypeHandle);
-		UIThreadStandIn.Invoke(() =>
-		{
-			typeof(Microsoft.VisualStudio.Shell.ThreadHelper).GetMethod("SetUIThread", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
-			using (var host = new Host())
-				test(host);
-		});
+		DesignerTestHost.Run(() => new Host(), test);
 		// The display's timer goes back to the calling thread, where the other tests pump.
 		Display.Animated = false;
 		Display.Animated = true;
@@ -489,9 +305,6 @@ public class DesignerCommandTests
 		});
 	}
 
-	static void Mouse(Host host, string handler, MouseButtons button, Point at) =>
-		typeof(Control).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(host.View, new object[] { new MouseEventArgs(button, 1, at.X, at.Y, 0) });
-
 	// A right click selects what is under the mouse and opens the shell's context menu there; a
 	// paste chosen from that menu lands at the clicked point (snapped to the grid).
 	[Fact]
@@ -508,8 +321,8 @@ public class DesignerCommandTests
 			Vector target = host.Designer.ToDevicePoint(new Vector(170, 30));
 			var at = new Point((int)target.X, (int)target.Y);
 			host.Shell.UIShell.WhileMenuOpen = _ => Assert.True(host.Menu.GlobalInvoke(StandardCommands.Paste));
-			Mouse(host, "OnMouseDown", MouseButtons.Right, at);
-			Mouse(host, "OnMouseUp", MouseButtons.Right, at);
+			host.Down(at.X, at.Y, MouseButtons.Right);
+			host.Up(at.X, at.Y, MouseButtons.Right);
 
 			Point screen = host.View.PointToScreen(at);
 			Assert.Equal(new[] { "ShowContextMenu " + GuidList.guidObjects.ToString("B") + " 0x102 at " + screen.X + "," + screen.Y },
@@ -542,7 +355,7 @@ public class DesignerCommandTests
 	{
 		Run(host =>
 		{
-			Drop(host, (IDataObject)host.Toolbox.SerializeToolboxItem(host.Toolbox["Ellipse"]), 100, 80);
+			Drop(host, (IDataObject)host.Toolbox.SerializeToolboxItem(host.Tool("Ellipse")), 100, 80);
 			var created = Assert.IsType<Ellipse>(Assert.Single(host.Picture.Elements));
 			Assert.NotNull(created.Site);
 			Vector at = host.Designer.ToChildPoint(new Vector(100, 80));
@@ -555,7 +368,7 @@ public class DesignerCommandTests
 		Point screen = host.View.PointToScreen(new Point(x, y));
 		var e = new DragEventArgs(data, 0, screen.X, screen.Y, DragDropEffects.All, DragDropEffects.None);
 		foreach (string handler in new[] { "OnDragEnter", "OnDragOver", "OnDragDrop" })
-			typeof(Control).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(host.View, new object[] { e });
+			host.Raise(handler, e);
 	}
 
 	[Fact]
@@ -670,7 +483,7 @@ public class DesignerCommandTests
 	{
 		Run(host =>
 		{
-			IComponent[] made = host.Toolbox["Rectangle"].CreateComponents(host.DesignerHost);
+			IComponent[] made = host.Tool("Rectangle").CreateComponents(host.DesignerHost);
 			var rectangle = Assert.IsType<Rectangle>(Assert.Single(made));
 			Assert.NotNull(rectangle.Site);
 

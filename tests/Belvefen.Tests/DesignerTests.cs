@@ -1,14 +1,9 @@
 using System;
-using System.Collections;
-using System.ComponentModel;
 using System.ComponentModel.Design;
-using System.ComponentModel.Design.Serialization;
 using System.Drawing;
 using System.Drawing.Design;
-using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
-using System.Windows.Forms.Design;
 using Belvefen.Drawing;
 using Belvefen.Drawing.Design;
 using Xunit;
@@ -18,11 +13,7 @@ using Rectangle = Belvefen.Drawing.Rectangle;
 // designer refuses to load; the tests check that, then go on behind the check.
 public class DesignerTests
 {
-	static DesignerTests()
-	{
-		AppDomain.CurrentDomain.AssemblyResolve += (sender, e) =>
-			new AssemblyName(e.Name).Name == "Belvefen.Drawing.Design" ? typeof(RootDesigner).Assembly : null;
-	}
+	static DesignerTests() => DesignerTestHost.ResolveDesignAssembly();
 
 	[Fact]
 	public void WithNoKeyTheSurfaceReportsTheRefusal()
@@ -34,226 +25,25 @@ public class DesignerTests
 		}
 	}
 
-	// ---- The host: a DesignSurface under a DesignSurfaceManager (which offers IDesignerEventService),
-	// with the services Visual Studio adds. (Mono's manager, and Mono's MenuCommandService given the
-	// surface, fail when the surface is disposed, so the services live in a parent container.)
+	// ---- The host: the shared harness (DesignerHost.cs), its window kept on top where the view's
+	// pixels and the X server's mouse are read. Shapes are added with a fill, so that they paint.
 
-	sealed class Host : IDisposable
+	sealed class Host : DesignerTestHost
 	{
-		public readonly DesignSurface Surface;
-		public readonly RootDesigner Designer;
-		public readonly Picture Picture;
-		public readonly Toolbox Toolbox = new Toolbox();
-		public readonly Messages UI = new Messages();
-		public readonly Form Form;
-		readonly ServiceContainer services;
-
-		public Host()
-		{
-			services = new ServiceContainer(new DesignSurfaceManager());
-			services.AddService(typeof(IToolboxService), Toolbox);
-			services.AddService(typeof(IMenuCommandService), new MenuCommandService(services));
-			services.AddService(typeof(INameCreationService), new Names());
-			services.AddService(typeof(IUIService), UI);
-			Surface = new DesignSurface(services);
-			foreach (var theme in Themes)
-				savedThemes.Add(theme);
-			savedResetRequiresDefault = Picture.ResetRequiresDefault;
-			var loader = new Loader();
-			Surface.BeginLoad(loader);
-			Designer = loader.Designer;
-			Picture = Designer.Picture;
-			Form = new Form { StartPosition = FormStartPosition.Manual, Location = new Point(0, 520), Width = 640, Height = 480, TopMost = true };
-			View.Dock = DockStyle.Fill;
-			Form.Controls.Add(View);
-			Form.Show();
-			Pump(300);
-		}
-
-		public IDesignerHost DesignerHost => (IDesignerHost)Surface.GetService(typeof(IDesignerHost));
-		public ISelectionService Selection => (ISelectionService)Surface.GetService(typeof(ISelectionService));
-		internal DesignerView View => Designer.GetDesignSurface();
-		internal DesignState State => Designer.GetDesignerState();
+		public Host() : base(new Point(0, 520), topMost: true) { }
 
 		public T Add<T>(FRectangle bounds) where T : Element, new()
 		{
-			var element = (T)DesignerHost.CreateComponent(typeof(T));
-			element.Bounds = bounds;
+			var element = base.Add<T>(bounds);
 			if (element is Shape shape)
 				shape.Fill = new Belvefen.Drawing.Styles.SolidFill(Color.SteelBlue);
 			return element;
 		}
-
-		public ToolboxItem Tool(string name)
-		{
-			foreach (ToolboxItem item in Toolbox.GetToolboxItems("Drawing"))
-				if (item.DisplayName == name)
-					return item;
-			return null;
-		}
-
-		// Mouse input as the view's window delivers it: the control's own handlers, then the idle
-		// pass that turns the last move into IdleMouseMove.
-		void Raise(string handler, MouseEventArgs e)
-		{
-			typeof(Control).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(View, new object[] { e });
-		}
-
-		public void Down(int x, int y, MouseButtons button = MouseButtons.Left) => Raise("OnMouseDown", new MouseEventArgs(button, 1, x, y, 0));
-
-		public void Move(int x, int y, MouseButtons button = MouseButtons.Left)
-		{
-			Raise("OnMouseMove", new MouseEventArgs(button, 0, x, y, 0));
-			((IIdleListener)View).CheckMouseIdle();
-		}
-
-		public void Up(int x, int y, MouseButtons button = MouseButtons.Left) => Raise("OnMouseUp", new MouseEventArgs(button, 1, x, y, 0));
-
-		public void Drag(int x0, int y0, int x1, int y1)
-		{
-			Down(x0, y0);
-			Move((x0 + x1) / 2, (y0 + y1) / 2);
-			Move(x1, y1);
-			Up(x1, y1);
-		}
-
-		public static void Pump(int ms)
-		{
-			for (DateTime end = DateTime.Now.AddMilliseconds(ms); DateTime.Now < end; System.Threading.Thread.Sleep(5))
-				Application.DoEvents();
-		}
-
-		// What the X server shows of the view once its window has painted it.
-		public Bitmap Paint()
-		{
-			View.InvalidateView();
-			View.Invalidate();
-			Pump(300);
-			var bitmap = new Bitmap(View.Width, View.Height);
-			using (var g = Graphics.FromImage(bitmap))
-				g.CopyFromScreen(View.PointToScreen(Point.Empty), Point.Empty, View.Size);
-			return bitmap;
-		}
-
-		public void Dispose()
-		{
-			Form.Controls.Remove(View);
-			Form.Dispose();
-			Surface.Dispose();
-			services.Dispose();
-			// The designer clears the process's theme registrations and sets ResetRequiresDefault,
-			// as it does in Visual Studio's process; the other tests' pictures need them back.
-			Themes.Clear();
-			foreach (var theme in savedThemes)
-				Themes.Add(theme.Key, theme.Value);
-			Picture.ResetRequiresDefault = savedResetRequiresDefault;
-		}
-
-		static System.Collections.Generic.Dictionary<string, Theme> Themes =>
-			(System.Collections.Generic.Dictionary<string, Theme>)typeof(ThemeManager).GetField("themes", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-		readonly System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, Theme>> savedThemes = new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, Theme>>();
-		readonly bool savedResetRequiresDefault;
-
-		// Loads the root Picture. The root designer refuses without a key; behind the check it is
-		// given the view its constructor makes when the key is valid, and initialized again.
-		sealed class Loader : DesignerLoader
-		{
-			public RootDesigner Designer;
-
-			public override void BeginLoad(IDesignerLoaderHost host)
-			{
-				var e = Assert.Throws<InvalidOperationException>(() => host.CreateComponent(typeof(Picture)));
-				Assert.Equal("The keycode is invalid.", e.Message);
-				Designer = (RootDesigner)host.GetDesigner(host.RootComponent);
-				typeof(RootDesigner).GetField("designerView", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Designer, new DesignerView(Designer));
-				Designer.Initialize(host.RootComponent);
-				host.EndLoad(typeof(Picture).FullName, true, null);
-			}
-
-			public override void Dispose()
-			{
-			}
-		}
-	}
-
-	// What the designer shows the user through the host's IUIService (instead of a modal box).
-	sealed class Messages : IUIService
-	{
-		public readonly System.Collections.Generic.List<string> Shown = new System.Collections.Generic.List<string>();
-		public IDictionary Styles { get; } = new Hashtable();
-		public bool CanShowComponentEditor(object component) => false;
-		public IWin32Window GetDialogOwnerWindow() => null;
-		public void SetUIDirty() { }
-		public bool ShowComponentEditor(object component, IWin32Window parent) => false;
-		public DialogResult ShowDialog(Form form) { Shown.Add(form.GetType().Name); return DialogResult.Cancel; }
-		public void ShowError(string message) => Shown.Add(message);
-		public void ShowError(Exception ex) => Shown.Add(ex.ToString());
-		public void ShowError(Exception ex, string message) => Shown.Add(message + ex);
-		public void ShowMessage(string message) => Shown.Add(message);
-		public void ShowMessage(string message, string caption) => Shown.Add(message);
-		public DialogResult ShowMessage(string message, string caption, MessageBoxButtons buttons) { Shown.Add(message); return DialogResult.Cancel; }
-		public bool ShowToolWindow(Guid toolWindow) => false;
-	}
-
-	sealed class Names : INameCreationService
-	{
-		int count;
-		public string CreateName(IContainer container, Type dataType) => dataType.Name + ++count;
-		public bool IsValidName(string name) => !string.IsNullOrEmpty(name);
-		public void ValidateName(string name) { }
-	}
-
-	// The toolbox window: items by category, one selected.
-	sealed class Toolbox : IToolboxService
-	{
-		readonly ArrayList items = new ArrayList();
-		ToolboxItem selected;
-
-		public CategoryNameCollection CategoryNames => new CategoryNameCollection(new[] { "Drawing" });
-		public string SelectedCategory { get; set; }
-		public void AddCreator(ToolboxItemCreatorCallback creator, string format) { }
-		public void AddCreator(ToolboxItemCreatorCallback creator, string format, IDesignerHost host) { }
-		public void AddLinkedToolboxItem(ToolboxItem toolboxItem, IDesignerHost host) => items.Add(toolboxItem);
-		public void AddLinkedToolboxItem(ToolboxItem toolboxItem, string category, IDesignerHost host) => items.Add(toolboxItem);
-		public void AddToolboxItem(ToolboxItem toolboxItem) => items.Add(toolboxItem);
-		public void AddToolboxItem(ToolboxItem toolboxItem, string category) => items.Add(toolboxItem);
-		public ToolboxItem DeserializeToolboxItem(object serializedObject) => serializedObject as ToolboxItem;
-		public ToolboxItem DeserializeToolboxItem(object serializedObject, IDesignerHost host) => serializedObject as ToolboxItem;
-		public ToolboxItem GetSelectedToolboxItem() => selected;
-		public ToolboxItem GetSelectedToolboxItem(IDesignerHost host) => selected;
-		public ToolboxItemCollection GetToolboxItems() => new ToolboxItemCollection((ToolboxItem[])items.ToArray(typeof(ToolboxItem)));
-		public ToolboxItemCollection GetToolboxItems(IDesignerHost host) => GetToolboxItems();
-		public ToolboxItemCollection GetToolboxItems(string category) => GetToolboxItems();
-		public ToolboxItemCollection GetToolboxItems(string category, IDesignerHost host) => GetToolboxItems();
-		public bool IsSupported(object serializedObject, IDesignerHost host) => true;
-		public bool IsSupported(object serializedObject, ICollection filterAttributes) => true;
-		public bool IsToolboxItem(object serializedObject) => serializedObject is ToolboxItem;
-		public bool IsToolboxItem(object serializedObject, IDesignerHost host) => serializedObject is ToolboxItem;
-		public void Refresh() { }
-		public void RemoveCreator(string format) { }
-		public void RemoveCreator(string format, IDesignerHost host) { }
-		public void RemoveToolboxItem(ToolboxItem toolboxItem) => items.Remove(toolboxItem);
-		public void RemoveToolboxItem(ToolboxItem toolboxItem, string category) => items.Remove(toolboxItem);
-		public void SelectedToolboxItemUsed() => selected = null;
-		public object SerializeToolboxItem(ToolboxItem toolboxItem) => toolboxItem;
-		public bool SetCursor() => false;
-		public void SetSelectedToolboxItem(ToolboxItem toolboxItem) => selected = toolboxItem;
 	}
 
 	// ---- Behind the check
 
-	// As in Visual Studio, the designer runs on the shell's one UI thread, which the shell SDK's
-	// ThreadHelper checks (Mono lacks the PresentationFramework it names: the stand-in supplies it).
-	static void Run(Action<Host> test)
-	{
-		System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(VisualStudio.StandIn.ShellStandIn).TypeHandle);
-		VisualStudio.StandIn.UIThreadStandIn.Invoke(() =>
-		{
-			typeof(Microsoft.VisualStudio.Shell.ThreadHelper).GetMethod("SetUIThread", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
-			using (var host = new Host())
-				test(host);
-		});
-	}
+	static void Run(Action<Host> test) => DesignerTestHost.Run(() => new Host(), test);
 
 	static Point Device(Host host, float x, float y)
 	{
