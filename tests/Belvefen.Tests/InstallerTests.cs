@@ -12,6 +12,7 @@ using Xunit;
 public class InstallerTests : IDisposable
 {
     const string Vendor = @"Software\Belvefen Software Corporation", Key = Vendor + @"\VG.net", Value = "VG.net 12";
+    const string VisualStudioSetup = @"SOFTWARE\Microsoft\VisualStudio\Setup";
 
     static readonly string BaseDir = Path.GetDirectoryName(typeof(Installer).Assembly.Location);
     static readonly string Stubs = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "stubs");
@@ -19,6 +20,8 @@ public class InstallerTests : IDisposable
     readonly string _product = Path.Combine(Path.GetTempPath(), "vgnet-" + Guid.NewGuid().ToString("N"));
     readonly string _stubLog;
     readonly string _createdKey = new[] { Vendor, Key }.FirstOrDefault(k => { using (var r = Registry.LocalMachine.OpenSubKey(k)) return r == null; });
+    readonly string _createdSetupKey = new[] { @"SOFTWARE\Microsoft", @"SOFTWARE\Microsoft\VisualStudio", VisualStudioSetup }
+        .FirstOrDefault(k => { using (var r = Registry.LocalMachine.OpenSubKey(k)) return r == null; });
     readonly object _previousValue = Registry.GetValue(@"HKEY_LOCAL_MACHINE\" + Key, Value, null);
     readonly string _path = Environment.GetEnvironmentVariable("PATH");
     readonly List<string> _log = new List<string>();
@@ -46,6 +49,11 @@ public class InstallerTests : IDisposable
         else
         {
             SetVGPath(_previousValue);
+        }
+
+        if (_createdSetupKey != null)
+        {
+            Registry.LocalMachine.DeleteSubKeyTree(_createdSetupKey, false);
         }
 
         Environment.SetEnvironmentVariable("PATH", _path);
@@ -79,6 +87,24 @@ public class InstallerTests : IDisposable
         File.WriteAllText(Path.Combine(_product, "bin", "DesignTime", "Belvefen.Drawing.Design.dll"), "");
     }
 
+    // Registers a Visual Studio instance with the setup configuration stand-in; its engine folder
+    // holds the vsixinstaller.exe stand-in.
+    string RegisterVisualStudio(string version, int state = -1)
+    {
+        var engine = Path.Combine(_product, "engine-" + version);
+        Directory.CreateDirectory(engine);
+        File.Copy(Path.Combine(Stubs, "vsixinstaller.exe"), Path.Combine(engine, "vsixinstaller.exe"));
+
+        using (var key = Registry.LocalMachine.CreateSubKey(VisualStudioSetup + @"\Instances\" + Guid.NewGuid().ToString("N")))
+        {
+            key.SetValue("InstallationVersion", version);
+            key.SetValue("EnginePath", engine);
+            key.SetValue("State", state);
+        }
+
+        return engine;
+    }
+
     Installer NewInstaller() => new Installer(null, _log.Add);
 
     static int Run(Func<Action<int>, bool> action)
@@ -95,6 +121,8 @@ public class InstallerTests : IDisposable
     public void EachActionStartsItsHostWithTheArgumentsItBuildsAndReportsTheExitCode()
     {
         var msi = LayMsi("VGDotNet12.msi");
+        RegisterVisualStudio("17.9.34607.119");
+        var engine = RegisterVisualStudio("17.10.35004.147");
         var installer = NewInstaller();
 
         Assert.Equal(3, Run(done => installer.BeginMSIAction(MSIAction.Install, done)));
@@ -102,7 +130,10 @@ public class InstallerTests : IDisposable
         Assert.Equal(3, Run(done => installer.BeginMSIAction(MSIAction.Install, done)));
         Assert.Equal(3, Run(done => installer.BeginMSIAction(MSIAction.Uninstall, done)));
         Assert.Equal(3, Run(installer.BeginInstallDocumentation));
+        Assert.Equal(3, Run(installer.BeginInstallVsix));
+        Assert.Equal(3, Run(installer.BeginUninstallVsix));
 
+        var setup = new[] { "SetupConfiguration: SetupConfiguration", "SetupConfiguration: EnumAllInstances", "SetupConfiguration: GetEnginePath 17.10.35004.147" };
         var launcher = $"HelpLibraryManagerLauncher.exe cwd={_product} [/viewerVersion] [2.3] [/locale] [en-us] ";
         Assert.Equal(new[]
         {
@@ -111,7 +142,9 @@ public class InstallerTests : IDisposable
             $"msiexec.exe cwd={BaseDir} [/x] [{msi}] [/qn]",
             launcher + "[/wait] [0] [/operation] [uninstall] [/silent] [/catalogName] [VisualStudio15] [/vendor] [Belvefen Software Corporation] [/productName] [VG.net] [/bookList] [VG.net]",
             launcher + $"[/catalogName] [VisualStudio15] [/wait] [0] [/operation] [install] [/sourceUri] [{Path.Combine(_product, "doc", "HelpContentSetup.msha")}]",
-        }, StubCalls());
+        }.Concat(setup).Append($"vsixinstaller.exe cwd={_product} [/a] [{Path.Combine(_product, "Belvefen.Drawing.Packages.vsix")}]")
+         .Concat(setup).Append($"vsixinstaller.exe cwd={_product} [/a] [/u:5ecbaf70-620b-4854-b973-12a173fb1284]"), StubCalls());
+        Assert.Contains(_log, line => line.EndsWith("vsixinstaller path: " + Path.Combine(engine, "vsixinstaller.exe")));
         Assert.Contains(_log, line => line.EndsWith("exit code: 3"));
     }
 
@@ -151,13 +184,16 @@ public class InstallerTests : IDisposable
     [Fact]
     public void WithoutAVisualStudioInstanceTheVsixActionsFailAndStartNothing()
     {
-        // Mono has no COM activation: creating SetupConfiguration throws PlatformNotSupportedException,
-        // which the installer logs as "Error 0x80131539: ..."; on Windows without Visual Studio it
-        // logs its "Failed to create SetupConfiguration" or "not installed" message instead.
         var installer = NewInstaller();
         Assert.False(installer.BeginInstallVsix(null));
+        Assert.Contains(_log, line => line.EndsWith("Failed to create SetupConfiguration: is Visual Studio 2022 installed? Try doing a repair if it is already installed."));
+
+        // Only a consistent (Complete, Local and Registered) 17.x instance counts.
+        RegisterVisualStudio("16.11.34601.136");
+        RegisterVisualStudio("17.8.34330.188", state: 3);
         Assert.False(installer.BeginUninstallVsix(null));
+        Assert.Contains(_log, line => line.EndsWith("Visual Studio version 17. is not installed."));
         Assert.DoesNotContain(_log, line => line.Contains("Process started"));
-        Assert.Empty(StubCalls());
+        Assert.DoesNotContain(StubCalls(), line => line.StartsWith("vsixinstaller.exe"));
     }
 }
