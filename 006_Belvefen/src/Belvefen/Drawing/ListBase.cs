@@ -102,6 +102,27 @@ namespace Belvefen.Drawing
         }
 
         /// <summary>
+        /// Returns a copy of the used items in ascending key; equal keys keep their order.
+        /// </summary>
+        internal T[] GetSortedItems<T>(Func<T, float> key)
+        {
+            T[] sorted = new T[count];
+            System.Array.Copy(this.GetItemsArray(), sorted, count);
+            for (int i = 1; i < sorted.Length; i++)
+            {
+                T item = sorted[i];
+                int j = i - 1;
+                while (j >= 0 && key(sorted[j]) > key(item))
+                {
+                    sorted[j + 1] = sorted[j];
+                    j--;
+                }
+                sorted[j + 1] = item;
+            }
+            return sorted;
+        }
+
+        /// <summary>
         /// Copies the elements of the contents of an existing <see cref="ListBase">ListBase</see> into another existing <see cref="System.Array">Array</see>.
         /// </summary>
         /// <param name="array">An existing <see cref="System.Array">Array</see> that will receive the data.</param>

@@ -79,7 +79,7 @@ namespace Belvefen.Drawing.Styles
 		/// </summary>
 		internal Blend ToBlend()
 		{
-			BlendFactor[] sorted = GetSortedItems();
+			BlendFactor[] sorted = GetSortedItems<BlendFactor>(factor => factor.Position);
 			// An empty collection gives the plain linear blend.
 			if (sorted.Length == 0)
 				sorted = new BlendFactor[] { new BlendFactor(0, 0), new BlendFactor(1, 1) };
@@ -111,27 +111,6 @@ namespace Belvefen.Drawing.Styles
 		internal Blend Convert()
 		{
 			return ToBlend();
-		}
-
-		/// <summary>
-		/// Returns a copy of the used items in ascending position; equal positions keep their order.
-		/// </summary>
-		private BlendFactor[] GetSortedItems()
-		{
-			BlendFactor[] sorted = new BlendFactor[Count];
-			Array.Copy(items, sorted, Count);
-			for (int i = 1; i < sorted.Length; i++)
-			{
-				BlendFactor item = sorted[i];
-				int j = i - 1;
-				while (j >= 0 && sorted[j].Position > item.Position)
-				{
-					sorted[j + 1] = sorted[j];
-					j--;
-				}
-				sorted[j + 1] = item;
-			}
-			return sorted;
 		}
 
 		/// <summary>

@@ -146,7 +146,7 @@ namespace Belvefen.Drawing.Styles
 		/// </summary>
 		internal ColorBlend ToColorBlend()
 		{
-			GradientColor[] sorted = GetSortedItems();
+			GradientColor[] sorted = GetSortedItems<GradientColor>(color => color.Position);
 			// An empty collection gives a plain blend from the fill's default start to end colour.
 			if (sorted.Length == 0)
 				sorted = new GradientColor[] { new GradientColor(0, GradientFill.DefaultStartColor), new GradientColor(1, GradientFill.DefaultEndColor) };
@@ -178,27 +178,6 @@ namespace Belvefen.Drawing.Styles
 		internal ColorBlend Convert()
 		{
 			return ToColorBlend();
-		}
-
-		/// <summary>
-		/// Returns a copy of the used items in ascending position; equal positions keep their order.
-		/// </summary>
-		private GradientColor[] GetSortedItems()
-		{
-			GradientColor[] sorted = new GradientColor[Count];
-			Array.Copy(items, sorted, Count);
-			for (int i = 1; i < sorted.Length; i++)
-			{
-				GradientColor item = sorted[i];
-				int j = i - 1;
-				while (j >= 0 && sorted[j].Position > item.Position)
-				{
-					sorted[j + 1] = sorted[j];
-					j--;
-				}
-				sorted[j + 1] = item;
-			}
-			return sorted;
 		}
 
 		/// <summary>
