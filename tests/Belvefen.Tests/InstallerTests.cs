@@ -19,9 +19,8 @@ public class InstallerTests : IDisposable
 
     readonly string _product = Path.Combine(Path.GetTempPath(), "vgnet-" + Guid.NewGuid().ToString("N"));
     readonly string _stubLog;
-    readonly string _createdKey = new[] { Vendor, Key }.FirstOrDefault(k => { using (var r = Registry.LocalMachine.OpenSubKey(k)) return r == null; });
-    readonly string _createdSetupKey = new[] { @"SOFTWARE\Microsoft", @"SOFTWARE\Microsoft\VisualStudio", VisualStudioSetup }
-        .FirstOrDefault(k => { using (var r = Registry.LocalMachine.OpenSubKey(k)) return r == null; });
+    readonly string _createdKey = FirstMissingKey(Vendor, Key);
+    readonly string _createdSetupKey = FirstMissingKey(@"SOFTWARE\Microsoft", @"SOFTWARE\Microsoft\VisualStudio", VisualStudioSetup);
     readonly object _previousValue = Registry.GetValue(@"HKEY_LOCAL_MACHINE\" + Key, Value, null);
     readonly string _path = Environment.GetEnvironmentVariable("PATH");
     readonly List<string> _log = new List<string>();
@@ -62,6 +61,10 @@ public class InstallerTests : IDisposable
         _laid.ForEach(File.Delete);
         Directory.Delete(_product, true);
     }
+
+    // The outermost of the nested keys that the test will create, which Dispose deletes.
+    static string FirstMissingKey(params string[] keys) =>
+        keys.FirstOrDefault(k => { using (var r = Registry.LocalMachine.OpenSubKey(k)) return r == null; });
 
     // Flushed, as Mono's registry reads the Installer's spelling of the key (with a trailing \) from disk.
     static void SetVGPath(object path)
