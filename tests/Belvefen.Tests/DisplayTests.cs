@@ -119,6 +119,49 @@ public class DisplayTests
         }
     }
 
+    // Job 7: each resize corner, dragged out and back in through the form's own mouse handling,
+    // resizes the form about the opposite corner.
+    [Fact]
+    public void TranslucentFormResizesFromEachCorner()
+    {
+        Picture picture = PictureWith(new Rectangle { Bounds = new FRectangle(0, 0, 300, 200) }, Color.Red);
+        var corners = new[] { WindowOperation.ResizeLeftTop, WindowOperation.ResizeRightTop, WindowOperation.ResizeLeftBottom, WindowOperation.ResizeRightBottom };
+        for (int i = 0; i < 4; i++)
+            picture.Elements.Add(new Rectangle { Bounds = new FRectangle(i % 2 * 290, i / 2 * 190, 10, 10), WindowOperation = corners[i] });
+        using (var form = new TranslucentForm { StartPosition = FormStartPosition.Manual, Location = Place })
+        {
+            form.Picture = picture;
+            form.Show();
+            Pump(300);
+            Action<string, Point> mouse = (handler, screen) =>
+            {
+                Point p = form.PointToClient(screen);
+                typeof(Control).GetMethod(handler, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(form, new object[] { new MouseEventArgs(MouseButtons.Left, handler == "OnMouseMove" ? 0 : 1, p.X, p.Y, 0) });
+                ((IIdleListener)form).CheckMouseIdle();
+                Pump(100);
+            };
+            for (int i = 0; i < 4; i++)
+            {
+                FRectangle bounds = picture.DeviceBounds;
+                int outX = i % 2 == 0 ? -1 : 1, outY = i / 2 == 0 ? -1 : 1;
+                Func<Point> fixedCorner = () => form.PointToScreen(Point.Round(new PointF(
+                    outX < 0 ? picture.DeviceBounds.Right : picture.DeviceBounds.X, outY < 0 ? picture.DeviceBounds.Bottom : picture.DeviceBounds.Y)));
+                Point anchor = fixedCorner(), grab = form.PointToScreen(new Point(
+                    (int)(outX < 0 ? bounds.X + 3 : bounds.Right - 3), (int)(outY < 0 ? bounds.Y + 3 : bounds.Bottom - 3)));
+                Size size = form.ClientSize;
+                mouse("OnMouseDown", grab);
+                mouse("OnMouseMove", grab + new Size(30 * outX, 20 * outY));
+                Assert.True(form.ClientSize.Width > size.Width && form.ClientSize.Height > size.Height, corners[i] + " out: " + form.ClientSize);
+                Assert.True(Math.Abs(fixedCorner().X - anchor.X) <= 1 && Math.Abs(fixedCorner().Y - anchor.Y) <= 1, corners[i] + " out moved the fixed corner");
+                mouse("OnMouseMove", grab - new Size(15 * outX, 10 * outY));
+                Assert.True(form.ClientSize.Width < size.Width && form.ClientSize.Height < size.Height, corners[i] + " in: " + form.ClientSize);
+                Assert.True(Math.Abs(fixedCorner().X - anchor.X) <= 1 && Math.Abs(fixedCorner().Y - anchor.Y) <= 1, corners[i] + " in moved the fixed corner");
+                mouse("OnMouseUp", grab - new Size(15 * outX, 10 * outY));
+            }
+        }
+    }
+
     // ---- Job 4: this edition loads and repairs VG.net streams; it does not save them.
 
     [Fact]

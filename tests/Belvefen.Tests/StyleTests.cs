@@ -151,7 +151,8 @@ public class StyleTests
     }
 
     // Job 5: named images drawn by Image elements and image fills, from the Picture and a Theme;
-    // a changed image repaints its users, and a missing name draws nothing rather than failing.
+    // a changed image repaints its users; an image element and an image fill naming a missing image
+    // draw the blank placeholders.
     [Fact]
     public void ImageDataIsDrawnByImageElementsAndImageFills()
     {
@@ -166,12 +167,16 @@ public class StyleTests
         picture.Elements.Add(image);
         picture.Elements.Add(new Rect { Bounds = new FRectangle(150, 10, 100, 80), Fill = new ImageFill("blue") });
         picture.Elements.Add(new BImage("themed") { Bounds = new FRectangle(10, 120, 100, 80) });
+        picture.Elements.Add(new Rect { Bounds = new FRectangle(150, 120, 200, 80), Fill = new SolidFill(Color.Red) });
         picture.Elements.Add(new BImage("missing") { Bounds = new FRectangle(150, 120, 100, 80) });
+        picture.Elements.Add(new Rect { Bounds = new FRectangle(250, 120, 100, 80), Fill = new ImageFill("nowhere") });
         using (var shown = new Shown(picture))
         {
             Assert.Equal(C(Color.Red), shown.At(60, 50));
             Assert.Equal(C(Color.Blue), shown.At(200, 50));
             Assert.Equal(C(Color.Purple), shown.At(60, 160));
+            Assert.Equal(C(Color.White), shown.At(200, 160));
+            Assert.Equal(C(Color.White), shown.At(300, 160));
 
             red.SystemImage = Solid(Color.Green);
             blue.SystemImage = Solid(Color.Orange);

@@ -43,12 +43,11 @@ namespace Belvefen.Drawing
 		}
 
 		/// <summary>
-		/// Initializes the rectangle that goes from one corner to the other. It is not
-		/// normalized: a second corner left of or above the first gives a negative width or
-		/// height.
+		/// Initializes the rectangle between two opposite corners, given in any order.
 		/// </summary>
 		public FRectangle(Vector corner1, Vector corner2)
-			: this(corner1.X, corner1.Y, corner2.X - corner1.X, corner2.Y - corner1.Y)
+			: this(Math.Min(corner1.X, corner2.X), Math.Min(corner1.Y, corner2.Y),
+				Math.Abs(corner2.X - corner1.X), Math.Abs(corner2.Y - corner1.Y))
 		{
 		}
 

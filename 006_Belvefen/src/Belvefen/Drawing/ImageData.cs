@@ -16,9 +16,6 @@ namespace Belvefen.Drawing
       /// <summary>The image shown when an image cannot be found, loaded on first use.</summary>
       private static System.Drawing.Image ImageNotFoundFutureUseOnly;
 
-      /// <summary>Set when the placeholder resource cannot be loaded, so it is not tried again.</summary>
-      private static bool notFoundImageMissing;
-
       /// <summary>The name of the ImageData.</summary>
       private string name;
 
@@ -106,19 +103,11 @@ namespace Belvefen.Drawing
       /// <returns>The image shown when an image cannot be found.</returns>
       internal static System.Drawing.Image GetNotFoundImage()
       {
-         if (ImageNotFoundFutureUseOnly == null && !notFoundImageMissing)
+         if (ImageNotFoundFutureUseOnly == null)
          {
             // The placeholder is loaded once and shared by all callers. Dispose and serialization
             // both check for it so it is never disposed or saved.
-            try
-            {
-               ImageNotFoundFutureUseOnly = ResourceLoader.LoadBitmap(typeof(ImageData), "ImageNotFound.png");
-            }
-            catch (Exception)
-            {
-               // Without the resource there is no placeholder: null, and nothing is drawn.
-               notFoundImageMissing = true;
-            }
+            ImageNotFoundFutureUseOnly = ResourceLoader.LoadBitmap(typeof(ImageData), "ImageNotFound.png");
          }
 
          return ImageNotFoundFutureUseOnly;
@@ -310,8 +299,8 @@ namespace Belvefen.Drawing
             LoadSystemImage();
             if (image == null)
             {
-               // A missing or failed image returns the shared placeholder, or null when the
-               // placeholder resource is missing too.
+               // A missing or failed image returns the shared placeholder, so callers never get
+               // null from this getter.
                return GetNotFoundImage();
             }
             return image;

@@ -1267,11 +1267,12 @@ namespace Belvefen.Drawing
             }
             if (m_dragState == DragState.Drag || m_dragState == DragState.Resize)
             {
-                // Captures, in screen coordinates, the press point, the client rectangle and the
-                // picture bounds. The move and resize math in OnPictureMouseMove is all relative
-                // to these values.
+                // Captures, in screen coordinates, the press point, the form bounds (the client
+                // rectangle of a layered window; a window without layering keeps its border) and
+                // the picture bounds. The move and resize math in OnPictureMouseMove is all
+                // relative to these values.
                 m_dragPointForm = PointToScreen(CoordMath.PointDeviceToPixel(args.DevicePoint));
-                m_oldFormBounds = RectangleToScreen(ClientRectangle);
+                m_oldFormBounds = Bounds;
                 m_resizeInitialPictureBounds = Picture.DeviceBounds;
                 if (m_dragState == DragState.Resize)
                 {

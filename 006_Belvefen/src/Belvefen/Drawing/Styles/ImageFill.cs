@@ -382,7 +382,7 @@ namespace Belvefen.Drawing.Styles
 		{
 			Image image = this.imageRef;
 			if (this.imageRef == null) image = defaultImage;
-			if (image == null || _opacity == 1f) return image;
+			if (_opacity == 1f) return image;
 
 			if (this.sizedImageRef == null)
 			{
@@ -708,9 +708,6 @@ namespace Belvefen.Drawing.Styles
 		/// </summary>
 		private Brush Brush(FRectangle rectangle, DrawContext context)
 		{
-			// With no image (the default image resource missing) the fill paints nothing.
-			if (GetBaseImage() == null)
-				return new SolidBrush(Color.Transparent);
 			TextureBrush result = new TextureBrush(GetBaseImage());
 			if (WrapModeIsSet)
 				result.WrapMode = _wrapMode;
