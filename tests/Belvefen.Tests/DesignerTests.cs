@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel.Design;
 using System.Drawing;
 using System.Drawing.Design;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Belvefen.Drawing;
@@ -154,6 +155,42 @@ public class DesignerTests
 		});
 	}
 
+	// A Windows Forms program hosts the designer with no Visual Studio shell and no UI thread of the
+	// shell's: the shape tools draw there too.
+	[Fact]
+	public void ShapeToolsDrawInAPlainHost()
+	{
+		Exception error = null;
+		var thread = new System.Threading.Thread(() =>
+		{
+			try
+			{
+				using (var host = new Host())
+				{
+					host.Toolbox.SetSelectedToolboxItem(host.Tool("Rectangle"));
+					Point from = Device(host, 50, 50), to = Device(host, 150, 110);
+					host.Drag(from.X, from.Y, to.X, to.Y);
+					host.Toolbox.SetSelectedToolboxItem(host.Tool("Polyline"));
+					Point a = Device(host, 40, 150), b = Device(host, 140, 170);
+					host.Drag(a.X, a.Y, b.X, b.Y);
+					Assert.Equal(2, host.Picture.Elements.Count);
+					AssertBounds(new FRectangle(50, 50, 100, 60), Assert.IsType<Rectangle>(host.Picture.Elements[0]).Bounds);
+					var line = Assert.IsType<Polyline>(host.Picture.Elements[1]);
+					Assert.Equal(new[] { new Vector(40, 150), new Vector(140, 170) }, line.Points.Cast<Vector>().ToArray());
+				}
+			}
+			catch (Exception e)
+			{
+				error = e;
+			}
+		});
+		thread.SetApartmentState(System.Threading.ApartmentState.STA);
+		thread.Start();
+		thread.Join();
+		if (error != null)
+			System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(error).Throw();
+	}
+
 	[Fact]
 	public void PickedToolboxItemCreatesADefaultElement()
 	{
@@ -228,15 +265,25 @@ public class DesignerTests
 		Host.Pump(300);
 	}
 
+	// Mono's X11 drag and drop sends the window its own drop message on release and pumps once: when
+	// the X server has not handed the message back by then, DoDragDrop returns the last effect (Move)
+	// before the drop is seen, and the designer removes what it takes for a move elsewhere. That race
+	// is Mono's; the user drags again, and so does this test, up to three times.
 	[Fact]
 	public void DraggingASelectedElementMovesIt()
 	{
 		Run(host =>
 		{
-			var rectangle = host.Add<Rectangle>(new FRectangle(60, 60, 120, 80));
-			host.Designer.SelectElement(rectangle);
-			host.Paint();
-			RealDrag(host, Device(host, 90, 80), Device(host, 120, 120));
+			Rectangle rectangle;
+			int attempts = 0;
+			do
+			{
+				rectangle = host.Add<Rectangle>(new FRectangle(60, 60, 120, 80));
+				host.Designer.SelectElement(rectangle);
+				host.Paint();
+				RealDrag(host, Device(host, 90, 80), Device(host, 120, 120));
+			}
+			while (host.Picture.Elements.Count == 0 && ++attempts < 3);
 			AssertBounds(new FRectangle(90, 100, 120, 80), rectangle.Bounds);
 			Assert.Same(rectangle, host.Selection.PrimarySelection);
 			Assert.True(host.State.IsCurrent(DesignState.ToolboxStateId));
