@@ -448,6 +448,10 @@ internal sealed class LinearGradientFillEditor : GradientFillControl {
     }
 
     private void OnLengthBoxValidating(object sender, CancelEventArgs e) {
+        // The box is hidden in bounds mode, where there is no end point to move.
+        if (!this.pointsRadio.Checked) {
+            return;
+        }
         Vector delta = this.fill.EndPoint - this.fill.StartPoint;
         float oldLength = (float)delta.Length;
 

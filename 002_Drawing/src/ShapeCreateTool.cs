@@ -120,7 +120,7 @@ sealed class ShapeCreateTool : ElementCreationTool
 		else
 			newElement.Bounds = bounds;
 		
-		Microsoft.VisualStudio.Shell.ThreadHelper.ThrowIfNotOnUIThread( "MouseMoveLeft" );
+		ThreadHelper.ThrowIfNotOnUIThread( "MouseMoveLeft" );
 		designer.GetDesignSurface().UpdateStatusBar( newElement );
 		designer.GetDesignSurface().RefreshControl();
 	}

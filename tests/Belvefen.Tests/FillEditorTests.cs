@@ -115,6 +115,38 @@ public class FillEditorTests
 		Assert.Equal(438f, ((LinearGradientFill)shape.Fill).Angle);
 	}
 
+	// OK on the linear gradient page hands back the angle typed there, still defined by bounds; in
+	// points mode a new length moves the end point.
+	[Fact]
+	public void LinearGradientPageHandsBackWhatWasEditedOnOk()
+	{
+		Func<Fill, string, string, Fill> edit = (fill, box, text) =>
+		{
+			var shape = new Belvefen.Drawing.Ellipse { Fill = fill };
+			new Grid(shape, form =>
+			{
+				var page = Find<TabPage>(form, "_linearGradientPage");
+				Find<TabControl>(form, "_tabControl").SelectedTab = page;
+				Control typed = Find<Control>(page, box), ok = Find<Button>(form, "_okButton");
+				typed.Focus();
+				typed.Text = text;
+				ok.Focus();
+				((Button)ok).PerformClick();
+				return DialogResult.OK;
+			}).Edit();
+			return shape.Fill;
+		};
+		var angled = Assert.IsType<LinearGradientFill>(edit(RotatedGradient(), "_angleBox", "30"));
+		Assert.Equal(30f, angled.Angle);
+		Assert.False(angled.DefinedByPoints);
+
+		var points = new LinearGradientFill { StartPoint = new Belvefen.Drawing.Vector(0, 0), EndPoint = new Belvefen.Drawing.Vector(3, 4) };
+		var longer = Assert.IsType<LinearGradientFill>(edit(points, "_lengthBox", "10"));
+		Assert.True(longer.DefinedByPoints);
+		Assert.Equal(6, longer.EndPoint.X, 4);
+		Assert.Equal(8, longer.EndPoint.Y, 4);
+	}
+
 	// Each page has room for its controls, and the hatch list offers every style once.
 	[Fact]
 	public void PagesShowAllTheirControls()

@@ -202,4 +202,35 @@ public class PropertyEditorTests
         Edit(line, "Points", deleteOne(DialogResult.OK));
         Assert.Equal(2, line.Points.Count);
     }
+    // The segment editor lies behind the Lite check of SegmentCollectionEditor; behind it, as the
+    // point editor is given its shape's points, it is given a path's segments. The first shows as
+    // the figure's start, and a point changed there comes back.
+    [Fact]
+    public void SegmentEditorShowsAPathsSegmentsAndHandsBackAChangedPoint()
+    {
+        var path = new Belvefen.Drawing.Path();
+        path.Segments.Add(new Segment(new Belvefen.Drawing.Vector(0, 0)));
+        path.Segments.Add(new Segment(new Belvefen.Drawing.Vector(50, 0), false));
+        path.Segments.Add(new Segment(new Belvefen.Drawing.Vector(50, 50), false));
+        path.Segments.Add(new Segment(new Belvefen.Drawing.Vector(40, 60), new Belvefen.Drawing.Vector(10, 60), new Belvefen.Drawing.Vector(0, 50), true));
+        var type = typeof(Belvefen.Drawing.Design.RootDesigner).Assembly.GetType("SegmentListEditorForm");
+        using (var editor = (Form)Activator.CreateInstance(type, true))
+        {
+            var segments = (SegmentCollection)type.GetMethod("GetSegments").Invoke(editor, null);
+            path.Segments.CopyTo(segments);
+            editor.Show();
+            Application.DoEvents();
+            Control[] boxes = Enumerable.Reverse(editor.Controls.Find("_typeBox", true)).ToArray();
+            Assert.Equal(4, boxes.Length);
+            Assert.Equal(SegmentType.Start, boxes[0].GetType().GetProperty("EnumValue").GetValue(boxes[0]));
+            TextBox x = (TextBox)boxes[2].Parent.Controls.Find("_pointX", true).Single();
+            x.Focus();
+            x.Text = "70";
+            boxes[3].Focus();
+            segments = (SegmentCollection)type.GetMethod("GetSegments").Invoke(editor, null);
+            Assert.Equal(new[] { SegmentType.Start, SegmentType.Line, SegmentType.Line, SegmentType.Bezier }, segments.Cast<Segment>().Select(s => s.Type).ToArray());
+            Assert.Equal(new Belvefen.Drawing.Vector(70, 50), segments[2].Point);
+            Assert.True(segments[3].Closed);
+        }
+    }
 }

@@ -8,13 +8,14 @@ namespace Belvefen.Drawing
 	public enum SegmentType
 	{
 		/// <summary>
-		/// No segment; the type of <see cref="Segment.Empty"/>.
+		/// No segment leads to the point: another name for <see cref="Start"/>, and the type of
+		/// <see cref="Segment.Empty"/>.
 		/// </summary>
 		None = 0,
 		/// <summary>
 		/// Starts a new figure at the segment's point.
 		/// </summary>
-		Start = 1,
+		Start = None,
 		/// <summary>
 		/// A straight line from the previous point to the segment's point.
 		/// </summary>
