@@ -267,23 +267,17 @@ public class DesignerTests
 
 	// Mono's X11 drag and drop sends the window its own drop message on release and pumps once: when
 	// the X server has not handed the message back by then, DoDragDrop returns the last effect (Move)
-	// before the drop is seen, and the designer removes what it takes for a move elsewhere. That race
-	// is Mono's; the user drags again, and so does this test, up to three times.
+	// before the drop is seen, and the designer removes what it takes for a move elsewhere. The test
+	// command runs Mono's X11 calls synchronously (MONO_XSYNC), which hands the drop back in time.
 	[Fact]
 	public void DraggingASelectedElementMovesIt()
 	{
 		Run(host =>
 		{
-			Rectangle rectangle;
-			int attempts = 0;
-			do
-			{
-				rectangle = host.Add<Rectangle>(new FRectangle(60, 60, 120, 80));
-				host.Designer.SelectElement(rectangle);
-				host.Paint();
-				RealDrag(host, Device(host, 90, 80), Device(host, 120, 120));
-			}
-			while (host.Picture.Elements.Count == 0 && ++attempts < 3);
+			var rectangle = host.Add<Rectangle>(new FRectangle(60, 60, 120, 80));
+			host.Designer.SelectElement(rectangle);
+			host.Paint();
+			RealDrag(host, Device(host, 90, 80), Device(host, 120, 120));
 			AssertBounds(new FRectangle(90, 100, 120, 80), rectangle.Bounds);
 			Assert.Same(rectangle, host.Selection.PrimarySelection);
 			Assert.True(host.State.IsCurrent(DesignState.ToolboxStateId));
