@@ -43,7 +43,7 @@ class DesignerTestHost : IDisposable
 			new AssemblyName(e.Name).Name == "Belvefen.Drawing.Design" ? typeof(RootDesigner).Assembly : null;
 	}
 
-	public DesignerTestHost(Point formLocation, bool topMost, ShellStandIn shell = null)
+	public DesignerTestHost(Point formLocation, bool topMost, ShellStandIn shell = null, Type rootType = null)
 	{
 		Shell = shell;
 		shell?.RegisterPackage(typeof(ToolbarPackage));
@@ -63,7 +63,7 @@ class DesignerTestHost : IDisposable
 		foreach (var theme in Themes)
 			savedThemes.Add(theme);
 		savedResetRequiresDefault = Picture.ResetRequiresDefault;
-		var loader = new Loader();
+		var loader = new Loader { RootType = rootType ?? typeof(Picture) };
 		Surface.BeginLoad(loader);
 		Designer = loader.Designer;
 		Picture = Designer.Picture;
@@ -187,15 +187,16 @@ class DesignerTestHost : IDisposable
 	sealed class Loader : DesignerLoader
 	{
 		public RootDesigner Designer;
+		public Type RootType;
 
 		public override void BeginLoad(IDesignerLoaderHost host)
 		{
-			var e = Assert.Throws<InvalidOperationException>(() => host.CreateComponent(typeof(Picture)));
+			var e = Assert.Throws<InvalidOperationException>(() => host.CreateComponent(RootType));
 			Assert.Equal("The keycode is invalid.", e.Message);
 			Designer = (RootDesigner)host.GetDesigner(host.RootComponent);
 			typeof(RootDesigner).GetField("designerView", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Designer, new DesignerView(Designer));
 			Designer.Initialize(host.RootComponent);
-			host.EndLoad(typeof(Picture).FullName, true, null);
+			host.EndLoad(RootType.FullName, true, null);
 		}
 
 		public override void Dispose()

@@ -81,6 +81,24 @@ public class DesignerTests
 		});
 	}
 
+	// A Theme document: its toolbox item and the element tools' bitmaps come from the assemblies.
+	[Fact]
+	public void ThemeDocumentLoadsAndTakesDrawnElements()
+	{
+		DesignerTestHost.Run(() => new DesignerTestHost(new Point(0, 520), true, rootType: typeof(Theme)), host =>
+		{
+			var theme = Assert.IsType<Theme>(host.Picture);
+			Assert.Same(theme, host.Selection.PrimarySelection);
+			Assert.IsType<ThemeToolboxItem>(Assert.Single(host.Toolbox.GetToolboxItems("Drawing").Cast<ToolboxItem>(), item => item is ThemeToolboxItem));
+			Assert.All(new[] { "Rectangle", "Rounded Rectangle", "Ellipse", "Polygon", "Polyline", "Closed Spline", "Spline", "Pie", "Arc", "Point Text" },
+				name => Assert.NotNull(host.Tool(name).Bitmap));
+			host.Toolbox.SetSelectedToolboxItem(host.Tool("Rectangle"));
+			Vector from = host.Designer.ToDevicePoint(new Vector(50, 50)), to = host.Designer.ToDevicePoint(new Vector(150, 110));
+			host.Drag((int)from.X, (int)from.Y, (int)to.X, (int)to.Y);
+			Assert.Same(theme, Assert.IsType<Rectangle>(Assert.Single(theme.Elements)).Parent);
+		});
+	}
+
 	[Fact]
 	public void ViewPaintsThePictureAndTheSelectionHandles()
 	{
