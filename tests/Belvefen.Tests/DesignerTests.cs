@@ -78,6 +78,7 @@ public class DesignerTests
 			Assert.Same(host.Picture, host.Selection.PrimarySelection);
 			Assert.True(host.State.IsCurrent(DesignState.ToolboxStateId));
 			Assert.NotNull(host.Tool("Rectangle"));
+			Assert.NotNull(host.Toolbox.GetToolboxItems().Cast<ToolboxItem>().OfType<PictureToolboxItem>().Single().Bitmap);
 		});
 	}
 

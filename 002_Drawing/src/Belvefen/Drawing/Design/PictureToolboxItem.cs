@@ -41,16 +41,12 @@ namespace Belvefen.Drawing.Design
 
 		/// <summary>
 		/// Like the element bitmaps, the icon is the embedded resource "Belvefen.Drawing.Picture.bmp"
-		/// of this assembly; without it the toolbox shows its default icon.
+		/// of this assembly.
 		/// </summary>
 		private static Bitmap LoadToolboxBitmap()
 		{
 			using (Stream stream = typeof(PictureToolboxItem).Assembly.GetManifestResourceStream("Belvefen.Drawing.Picture.bmp"))
 			{
-				if (stream == null)
-				{
-					return null;
-				}
 				// A copy, because a Bitmap read from a stream needs the stream for its lifetime.
 				using (Bitmap bitmap = new Bitmap(stream))
 				{
