@@ -46,7 +46,7 @@ public class DesignerTests
 
 	static void Run(Action<Host> test) => DesignerTestHost.Run(() => new Host(), test);
 
-	static Point Device(Host host, float x, float y)
+	static Point Device(DesignerTestHost host, float x, float y)
 	{
 		Vector v = host.Designer.ToDevicePoint(new Vector(x, y));
 		return new Point((int)Math.Round(v.X), (int)Math.Round(v.Y));
@@ -90,12 +90,12 @@ public class DesignerTests
 		{
 			var theme = Assert.IsType<Theme>(host.Picture);
 			Assert.Same(theme, host.Selection.PrimarySelection);
-			Assert.IsType<ThemeToolboxItem>(Assert.Single(host.Toolbox.GetToolboxItems("Drawing").Cast<ToolboxItem>(), item => item is ThemeToolboxItem));
+			Assert.Single(host.Toolbox.GetToolboxItems().Cast<ToolboxItem>().OfType<ThemeToolboxItem>());
 			Assert.All(new[] { "Rectangle", "Rounded Rectangle", "Ellipse", "Polygon", "Polyline", "Closed Spline", "Spline", "Pie", "Arc", "Point Text" },
 				name => Assert.NotNull(host.Tool(name).Bitmap));
 			host.Toolbox.SetSelectedToolboxItem(host.Tool("Rectangle"));
-			Vector from = host.Designer.ToDevicePoint(new Vector(50, 50)), to = host.Designer.ToDevicePoint(new Vector(150, 110));
-			host.Drag((int)from.X, (int)from.Y, (int)to.X, (int)to.Y);
+			Point from = Device(host, 50, 50), to = Device(host, 150, 110);
+			host.Drag(from.X, from.Y, to.X, to.Y);
 			Assert.Same(theme, Assert.IsType<Rectangle>(Assert.Single(theme.Elements)).Parent);
 		});
 	}

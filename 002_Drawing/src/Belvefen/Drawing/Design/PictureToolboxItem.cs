@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using System.IO;
 using System.Runtime.Serialization;
 
 namespace Belvefen.Drawing.Design
@@ -26,7 +25,7 @@ namespace Belvefen.Drawing.Design
 		{
 			TypeName = className;
 			DisplayName = RootDesigner.GetShortTypeName(className);
-			Bitmap = LoadToolboxBitmap();
+			Bitmap = EmbeddedResourceLoader.LoadBitmap(typeof(Picture), "Picture.bmp");
 			Lock();
 		}
 
@@ -37,22 +36,6 @@ namespace Belvefen.Drawing.Design
 		public PictureToolboxItem(Type type)
 			: base(type, type == null ? "" : type.Name)
 		{
-		}
-
-		/// <summary>
-		/// Like the element bitmaps, the icon is the embedded resource "Belvefen.Drawing.Picture.bmp"
-		/// of this assembly.
-		/// </summary>
-		private static Bitmap LoadToolboxBitmap()
-		{
-			using (Stream stream = typeof(PictureToolboxItem).Assembly.GetManifestResourceStream("Belvefen.Drawing.Picture.bmp"))
-			{
-				// A copy, because a Bitmap read from a stream needs the stream for its lifetime.
-				using (Bitmap bitmap = new Bitmap(stream))
-				{
-					return new Bitmap(bitmap);
-				}
-			}
 		}
 	}
 }
