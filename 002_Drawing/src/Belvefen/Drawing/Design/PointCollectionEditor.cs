@@ -28,6 +28,8 @@ namespace Belvefen.Drawing.Design
 				using(PointEditorForm editor = new PointEditorForm())
 				{
 					SimpleMultiPointShape shape = context.Instance as SimpleMultiPointShape;
+					if(shape == null)
+						return value;
 					// The dialog works on a copy, so the shape stays untouched until OK.
 					shape.Points.CopyTo(editor.GetPoints());
 
