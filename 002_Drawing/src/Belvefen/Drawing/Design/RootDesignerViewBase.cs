@@ -51,7 +51,7 @@ namespace Belvefen.Drawing.Design
     /// <summary>
     /// A zero-size rectangle counts as no selection, even if its position is not the origin.
     /// </summary>
-    internal bool HasSelection() => !this.selectionRectangle.IsEmpty;
+    internal bool HasSelection() => !this.selectionRectangle.Size.IsEmpty;
 
     internal Rectangle GetSelectionRectangle() => this.selectionRectangle;
 
