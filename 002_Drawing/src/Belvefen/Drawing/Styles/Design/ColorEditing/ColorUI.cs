@@ -399,7 +399,7 @@ namespace Belvefen.Drawing.Styles.Design.ColorEditing
 
     private void OnListClick(object sender, EventArgs e)
     {
-      if (!(sender is ListBox listBox))
+      if (!(sender is ListBox listBox) || listBox.SelectedItem == null)
         return;
       // SelectedItem is null when nothing is selected, and the unboxing cast would then throw.
       this.selectedColor = (Color) listBox.SelectedItem;
