@@ -12,8 +12,8 @@ internal sealed class ColorComparer : IComparer
     public int Compare(object x, object y)
     {
 
-        // Two nulls return -1, not 0, so such a pair isn't symmetric.
-        if (x == null) return -1;
+        // Two nulls return 0; a single null sorts first.
+        if (x == null) return y == null ? 0 : -1;
         if (y == null) return 1;
         var first = (System.Drawing.Color)x;
         var second = (System.Drawing.Color)y;
