@@ -268,7 +268,7 @@ sealed class ColorPalette : Control
     }
     public bool HasColor(Color value)
     {
-        return !FindColorLocation(value).IsEmpty;
+        return !FindColorLocation(value).IsEmpty || GetColor(0, 0) == value;
     }
     /// <summary>
     /// For example, column 2, row 1 with the default button shown gives x = 16 + 96 = 112 and y =
