@@ -15,7 +15,8 @@ sealed class DesignContainer : Container
 	{
 		DesignSite ns = new DesignSite(component, this);
 		
-		ns.Name = name;
+		if (name != null || !(component is Belvefen.Drawing.Element))
+			ns.Name = name;
 
 		return ns;
 	}
