@@ -312,8 +312,8 @@ internal sealed class SegmentControl : ListItemControl
 
     public void SetTypeEnabled(bool enabled)
     {
-        // The argument is inverted: passing true disables the type picker.
-        _typeBox.Enabled = !enabled;
+        // Passing true enables the type picker.
+        _typeBox.Enabled = enabled;
     }
 
     /// <summary>
