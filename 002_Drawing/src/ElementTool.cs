@@ -527,8 +527,8 @@ internal abstract class ElementTool : DesignState
 		using (DesignerTransaction transaction = designer.CreateDesignerTransaction("Reverse Points"))
 		{
 			bool result = false;
-			// The cast makes this throw when any selected element is not a Shape.
-			foreach (Belvefen.Drawing.Shape shape in designer.GetSelectedElements().Cast<Belvefen.Drawing.Shape>())
+			// Selected elements that are not a Shape are skipped.
+			foreach (Belvefen.Drawing.Shape shape in designer.GetSelectedElements().OfType<Belvefen.Drawing.Shape>())
 			{
 				MultiPointShapeDesigner shapeDesigner = this.designer.GetDesignerHost().GetDesigner(shape) as MultiPointShapeDesigner;
 				if (shapeDesigner != null)
