@@ -147,9 +147,10 @@ using System.Text;
 			// With no stream found, the Bitmap(Type, string) constructor is used instead.
 			if(stream == null)
 				return new Bitmap(type, name);
-			// The stream is disposed after the bitmap is built.
+			// The stream is disposed after an independent copy of the bitmap is built.
 			using(stream)
-				return new Bitmap(stream);
+			using(Bitmap source = new Bitmap(stream))
+				return new Bitmap(source);
 		}		
 		
         internal static string[] GetResourceNames(Assembly assembly)
