@@ -154,7 +154,10 @@ internal sealed class SaveBitmapForm : Form
             {
                 try {
                     samplePanel.Buffer.Save(id.FileName, System.Drawing.Imaging.ImageFormat.Png);
-                } catch { }
+                } catch (Exception ex) {
+                    MessageBox.Show(this, ex.Message, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    return;
+                }
                 this.Close();
             }
         }
