@@ -520,8 +520,8 @@ sealed class StrokeEditorForm : AppearanceEditorBase
 		using(Pen workingPen = new Pen(control.ForeColor, 2))
 		{
 			workingPen.DashStyle = (DashStyle)control.GetValue();
-			// A custom style previews with the working stroke's own pattern.
-			if(workingPen.DashStyle == DashStyle.Custom)
+			// A custom style previews with the working stroke's own pattern, when it has one.
+			if(workingPen.DashStyle == DashStyle.Custom && this._workingStroke.DashPattern.Count != 0)
 				workingPen.DashPattern = this._workingStroke.DashPattern.ToArray();
 			StrokeEditorForm.DrawStroke(control, workingPen);
 		}
