@@ -384,7 +384,7 @@ namespace Belvefen.VGCombinedInstaller
                 WindowStyle = ProcessWindowStyle.Hidden,
                 WorkingDirectory = dir,
                 Verb = "runas",
-                UseShellExecute = false
+                UseShellExecute = true
             };
 
             if (install)
