@@ -25,6 +25,7 @@ public static class BitmapUtility
 		source.Intersect(clip);
 		if(source.Width == 0 || source.Height == 0)
 			return false;
+		GraphicsState state = graphics.Save();
 		graphics.SetClip(source);
 
 		// create a copy of the bitmap:
@@ -38,6 +39,7 @@ public static class BitmapUtility
 			graphics.DrawImage(clone, destRect, clip.X, clip.Y, width, height, GraphicsUnit.Pixel, null);
 		}finally{
 			if(clone != null) clone.Dispose();
+			graphics.Restore(state);
 		}
 
 		// compute the exposed regions:
