@@ -221,8 +221,9 @@ namespace Belvefen.Drawing {
             double weight;
             uint alpha1 = ((first & 4278190080u) >> 24);
             uint alpha2 = ((second & 4278190080u) >> 24);
-            // Two fully transparent inputs return early, which also keeps weight1 + weight2 from
-            // being zero below.
+            // Two fully transparent inputs return early. Below, weight1 + weight2 is still zero
+            // when the fraction gives all weight to a transparent side; the fraction is the
+            // weight then.
             if (alpha1 == 0u && alpha2 == 0u)
             {
                 return Color.Transparent;
@@ -234,7 +235,7 @@ namespace Belvefen.Drawing {
             double alpha = (((double)(alpha1)) * (1d - fraction) + ((double)(alpha2)) * fraction);
             double weight1 = ((((double)(alpha1)) * (1d - fraction)) / 255d);
             double weight2 = ((((double)(alpha2)) * fraction) / 255d);
-            weight = (weight2 / (weight1 + weight2));
+            weight = ((weight1 + weight2) > 0d) ? (weight2 / (weight1 + weight2)) : fraction;
             if (weight > 1d)
             {
                 weight = 1d;
