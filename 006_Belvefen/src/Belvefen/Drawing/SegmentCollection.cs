@@ -424,12 +424,13 @@ namespace Belvefen.Drawing {
 				case SegmentType.Start:
 					point=new PathPoint(segment.Point,PointType.Start);
 					points.Insert(internalIndex,point);
-					// The Start and Line branches return without marking the index dirty, so the
-					// map and count stay stale until something else invalidates them.
+					// The Start and Line branches mark the index dirty before they return.
+					MarkIndexDirty(true);
 					return;
 				case SegmentType.Line:
 					point=new PathPoint(segment.Point,PointType.EndLine,segment.Closed);
 					points.Insert(internalIndex,point);
+					MarkIndexDirty(true);
 					return;
 				case SegmentType.Bezier:
 					PathPoint control1=new PathPoint(segment.Control1,PointType.Control1);
@@ -705,8 +706,9 @@ namespace Belvefen.Drawing {
 		/// last Segment is now the first; all segments in between get their directions reversed and their order reversed, too.
 		/// </summary>
 		public void Reverse() {
-			// The index is not invalidated here, so the map still holds the old order's positions.
+			// The index is invalidated here, so the map is rebuilt for the new order.
 			points.Reverse();
+			MarkIndexDirty(true);
 		}
 		
 		/// <summary>
