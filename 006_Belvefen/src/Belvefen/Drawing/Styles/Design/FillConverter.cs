@@ -81,10 +81,10 @@ namespace Belvefen.Drawing.Styles.Design
 					}
 				}
 			}
-			// Any combination without a branch falls back to the parameterless constructor, and an
-			// empty argument list then marks the descriptor incomplete so properties are written
-			// separately.
-			return new InstanceDescriptor(typeof(HatchFill).GetConstructor(argTypes), args, argTypes.Length != 0);
+			// Any combination without a branch falls back to the parameterless constructor. An
+			// empty argument list or a set opacity marks the descriptor incomplete so properties
+			// are written separately.
+			return new InstanceDescriptor(typeof(HatchFill).GetConstructor(argTypes), args, argTypes.Length != 0 && !hatchFill.ForegroundOpacityIsSet && !hatchFill.BackgroundOpacityIsSet);
 		}
 	}
 
