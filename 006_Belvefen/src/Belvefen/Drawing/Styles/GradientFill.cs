@@ -825,6 +825,8 @@ namespace Belvefen.Drawing.Styles
                 return false;
             if (gradientFill.CoordinateType != CoordinateType)
                 return false;
+            if (gradientFill.GradientType != GradientType)
+                return false;
             // The set-flags must match as well as the values. A setting that is explicitly at its
             // default is not equivalent to one that was never set.
             if (gradientFill.BlendFocusIsSet != BlendFocusIsSet)
