@@ -635,7 +635,7 @@ namespace Belvefen.Drawing.Styles
 
 			if (appearance.ImageData != ImageData) return false;
 
-			if (this._imageDataName.Length != 0 && this.imageRef != null &&
+			if ((this._imageDataName.Length == 0 || this.imageRef != null) &&
 				!object.ReferenceEquals(appearance.SystemImage, this.imageRef))
 				return false;
 
