@@ -642,9 +642,9 @@ namespace Belvefen.Drawing.Styles
 				graphics.CompositingQuality = this.CompositingQuality;
 			}
 
-			// PixelSnapMode is never applied to the Graphics. The conversion sync gets the stored
-			// PixelOffsetMode bits even when that property is unset.
-			CoordMath.SynchronizeConversion( this.PixelOffsetMode );
+			// PixelSnapMode is never applied to the Graphics. The conversion sync gets the
+			// PixelOffsetMode actually in effect on the Graphics.
+			CoordMath.SynchronizeConversion( graphics.PixelOffsetMode );
 		}
 
 		/// <summary>
