@@ -1256,7 +1256,7 @@ namespace Belvefen.Drawing.Styles
 			if (DashStyleIsSet)
 			{
 				pen.DashStyle = DashStyle;
-				if (DashStyle == DashStyle.Custom)
+				if (DashStyle == DashStyle.Custom && dashPattern != null && dashPattern.Count > 0)
 					pen.DashPattern = DashPattern.ToArray();
 			}
 			if (DashOffsetIsSet)
