@@ -261,9 +261,9 @@ namespace Belvefen.Drawing
         {
             if (m_translucencyApplied)
                 return;
-            m_translucencyApplied = true;
             if (TranslucencyAvailable)
             {
+                m_translucencyApplied = true;
                 bool animated = Display.Animated;
                 try
                 {
@@ -657,7 +657,7 @@ namespace Belvefen.Drawing
             }
             else
             {
-                if (newBounds)
+                if (newBounds && null != Picture)
                 {
                     // New bounds require a full redraw of the picture.
                     Picture.Invalidate();
