@@ -196,7 +196,7 @@ internal abstract partial class ChainedHashTable : IEnumerable
 	}
 
 	/// <summary>
-	/// Removes only the first entry with this key, and only if ValuesMatch agrees; the freed slot
+	/// Removes only the first entry with this key that ValuesMatch agrees on; the freed slot
 	/// is pushed onto the free list.
 	/// </summary>
 	protected void Remove(uint key, object value)
@@ -209,8 +209,8 @@ internal abstract partial class ChainedHashTable : IEnumerable
 			HashEntry entry = m_entries[index];
 			if (entry.Key == key)
 			{
-				// If the first key match is rejected the search stops without looking at later
-				// entries with the same key.
+				// If a key match is rejected the search goes on to later entries with the same
+				// key.
 				if (ValuesMatch(entry.Value, value))
 				{
 					m_count -= 1u;
@@ -222,11 +222,12 @@ internal abstract partial class ChainedHashTable : IEnumerable
 					{
 						m_entries[previous].Next = entry.Next;
 					}
-					// The slot keeps its Value, so the enumerator can still yield it until reused.
+					// The slot's Value is cleared so the enumerator skips it.
+					m_entries[index].Value = null;
 					m_entries[index].Next = m_freeIndex;
 					m_freeIndex = index;
+					return;
 				}
-				return;
 			}
 			previous = index;
 			index = entry.Next;
@@ -372,6 +373,7 @@ internal abstract partial class ChainedHashTable : IEnumerable
 		m_buckets = table.m_buckets;
 		m_entries = table.m_entries;
 		m_freeIndex = table.m_freeIndex;
+		m_count = table.m_count;
 		table.m_entries = null;
 		table.m_buckets = null;
 	}
@@ -445,7 +447,7 @@ internal abstract partial class ChainedHashTable : IEnumerable
 		}
 
 		/// <summary>
-		/// Skips slots whose value is null; freed slots that still hold a value are still yielded.
+		/// Skips slots whose value is null, including freed slots.
 		/// </summary>
 		public bool MoveNext()
 		{
