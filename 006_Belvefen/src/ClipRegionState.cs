@@ -536,8 +536,8 @@ internal sealed class ClipRegionState : LinkedNode
 		{
 			m_rc2 = invalRect;
 		}
-		// Uses invalRect as given, so a zero-sized one makes the visible test reject everything.
-		m_rcp = Rectangle.Intersect(invalRect, m_clipBounds);
+		// Uses the resolved rectangle, so a zero-sized invalRect leaves the visible test unlimited.
+		m_rcp = Rectangle.Intersect(m_rc2, m_clipBounds);
 	}
 
 	public void ResetClipRectangles()
