@@ -27,10 +27,10 @@ return prototype==null?null:(LinkedNode)prototype.Clone();
 /// </summary>
 public static void PrependNode(ref LinkedNode head,LinkedNode node,Element element){if(head!=null)node.next=head;head=node;AttachElement(node,element);}
 /// <summary>
-/// Copies keep the source order and are linked to each other, but the first copy only becomes the
-/// head when the list was empty; otherwise the chain is not joined to the existing nodes.
+/// Copies keep the source order and are linked to each other; the first copy becomes the head when
+/// the list was empty, otherwise the chain is joined after the last existing node.
 /// </summary>
-public static void AppendCopies(ref LinkedNode head,Element element,LinkedNode source){if(source==null)return;LinkedNode last=null;for(var e=source.GetEnumerator();e.MoveNext();){var copy=e.Current().Duplicate();if(head==null)head=copy;if(last!=null)last.next=copy;last=copy;AttachElement(copy,element);}}
+public static void AppendCopies(ref LinkedNode head,Element element,LinkedNode source){if(source==null)return;LinkedNode first=null,last=null;for(var e=source.GetEnumerator();e.MoveNext();){var copy=e.Current().Duplicate();if(first==null)first=copy;if(last!=null)last.next=copy;last=copy;AttachElement(copy,element);}if(head==null){head=first;return;}LinkedNode tail=head;while(tail.next!=null)tail=tail.next;tail.next=first;}
 /// <summary>
 /// Places the node right after the kind 12 node if there is one, else after the kind 21 node; with
 /// neither present it goes to the front.
