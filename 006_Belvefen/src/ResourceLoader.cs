@@ -200,7 +200,10 @@ internal static class ResourceLoader
 		}
 		using(stream)
 		{
-			return new Bitmap(stream);
+			MemoryStream copy=new MemoryStream();
+			stream.CopyTo(copy);
+			copy.Position=0;
+			return new Bitmap(copy);
 		}
 	}
 	internal static string[] GetResourceNames(Assembly assembly)=>assembly.GetManifestResourceNames();
