@@ -163,4 +163,29 @@ public class DrawingTests
             }
         });
     }
+
+    // A segment inserted into a path widens what is drawn, and a custom dash style whose pattern is
+    // still empty draws as a plain line instead of failing the paint.
+    [Fact]
+    public void InsertedSegmentsAndPatternlessCustomDashesDraw()
+    {
+        var path = new Belvefen.Drawing.Path { Stroke = new Stroke(Color.Blue, 6) };
+        path.Segments.Add(new Segment(new Vector(20, 20)));
+        path.Segments.Add(new Segment(new Vector(60, 20), false));
+        Assert.Equal(new FRectangle(20, 20, 40, 0), path.Bounds);
+        path.Segments.Insert(1, new Segment(new Vector(300, 200), false));
+        Assert.Equal(new FRectangle(20, 20, 280, 180), path.Bounds);
+        var picture = new Picture();
+        picture.Elements.Add(path);
+        picture.Elements.Add(new Rect { Bounds = new FRectangle(10, 220, 60, 40), Fill = new SolidFill(Color.Red),
+            Stroke = new Stroke(Color.Green, 2) { DashStyle = DashStyle.Custom } });
+        Show(picture, canvas =>
+        {
+            using (var shot = Capture(canvas))
+            {
+                Assert.True(Near(shot.GetPixel(40, 240), 255, 0, 0), "the dashed rectangle");
+                Assert.True(Near(shot.GetPixel(290, 193), 0, 0, 255), "the inserted segment");
+            }
+        });
+    }
 }

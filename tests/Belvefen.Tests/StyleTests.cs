@@ -212,6 +212,9 @@ public class StyleTests
         var cap = (ArrowCap)Rebuild(new ArrowCap(3, 4, false));
         Assert.Equal(new object[] { 3f, 4f, false }, new object[] { cap.Width, cap.Height, cap.Filled });
         Assert.Equal(Color.Red, ((SolidFill)Rebuild(new SolidFill(Color.Red))).Color);
+        // Opacity is no constructor argument, so designer code must also write it as a property.
+        var hatch = new HatchFill(System.Drawing.Drawing2D.HatchStyle.Cross, Color.Red) { ForegroundOpacity = 0.5f };
+        Assert.False(((InstanceDescriptor)TypeDescriptor.GetConverter(hatch).ConvertTo(hatch, typeof(InstanceDescriptor))).IsComplete);
         Assert.Equal("blue", ((ImageFill)Rebuild(new ImageFill("blue"))).ImageData);
         Assert.Equal("/tmp/a.png", ((ImageData)Rebuild(new ImageData("a", "/tmp/a.png"))).Location);
         Assert.Equal("1 ImageData", TypeDescriptor.GetConverter(typeof(ImageDataCollection)).ConvertToString(new Picture { ImageDataObjects = { new ImageData("a") } }.ImageDataObjects));
