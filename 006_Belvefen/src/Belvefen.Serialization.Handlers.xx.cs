@@ -64,12 +64,12 @@ internal abstract class GradientFillSerializer : Belvefen.Serialization.ObjectSe
             // BeginProperty names the entry and the collection writes its own payload; restore
             // reads it back through the collection.
             writer.BeginProperty("GradientColors");
-            gradient.GradientColors.a(writer);
+            gradient.GradientColors.Serialize(writer);
         }
         if (gradient.ShouldSerializeBlendFactors())
         {
             writer.BeginProperty("BlendFactors");
-            gradient.BlendFactors.a(writer);
+            gradient.BlendFactors.Serialize(writer);
         }
         if (gradient.ShouldSerializeBlendFocus())
             writer.Write("BlendFocus", gradient.BlendFocus);
@@ -113,11 +113,11 @@ internal abstract class GradientFillSerializer : Belvefen.Serialization.ObjectSe
                 return true;
             
             case "GradientColors":
-                gradient.GradientColors.a(reader);
+                gradient.GradientColors.Restore(reader);
                 return true;
             
             case "BlendFactors":
-                gradient.BlendFactors.a(reader);
+                gradient.BlendFactors.Restore(reader);
                 return true;
             
             case "BlendFocus":
@@ -373,7 +373,7 @@ internal class ElementTransform : ElementLinkedNode
         if (this.transformation.IsIdentity)
             return Belvefen.Drawing.FMatrix.Identity;
         else
-            return this.transformation.GetMatrix(this.GetEnumerator());
+            return this.transformation.GetMatrix(this.GetReferencePoint());
     }
 
     public Belvefen.Drawing.TransformationReference GetReference()
@@ -406,7 +406,7 @@ internal class ElementTransform : ElementLinkedNode
     /// Returns the reference point in drawing coordinates. For Relative the location is a fraction
     /// of the bounds: bounds at (10,20) sized 100x50 with location (0.5,0.5) give (60,45).
     /// </summary>
-    public Belvefen.Drawing.Vector GetEnumerator()
+    public Belvefen.Drawing.Vector GetReferencePoint()
     {
         if (this.referenceDirty)
             this.ResolveReference();
@@ -421,7 +421,7 @@ internal class ElementTransform : ElementLinkedNode
 
     private void ResolveReference()
     {
-        this.reference.a(base.GetElement().Bounds);
+        this.reference.SetLocationFromBounds(base.GetElement().Bounds);
         this.referenceDirty = false;
     }
 
@@ -451,7 +451,7 @@ internal class ElementTransform : ElementLinkedNode
     {
         if (a.IsIdentity)
             return;
-        this.transformation.a(a, this.GetEnumerator());
+        this.transformation.Append(a, this.GetReferencePoint());
         this.NotifyChange(ChangeKind.Transformation);
     }
 
@@ -460,7 +460,7 @@ internal class ElementTransform : ElementLinkedNode
         // A zero angle is a no-op and raises no notice.
         if (a == 0f)
             return;
-        this.transformation.Rotate(a, b, this.GetEnumerator());
+        this.transformation.Rotate(a, b, this.GetReferencePoint());
         this.NotifyChange(ChangeKind.Transformation);
     }
 
@@ -468,7 +468,7 @@ internal class ElementTransform : ElementLinkedNode
     {
         if (a.IsIdentity)
             return;
-        this.transformation.Scale(a, b, this.GetEnumerator());
+        this.transformation.Scale(a, b, this.GetReferencePoint());
         this.NotifyChange(ChangeKind.Transformation);
     }
 
@@ -518,7 +518,7 @@ internal class ElementTransform : ElementLinkedNode
         {
             // The general case updates the GDI+ matrix around the reference point and returns this
             // element's matrix times b; the order of the product matters.
-            this.transformation.a(a, this.GetEnumerator());
+            this.transformation.PrependTo(a, this.GetReferencePoint());
             Belvefen.Drawing.FMatrix fMatrix = this.GetMatrix();
             return fMatrix * b;
         }
@@ -735,7 +735,7 @@ internal sealed class BoundedElementTransform : ElementTransform
         Belvefen.Drawing.FMatrix fMatrix = base.ApplyToMatrix(a, b);
         if (this.boundsTransform.IsIdentity)
             return fMatrix;
-        this.boundsTransform.a(a);
+        this.boundsTransform.PrependTo(a);
         return (Belvefen.Drawing.FMatrix)this.boundsTransform * fMatrix;
     }
 }

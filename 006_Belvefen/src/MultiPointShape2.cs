@@ -16,7 +16,7 @@ internal class MultiPointShape2: Shape2
 	{
 		// The vertex array may be longer than VertexCount and may be shared, so only the first
 		// VertexCount entries are meaningful.
-		points.a(out Vertices, out VertexCount);
+		points.GetSharedItems(out Vertices, out VertexCount);
 		IsClosed = closed;
 	}
 

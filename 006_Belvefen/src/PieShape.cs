@@ -26,7 +26,7 @@ internal sealed class PieShape: Shape2
 		if (Bounds.Width == 0 || Bounds.Height == 0)
 			return;
 
-		Pie.a(path, m_StartAngle, m_SweepAngle, Bounds);
+		Pie.AddPiePath(path, m_StartAngle, m_SweepAngle, Bounds);
 	}
 
 	public override bool MatchesShape(Shape2 g)

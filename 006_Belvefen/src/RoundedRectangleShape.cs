@@ -38,7 +38,7 @@ internal sealed class RoundedRectangleShape: Shape2
 		// Both radii must be positive; otherwise a plain rectangle is added.
 		if (m_Radii.X > 0 && m_Radii.Y > 0)
 		{
-			Rectangle.a(path, Bounds, m_Radii);
+			Rectangle.AddRoundedRectanglePath(path, Bounds, m_Radii);
 		}
 		else
 		{

@@ -60,12 +60,12 @@ namespace Belvefen.Drawing {
 
         public void MoveToTail(Element element)
         {
-            this.b(element);
+            this.BringToFront(element);
         }
 
         public void MoveToHead(Element element)
         {
-            this.c(element);
+            this.SendToBack(element);
         }
 
         public override void AddRange(Element[] elementArray)

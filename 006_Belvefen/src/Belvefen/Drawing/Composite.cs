@@ -503,7 +503,7 @@ namespace Belvefen.Drawing {
             for (int i = 0; (i < count); i++)
             {
                 if (Children[i].ContainsBounds(rectangle, matrix))
-                    result.a(i);
+                    result.AddChildIndex(i);
             }
         }
 

@@ -1480,7 +1480,7 @@ namespace Belvefen.Drawing
 				// Without a transformation node, transformations pivot on the Center.
 				if (transformationExtendedProperty == null)
 					return Center;
-				return transformationExtendedProperty.GetEnumerator();
+				return transformationExtendedProperty.GetReferencePoint();
 			}
 		}
 		

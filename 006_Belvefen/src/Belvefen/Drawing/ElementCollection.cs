@@ -113,7 +113,7 @@ namespace Belvefen.Drawing
 		/// <summary>
 		/// Moves the element to the end of the collection, where it is drawn last (on top).
 		/// </summary>
-		internal void b(Element element)
+		internal void BringToFront(Element element)
 		{
 			MoveToEnd(element);
 		}
@@ -121,7 +121,7 @@ namespace Belvefen.Drawing
 		/// <summary>
 		/// Moves the element to the start of the collection, where it is drawn first (at the back).
 		/// </summary>
-		internal void c(Element element)
+		internal void SendToBack(Element element)
 		{
 			MoveToStart(element);
 		}

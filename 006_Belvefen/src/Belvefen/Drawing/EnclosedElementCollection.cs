@@ -64,7 +64,7 @@ namespace Belvefen.Drawing
 		/// <summary>
 		/// Appends the index of an enclosed child.
 		/// </summary>
-		internal void a(int childIndex)
+		internal void AddChildIndex(int childIndex)
 		{
 			// The slot is taken first: AppendSlot can replace the array.
 			int slot = AppendSlot();

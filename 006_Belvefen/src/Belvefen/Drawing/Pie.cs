@@ -27,7 +27,7 @@ public sealed class Pie : ArcPieBase
 		   bounds.Height == 0)
 			return false;
 
-		a(path, StartAngle, SweepAngle, bounds);
+		AddPiePath(path, StartAngle, SweepAngle, bounds);
 		return true;
 	}
 
@@ -35,7 +35,7 @@ public sealed class Pie : ArcPieBase
 	/// Adds the pie as a closed figure; the same 90 degree substitution as Arc.AddArcPath is
 	/// applied.
 	/// </summary>
-	internal static void a(GraphicsPath path, float startAngle, float sweepAngle, FRectangle bounds){
+	internal static void AddPiePath(GraphicsPath path, float startAngle, float sweepAngle, FRectangle bounds){
 		if(sweepAngle == 90f)
 			if(startAngle == 270f || startAngle == 90f)
 				sweepAngle = Belvefen.Drawing.Rectangle.iy;
@@ -83,7 +83,7 @@ public sealed class Pie : ArcPieBase
 	/// </summary>
 	GraphicsPath GetGraphicsPath(FRectangle drawRect){
 		Shape.SharedGraphicsPath.Reset();
-		a(Shape.SharedGraphicsPath, StartAngle, SweepAngle, drawRect);
+		AddPiePath(Shape.SharedGraphicsPath, StartAngle, SweepAngle, drawRect);
 		return Shape.SharedGraphicsPath;
 	}
 }}

@@ -86,7 +86,7 @@ namespace Belvefen.Drawing
 		/// Hands out the point array and the number of points in use, without copying. The
 		/// array may be longer than the count.
 		/// </summary>
-		internal void a(out Vector[] points, out int count)
+		internal void GetSharedItems(out Vector[] points, out int count)
 		{
 			points = items;
 			count = Count;

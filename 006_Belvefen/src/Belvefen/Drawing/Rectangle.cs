@@ -102,7 +102,7 @@ public sealed class Rectangle : BoundedShape
 			return false;
 
 		if(Rounded)
-			a(path, bounds, radii);
+			AddRoundedRectanglePath(path, bounds, radii);
 		else
 			path.AddRectangle((System.Drawing.RectangleF)bounds);
 		return true;
@@ -112,7 +112,7 @@ public sealed class Rectangle : BoundedShape
 	/// Adds a closed figure with elliptical corners to the path. Each radius is limited to half
 	/// the width or height, so a radius of 30 on a 40 wide rectangle gives half circles.
 	/// </summary>
-	internal static void a(GraphicsPath path, FRectangle bounds, Radii radii){
+	internal static void AddRoundedRectanglePath(GraphicsPath path, FRectangle bounds, Radii radii){
 		float rx = Math.Min(radii.X, bounds.Width/2),
 			ry = Math.Min(radii.Y, bounds.Height/2);
 		float dx = rx*2, dy = ry*2;
@@ -156,7 +156,7 @@ public sealed class Rectangle : BoundedShape
 	/// </summary>
 	GraphicsPath GetRoundedPath(FRectangle drawRect){
 		Shape.SharedGraphicsPath.Reset();
-		a(Shape.SharedGraphicsPath, drawRect, radii);
+		AddRoundedRectanglePath(Shape.SharedGraphicsPath, drawRect, radii);
 		return Shape.SharedGraphicsPath;
 	}
 

@@ -240,7 +240,7 @@ namespace Belvefen.Drawing
 		/// Prepends this transformation to a GDI+ matrix, so it applies before what the matrix
 		/// already holds.
 		/// </summary>
-		internal void a(Matrix matrix)
+		internal void PrependTo(Matrix matrix)
 		{
 			matrix.Translate(translation.X, translation.Y, MatrixOrder.Prepend);
 			matrix.Scale(scaling.X, scaling.Y, MatrixOrder.Prepend);

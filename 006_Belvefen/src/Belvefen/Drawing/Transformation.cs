@@ -161,7 +161,7 @@ namespace Belvefen.Drawing
 				translation = total.TransformPoint(reference) - reference;
 				return;
 			}
-			a(FMatrix.Identity.Scale(factors, center), reference);
+			Append(FMatrix.Identity.Scale(factors, center), reference);
 		}
 
 		/// <summary>
@@ -169,7 +169,7 @@ namespace Belvefen.Drawing
 		/// parts around reference. Rotation stays within a half turn of its previous value, and
 		/// a negative horizontal scaling stays negative.
 		/// </summary>
-		internal void a(FMatrix matrix, Vector reference)
+		internal void Append(FMatrix matrix, Vector reference)
 		{
 			FMatrix total = GetMatrix(reference) * matrix;
 			double m11 = total.M11;
@@ -219,7 +219,7 @@ namespace Belvefen.Drawing
 		/// Prepends this transformation, around reference, to a GDI+ matrix, so it applies before
 		/// what the matrix already holds.
 		/// </summary>
-		internal void a(Matrix matrix, Vector reference)
+		internal void PrependTo(Matrix matrix, Vector reference)
 		{
 			using (Matrix own = GetMatrix(reference).GetMatrix())
 			{

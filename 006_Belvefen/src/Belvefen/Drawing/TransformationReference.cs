@@ -124,7 +124,7 @@ namespace Belvefen.Drawing
 		/// Sets the location from the given bounds for the types tied to the bounds; other types
 		/// keep their location.
 		/// </summary>
-		internal void a(FRectangle bounds)
+		internal void SetLocationFromBounds(FRectangle bounds)
 		{
 			float left = bounds.X;
 			float middle = bounds.X + bounds.Width / 2f;

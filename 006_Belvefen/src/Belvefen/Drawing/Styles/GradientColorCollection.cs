@@ -183,7 +183,7 @@ namespace Belvefen.Drawing.Styles
 		/// <summary>
 		/// Writes the count and then each gradient colour.
 		/// </summary>
-		internal void a(Writer writer)
+		internal void Serialize(Writer writer)
 		{
 			if (!writer.WriteCollectionCount((uint)Count))
 				return;
@@ -192,9 +192,9 @@ namespace Belvefen.Drawing.Styles
 		}
 
 		/// <summary>
-		/// Reads gradient colours written by <see cref="a(Writer)"/> and appends them.
+		/// Reads gradient colours written by <see cref="Serialize(Writer)"/> and appends them.
 		/// </summary>
-		internal void a(Reader reader)
+		internal void Restore(Reader reader)
 		{
 			uint count = reader.ReadCollectionCount();
 			if (count == 0)
