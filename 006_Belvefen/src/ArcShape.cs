@@ -1,7 +1,7 @@
 using System.Drawing.Drawing2D;
 using Belvefen.Drawing;
 
-internal sealed class ArcShape: Shape2
+internal sealed class ArcShape: ShapeGeometry
 {
 	readonly float m_StartAngle;
 	readonly float m_SweepAngle;
@@ -27,7 +27,7 @@ internal sealed class ArcShape: Shape2
 		Arc.AddArcPath(path, m_StartAngle, m_SweepAngle, Bounds);
 	}
 
-	public override bool MatchesShape(Shape2 g)
+	public override bool MatchesShape(ShapeGeometry g)
 	{
 		ArcShape arcShape = g as ArcShape;
 

@@ -6,8 +6,8 @@ internal struct AssemblyEntry
 {
 	public readonly string AssemblyName; // assembly full name
 	public readonly uint Version;     // assembly version
-	public readonly HandlerEntry2[] Types;
-	public AssemblyEntry(string fullName, uint verCheck, HandlerEntry2[] types)
+	public readonly TypeHandlerEntry[] Types;
+	public AssemblyEntry(string fullName, uint verCheck, TypeHandlerEntry[] types)
 	{
 		this.AssemblyName = fullName;
 		this.Version = verCheck;
@@ -34,7 +34,7 @@ internal struct AssemblyEntry
 			{
 				Trace.WriteLine("\tAssembly " + assembly + ": " + fullName + " version: " + verCheck);
 			}
-			HandlerEntry2[] types = new HandlerEntry2[reader.ReadCollectionCount()];
+			TypeHandlerEntry[] types = new TypeHandlerEntry[reader.ReadCollectionCount()];
 			for (int type = 0; type < types.Length; ++type)
 			{
 				string typeName = reader.ReadUniqueString();
@@ -63,7 +63,7 @@ internal struct AssemblyEntry
 					}
 					missingHandlers.Add(new MissingHandler(fullName, typeName));
 				}
-				types[type] = new HandlerEntry2(typeName, handler);
+				types[type] = new TypeHandlerEntry(typeName, handler);
 			}
 			assemblies[assembly] = new AssemblyEntry(fullName, verCheck, types);
 		}
@@ -82,7 +82,7 @@ internal struct AssemblyEntry
 		for (int assembly = 0; assembly < assemblies.Length; ++assembly)
 		{
 			AssemblyEntry data = assemblies[assembly];
-			HandlerEntry2[] types = data.Types;
+			TypeHandlerEntry[] types = data.Types;
 			#region Assembly
 			WriteAssembly(writer, data.AssemblyName, data.Version, (uint) types.Length, assembly, trace);
 			#endregion // Assembly

@@ -5,7 +5,7 @@ using Belvefen.Drawing;
 /// <summary>
 /// Defines a cardinal spline through a set of points.
 /// </summary>
-internal sealed class CurveShape: MultiPointShape2
+internal sealed class CurveShape: PolylineShape
 {
 	readonly float m_Tension;
 
@@ -43,7 +43,7 @@ internal sealed class CurveShape: MultiPointShape2
 		get{return base.IsFillable || (VertexCount == 2 && IsClosed);}
 	}
 
-	public override bool MatchesShape(Shape2 g)
+	public override bool MatchesShape(ShapeGeometry g)
 	{
 		CurveShape curveShape = g as CurveShape;
 

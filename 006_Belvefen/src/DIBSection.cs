@@ -22,7 +22,7 @@ internal sealed class DIBSection : IDisposable
 
 	private readonly int width;
 	private readonly int height;
-	private SafeNativeHandle2 hdc;
+	private SafeDeviceContextHandle hdc;
 	private SafeNativeHandle bitmap;
 	private IntPtr bits;
 	private IntPtr previousBitmap;
@@ -76,7 +76,7 @@ internal sealed class DIBSection : IDisposable
 	/// The memory device context that holds the bitmap; a Graphics made from it draws into the
 	/// bitmap.
 	/// </summary>
-	public SafeNativeHandle2 GetHdc()
+	public SafeDeviceContextHandle GetHdc()
 	{
 		return hdc;
 	}
@@ -202,20 +202,20 @@ internal sealed class DIBSection : IDisposable
 	private static class NativeMethods
 	{
 		[DllImport("gdi32.dll", SetLastError = true)]
-		public static extern SafeNativeHandle2 CreateCompatibleDC(IntPtr hdc);
+		public static extern SafeDeviceContextHandle CreateCompatibleDC(IntPtr hdc);
 
 		[DllImport("gdi32.dll", SetLastError = true)]
-		public static extern SafeNativeHandle CreateDIBSection(SafeNativeHandle2 hdc, ref BITMAPINFOHEADER pbmi, int usage, out IntPtr ppvBits, IntPtr hSection, int offset);
+		public static extern SafeNativeHandle CreateDIBSection(SafeDeviceContextHandle hdc, ref BITMAPINFOHEADER pbmi, int usage, out IntPtr ppvBits, IntPtr hSection, int offset);
 
 		[DllImport("gdi32.dll")]
-		public static extern IntPtr SelectObject(SafeNativeHandle2 hdc, SafeNativeHandle hgdiobj);
+		public static extern IntPtr SelectObject(SafeDeviceContextHandle hdc, SafeNativeHandle hgdiobj);
 
 		[DllImport("gdi32.dll")]
-		public static extern IntPtr SelectObject(SafeNativeHandle2 hdc, IntPtr hgdiobj);
+		public static extern IntPtr SelectObject(SafeDeviceContextHandle hdc, IntPtr hgdiobj);
 
 		[DllImport("gdi32.dll")]
 		[return: MarshalAs(UnmanagedType.Bool)]
-		public static extern bool BitBlt(SafeHandle hdcDest, int xDest, int yDest, int width, int height, SafeNativeHandle2 hdcSrc, int xSrc, int ySrc, int rop);
+		public static extern bool BitBlt(SafeHandle hdcDest, int xDest, int yDest, int width, int height, SafeDeviceContextHandle hdcSrc, int xSrc, int ySrc, int rop);
 
 		[DllImport("user32.dll")]
 		public static extern IntPtr GetDC(IntPtr hwnd);
@@ -225,6 +225,6 @@ internal sealed class DIBSection : IDisposable
 
 		[DllImport("user32.dll", SetLastError = true)]
 		[return: MarshalAs(UnmanagedType.Bool)]
-		public static extern bool UpdateLayeredWindow(IntPtr hwnd, IntPtr hdcDst, ref POINT pptDst, ref SIZE psize, SafeNativeHandle2 hdcSrc, ref POINT pptSrc, int crKey, ref BLENDFUNCTION pblend, int dwFlags);
+		public static extern bool UpdateLayeredWindow(IntPtr hwnd, IntPtr hdcDst, ref POINT pptDst, ref SIZE psize, SafeDeviceContextHandle hdcSrc, ref POINT pptSrc, int crKey, ref BLENDFUNCTION pblend, int dwFlags);
 	}
 }

@@ -3,7 +3,7 @@ using System.Drawing.Drawing2D;
 using Belvefen.Drawing;
 
 // Represents an elliptical boundary.
-internal sealed class EllipseShape: Shape2
+internal sealed class EllipseShape: ShapeGeometry
 {
 	static readonly Scaling s_CircumscribedScaling = new Scaling(Math.Sqrt(2d), Math.Sqrt(2d));
 
@@ -37,7 +37,7 @@ internal sealed class EllipseShape: Shape2
 		path.AddEllipse(Bounds);
 	}
 
-	public override bool MatchesShape(Shape2 g)
+	public override bool MatchesShape(ShapeGeometry g)
 	{
 		return g is EllipseShape && base.MatchesShape(g);
 	}

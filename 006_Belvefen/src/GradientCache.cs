@@ -19,7 +19,7 @@ internal sealed class GradientCache : ChainedHashTable
 		s_Instance.Remove(entry.Hash, entry);
 	}
 
-	public static GradientCacheEntry Acquire(Shape2 shape, Vector center, PathGradientFill fill)
+	public static GradientCacheEntry Acquire(ShapeGeometry shape, Vector center, PathGradientFill fill)
 	{
 		return s_Instance.Lookup(shape, center, fill);
 	}
@@ -39,7 +39,7 @@ internal sealed class GradientCache : ChainedHashTable
 		return list.Count == 0;
 	}
 
-	private GradientCacheEntry Lookup(Shape2 shape, Vector center, PathGradientFill fill)
+	private GradientCacheEntry Lookup(ShapeGeometry shape, Vector center, PathGradientFill fill)
 	{
 		// Entries with the same hash share one list, which sorts and searches them further.
 		uint hash = GradientCacheEntry.ComputeHash(shape, fill);

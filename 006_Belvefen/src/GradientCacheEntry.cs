@@ -14,7 +14,7 @@ internal sealed class GradientCacheEntry : IDisposable, IComparable
 	[ThreadStatic]
 	static GradientCacheEntry probe;
 
-	readonly Shape2 shape;
+	readonly ShapeGeometry shape;
 	readonly Vector offset;
 	PathGradientFill fill;
 	WeakReference brushEntry;
@@ -22,7 +22,7 @@ internal sealed class GradientCacheEntry : IDisposable, IComparable
 	public readonly uint Hash;
 	public float SortKey;
 
-	public GradientCacheEntry(Shape2 shape, Vector offset, PathGradientFill fill)
+	public GradientCacheEntry(ShapeGeometry shape, Vector offset, PathGradientFill fill)
 	{
 		// The entry keeps the shape, so the shape must not be shared or changed by others
 		// afterwards.
@@ -45,13 +45,13 @@ internal sealed class GradientCacheEntry : IDisposable, IComparable
 	/// A cheap key for sorting entries, not a unique one; different shapes can share it, and
 	/// Matches makes the exact check.
 	/// </summary>
-	public static float ComputeSortKey(Shape2 shape, Vector offset)
+	public static float ComputeSortKey(ShapeGeometry shape, Vector offset)
 	{
 		FSize size = shape.GetBounds().Size;
 		return offset.X + offset.Y + size.Width + size.Height;
 	}
 
-	public static uint ComputeHash(Shape2 shape, PathGradientFill fill)
+	public static uint ComputeHash(ShapeGeometry shape, PathGradientFill fill)
 	{
 		// seeded with the FNV-1a offset basis
 		return ChainedHashTable.FinalizeHash(ChainedHashTable.MixHash(fill.ComputeHash(2166136261u), shape.Kind));
@@ -112,9 +112,9 @@ internal sealed class GradientCacheEntry : IDisposable, IComparable
 		return !brushEntry.IsAlive;
 	}
 
-	public bool Matches(Shape2 otherShape, Vector otherOffset, PathGradientFill otherFill)
+	public bool Matches(ShapeGeometry otherShape, Vector otherOffset, PathGradientFill otherFill)
 	{
-		if (!shape.MatchesShape(otherShape) || !Shape2.AreClose(offset, otherOffset))
+		if (!shape.MatchesShape(otherShape) || !ShapeGeometry.AreClose(offset, otherOffset))
 			return false;
 		return fill.Equivalent(otherFill);
 	}

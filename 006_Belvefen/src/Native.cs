@@ -4,7 +4,7 @@ using System.Security;
 
 /// <summary>
 /// Win32 calls for the scrolled paint and for releasing the GDI handles held by SafeNativeHandle
-/// and SafeNativeHandle2.
+/// and SafeDeviceContextHandle.
 /// </summary>
 [SuppressUnmanagedCodeSecurity]
 internal static class Native

@@ -33,7 +33,7 @@ internal sealed class PathGradientCollection : ObjectCollection
 		return Remove(entry);
 	}
 
-	public GradientCacheEntry Acquire(Shape2 shape, Vector center, PathGradientFill fill)
+	public GradientCacheEntry Acquire(ShapeGeometry shape, Vector center, PathGradientFill fill)
 	{
 		GradientCacheEntry created = null;
 		// Entries are kept sorted by this key; equal keys form a run found by the binary search.

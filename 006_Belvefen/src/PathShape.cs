@@ -3,7 +3,7 @@ using System.Drawing.Drawing2D;
 using Belvefen.Drawing;
 
 // Defines a shape made of path points.
-internal sealed class PathShape: Shape2
+internal sealed class PathShape: ShapeGeometry
 {
 	PathPointCollection m_Points;
 	bool m_PointsUnshared;
@@ -72,7 +72,7 @@ internal sealed class PathShape: Shape2
 		get{return m_Points.Count > 2;}
 	}
 
-	public override bool MatchesShape(Shape2 g)
+	public override bool MatchesShape(ShapeGeometry g)
 	{
 		PathShape p = g as PathShape;
 

@@ -3,7 +3,7 @@ using Belvefen.Drawing;
 
 // Parameterizes a pie region formed by an elliptical arc
 // and two line segments from the arc's center point.
-internal sealed class PieShape: Shape2
+internal sealed class PieShape: ShapeGeometry
 {
 	readonly float m_StartAngle;
 	readonly float m_SweepAngle;
@@ -29,7 +29,7 @@ internal sealed class PieShape: Shape2
 		Pie.AddPiePath(path, m_StartAngle, m_SweepAngle, Bounds);
 	}
 
-	public override bool MatchesShape(Shape2 g)
+	public override bool MatchesShape(ShapeGeometry g)
 	{
 		PieShape pieShape = g as PieShape;
 

@@ -2,7 +2,7 @@ using System.Drawing.Drawing2D;
 using Belvefen.Drawing;
 
 // Represents a rounded rectangle boundary.
-internal sealed class RoundedRectangleShape: Shape2
+internal sealed class RoundedRectangleShape: ShapeGeometry
 {
 	Radii m_Radii;
 	
@@ -46,7 +46,7 @@ internal sealed class RoundedRectangleShape: Shape2
 		}
 	}
 
-	public override bool MatchesShape(Shape2 g)
+	public override bool MatchesShape(ShapeGeometry g)
 	{
 		RoundedRectangleShape r = g as RoundedRectangleShape;
 

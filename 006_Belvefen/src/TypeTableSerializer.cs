@@ -64,12 +64,12 @@ internal sealed class TypeTableSerializer : ObjectIdTable
 			uint verCheck = SerializationManager.GetFileVersionByName(name);
 			ObjectHashSet typeIndex = entry.TypeIndex;
 			uint tCount = typeIndex.Count();
-			HandlerEntry2[] namesAndHandlers = new HandlerEntry2[tCount];
+			TypeHandlerEntry[] namesAndHandlers = new TypeHandlerEntry[tCount];
 			for (int type = 0; type < tCount; ++type)
 			{
 				string typeName = SerializationManager.GetTypeName((Type) typeIndex[type]);
 				// Handlers are left null when writing; only names are serialized.
-				namesAndHandlers[type] = new HandlerEntry2(typeName, null);
+				namesAndHandlers[type] = new TypeHandlerEntry(typeName, null);
 			}
 			types[assembly] = new AssemblyEntry(name, verCheck, namesAndHandlers);
 		}

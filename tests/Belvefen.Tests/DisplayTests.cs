@@ -224,7 +224,7 @@ public class DisplayTests
             w.WriteUniqueString("Author");
             w.WriteUniqueString("test");
             w.SetDiagnosticMode(mode);
-            AssemblyEntry.WriteAll(new[] { new AssemblyEntry("Belvefen.Drawing", 2, types.Select(t => new HandlerEntry2(t, null)).ToArray()) }, w, SerializationTraceMode.Off);
+            AssemblyEntry.WriteAll(new[] { new AssemblyEntry("Belvefen.Drawing", 2, types.Select(t => new TypeHandlerEntry(t, null)).ToArray()) }, w, SerializationTraceMode.Off);
             StringSet.WriteStrings(strings, w, SerializationTraceMode.Off);
             UniqueStringEntry.WriteAll(new[] { new UniqueStringEntry("gone.png") }, w, SerializationTraceMode.Off);
             w.WriteCollectionCount((uint)types.Length);

@@ -142,7 +142,7 @@ public sealed class Arc : ArcPieBase, ICloseable
 		path.AddArc((System.Drawing.RectangleF)bounds, startAngle, sweepAngle);
 	}
 
-	internal override Shape2 CreateGeometry()
+	internal override ShapeGeometry CreateGeometry()
 	{
 		return new ArcShape(Bounds, StartAngle, SweepAngle);
 	}

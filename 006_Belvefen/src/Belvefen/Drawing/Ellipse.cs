@@ -46,7 +46,7 @@ public sealed class Ellipse : BoundedShape
 		context.Graphics.DrawEllipse(context.Pen, (System.Drawing.RectangleF)drawRect);
 	}
 
-	internal override Shape2 CreateGeometry()
+	internal override ShapeGeometry CreateGeometry()
 	{
 		return new EllipseShape(Bounds);
 	}

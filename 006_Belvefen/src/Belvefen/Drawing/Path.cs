@@ -319,7 +319,7 @@ namespace Belvefen.Drawing
             return context == null || context.SnapPath(path, bounds);
         }
 
-        internal override Shape2 CreateGeometry()
+        internal override ShapeGeometry CreateGeometry()
         {
             return new PathShape(PathPoints, Bounds);
         }

@@ -43,7 +43,7 @@ public sealed class Pie : ArcPieBase
 		path.AddPie(bounds.X, bounds.Y, bounds.Width, bounds.Height, startAngle, sweepAngle);
 	}
 
-	internal override Shape2 CreateGeometry()
+	internal override ShapeGeometry CreateGeometry()
 	{
 		return new PieShape(Bounds, StartAngle, SweepAngle);
 	}

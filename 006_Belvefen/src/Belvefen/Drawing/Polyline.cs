@@ -57,9 +57,9 @@ namespace Belvefen.Drawing
             return vertices;
         }
 
-        internal override Shape2 CreateGeometry()
+        internal override ShapeGeometry CreateGeometry()
         {
-            return new MultiPointShape2(Points, Bounds, Closed);
+            return new PolylineShape(Points, Bounds, Closed);
         }
     }
 }

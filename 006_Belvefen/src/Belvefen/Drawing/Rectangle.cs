@@ -160,7 +160,7 @@ public sealed class Rectangle : BoundedShape
 		return Shape.SharedGraphicsPath;
 	}
 
-	internal override Shape2 CreateGeometry()
+	internal override ShapeGeometry CreateGeometry()
 	{
 		return new RoundedRectangleShape(Bounds, radii);
 	}

@@ -823,7 +823,7 @@ namespace Belvefen.Drawing
 			return path;
 		}
 
-		internal virtual Shape2 CreateGeometry()
+		internal virtual ShapeGeometry CreateGeometry()
 		{
 			// Uses the shared path, so the points are copied out before any other use of
 			// SharedGraphicsPath.

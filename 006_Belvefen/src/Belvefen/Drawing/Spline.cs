@@ -85,7 +85,7 @@ namespace Belvefen.Drawing
                 path.AddCurve(Polyline.GetVertices(points), this.tension);
         }
 
-        internal override Shape2 CreateGeometry()
+        internal override ShapeGeometry CreateGeometry()
         {
             return new CurveShape(Points, Bounds, Closed, this.tension);
         }

@@ -252,7 +252,7 @@ namespace Belvefen.Serialization
 				{
 					TypeReference type = reader.ReadTypeInfo();
 					long end = ReadBlockEnd(reader);
-					HandlerEntry2 entry = GetTypeEntry(header.AssemblyData, type);
+					TypeHandlerEntry entry = GetTypeEntry(header.AssemblyData, type);
 					if (TraceMode == SerializationTraceMode.On)
 					{
 						Trace.WriteLine(string.Empty);
@@ -316,7 +316,7 @@ namespace Belvefen.Serialization
 				throw new InvalidDataException("The handler for " + type + " read " + (reader.Position > end ? "past" : "less than") + " the " + what + ".");
 		}
 
-		static HandlerEntry2 GetTypeEntry(AssemblyEntry[] assemblies, TypeReference type)
+		static TypeHandlerEntry GetTypeEntry(AssemblyEntry[] assemblies, TypeReference type)
 		{
 			if (type.AssemblyIndex >= assemblies.Length || type.TypeIndex >= assemblies[type.AssemblyIndex].Types.Length)
 				throw new InvalidDataException("Type " + type.AssemblyIndex + "." + type.TypeIndex + " is not in the type table.");

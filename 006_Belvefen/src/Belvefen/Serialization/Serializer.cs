@@ -320,16 +320,16 @@ namespace Belvefen.Serialization
 					continue;
 
 				// assembly found
-				HandlerEntry2[] types = fileAssembly.Types;
+				TypeHandlerEntry[] types = fileAssembly.Types;
 				for (int i = 0; i < types.Length; i++)
 				{
-					HandlerEntry2 directType = types[i];
+					TypeHandlerEntry directType = types[i];
 					if (repair.Type != directType.Key)
 						continue;
 
 					// The new entry keeps the slot index, so type references in the data bytes now
 					// resolve to the replacement type name.
-					types[i] = new HandlerEntry2(type, null);
+					types[i] = new TypeHandlerEntry(type, null);
 					break;
 				}
 				break;

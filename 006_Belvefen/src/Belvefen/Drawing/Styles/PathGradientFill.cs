@@ -628,7 +628,7 @@ namespace Belvefen.Drawing.Styles
                 bounds.Inflate (penWidth, penWidth);
             }
 
-            Shape2 pth = null;
+            ShapeGeometry pth = null;
 
             switch (this.PathType)
             {
@@ -707,7 +707,7 @@ namespace Belvefen.Drawing.Styles
                 return FocusPoint;
         }
 
-        private System.Drawing.Drawing2D.PathGradientBrush PathGradientBrush (Vector centerPoint, Shape2 pth)
+        private System.Drawing.Drawing2D.PathGradientBrush PathGradientBrush (Vector centerPoint, ShapeGeometry pth)
         {
             // tempPath is a shared static buffer. It is reset before use, and the
             // PathGradientBrush constructor takes its points when the brush is built.
@@ -791,7 +791,7 @@ namespace Belvefen.Drawing.Styles
             }
         }
 
-        private System.Drawing.TextureBrush TextureBrush (DrawContext context, FRectangle pageBounds, Shape2 pth, BoundsSource source)
+        private System.Drawing.TextureBrush TextureBrush (DrawContext context, FRectangle pageBounds, ShapeGeometry pth, BoundsSource source)
         {
             // Only relative fills are cached as textures, because their bitmap depends only on the
             // shape and not on its page position.

@@ -4,14 +4,14 @@ using System.Drawing.Drawing2D;
 using Belvefen.Drawing;
 
 // Defines a point-based geometry (poly-line, poly-gon, spline)
-internal class MultiPointShape2: Shape2
+internal class PolylineShape: ShapeGeometry
 {
 	protected Vector[] Vertices;
 	protected int VertexCount;
 	bool m_PointsUnshared;
 	protected readonly bool IsClosed;
 
-	public MultiPointShape2(PointCollection points, FRectangle bounds, bool closed)
+	public PolylineShape(PointCollection points, FRectangle bounds, bool closed)
 		: base(bounds)
 	{
 		// The vertex array may be longer than VertexCount and may be shared, so only the first
@@ -97,9 +97,9 @@ internal class MultiPointShape2: Shape2
 		get{return VertexCount > 2;}
 	}
 
-	public override bool MatchesShape(Shape2 g)
+	public override bool MatchesShape(ShapeGeometry g)
 	{
-		MultiPointShape2 p = g as MultiPointShape2;
+		PolylineShape p = g as PolylineShape;
 
 		if (p == null || !base.MatchesShape(g))
 			return false;

@@ -2,11 +2,11 @@ using Belvefen.Serialization;
 /// <summary>
 /// Pairs a serialization key with its handler. Neither field can change after construction.
 /// </summary>
-internal struct HandlerEntry2
+internal struct TypeHandlerEntry
 {
 	public readonly string Key;
 	public readonly ISerializationHandler Handler;
-	public HandlerEntry2(string key,ISerializationHandler handler)
+	public TypeHandlerEntry(string key,ISerializationHandler handler)
 	{
 		Key=key;
 		Handler=handler;

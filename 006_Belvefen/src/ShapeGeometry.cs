@@ -2,14 +2,14 @@ using System.Drawing.Drawing2D;
 using Belvefen.Drawing;
 
 // Represents a bounded shape, such as Rectangle or Ellipse
-internal abstract class Shape2
+internal abstract class ShapeGeometry
 {
 	protected FRectangle Bounds;
 
 	public abstract byte Kind{get;}
 	public abstract void AppendTo(GraphicsPath path);
 
-	protected Shape2(FRectangle bounds)
+	protected ShapeGeometry(FRectangle bounds)
 	{
 		Bounds = bounds;
 	}
@@ -56,7 +56,7 @@ internal abstract class Shape2
 	/// Compares location and size with the same half-unit tolerance as AreClose; subclasses add
 	/// their own checks.
 	/// </summary>
-	public virtual bool MatchesShape(Shape2 g)
+	public virtual bool MatchesShape(ShapeGeometry g)
 	{
 		FRectangle bounds = g.GetBounds();
 		float dx = Bounds.X - bounds.X;

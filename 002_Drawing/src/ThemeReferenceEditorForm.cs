@@ -5,7 +5,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using Belvefen.Drawing;
 
-internal sealed class ThemeReferenceCollectionEditor2 : ItemListForm
+internal sealed class ThemeReferenceEditorForm : ItemListForm
 {
     private readonly ThemeReferenceCollection available;
     private ThemeReferenceCollection collection;
@@ -30,7 +30,7 @@ internal sealed class ThemeReferenceCollectionEditor2 : ItemListForm
     private Label _themeReferencesLabel;
     private Label _availableLabel;
 
-    public ThemeReferenceCollectionEditor2(ThemeReferenceCollection available)
+    public ThemeReferenceEditorForm(ThemeReferenceCollection available)
     {
         Check.ArgumentNotNull(available, "available");
 

@@ -4,10 +4,10 @@ using Microsoft.Win32.SafeHandles;
 /// Handle values of 0 and -1 count as invalid, so ReleaseHandle runs only for other values.
 /// </summary>
 [SecurityCritical]
-internal sealed class SafeNativeHandle2:SafeHandleZeroOrMinusOneIsInvalid
+internal sealed class SafeDeviceContextHandle:SafeHandleZeroOrMinusOneIsInvalid
 {
 	[SecurityCritical]
-	public SafeNativeHandle2()
+	public SafeDeviceContextHandle()
 		:base(true)
 	{
 	}
