@@ -166,9 +166,8 @@ public
 
 #pragma warning disable 1591
 public
-	new
 	StyleListenerEnumerator
-	AppendSlot() {
+	GetEnumerator() {
 		return new StyleListenerEnumerator( this );
 	}
 #pragma warning restore 1591
@@ -949,7 +948,7 @@ public
 			}
 
 			if( !this.pixelClipBounds.IsEmpty )
-				dc.RemoveClipRectangle( this.pixelClipBounds );
+				dc.AddOuterClipRectangle( this.pixelClipBounds );
 		}
 
 	}

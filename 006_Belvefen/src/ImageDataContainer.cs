@@ -27,7 +27,7 @@ internal sealed class ImageDataContainer : ElementLinkedNode
 
 	public override void Dispose()
 	{
-		m_images.AppendSlot();
+		m_images.ClearAndDispose();
 	}
 
 	protected internal override int GetKind()

@@ -25,7 +25,7 @@ internal sealed class PathGradientCollection : ObjectCollection
 			}
 		}
 		if (added)
-			AppendSlot();
+			Sort();
 	}
 
 	public bool RemoveEntry(GradientCacheEntry entry)

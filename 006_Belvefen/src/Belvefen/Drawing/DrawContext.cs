@@ -187,7 +187,7 @@ namespace Belvefen.Drawing
       clippingData.ClipTo(clipRectangle);
     }
 
-    internal void RemoveClipRectangle(System.Drawing.Rectangle clipRectangle)
+    internal void AddOuterClipRectangle(System.Drawing.Rectangle clipRectangle)
     {
       clippingData.ClipToOuter(clipRectangle);
     }

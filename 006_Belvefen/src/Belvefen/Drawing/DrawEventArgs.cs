@@ -151,7 +151,7 @@ namespace Belvefen.Drawing
         public void UnionClipRegion(System.Drawing.Rectangle deviceRectangle)
         {
             context.AddClipRectangle(deviceRectangle);
-            context.RemoveClipRectangle(deviceRectangle);
+            context.AddOuterClipRectangle(deviceRectangle);
         }
 
         /// <summary>

@@ -160,7 +160,7 @@ namespace Belvefen.Drawing
       {
          // The referers are enumerated while they are notified, so an Unbind callback must not
          // change this list.
-         ReferenceList.ReferenceEnumerator enumerator = referers.AppendSlot();
+         ReferenceList.ReferenceEnumerator enumerator = referers.GetEnumerator();
          while (enumerator.MoveNext())
          {
             enumerator.CurrentReference().Unbind();
@@ -381,7 +381,7 @@ namespace Belvefen.Drawing
          {
             // The list holds wrappers, so a match is found by comparing each wrapper's target with
             // the referer.
-            ReferenceList.ReferenceEnumerator enumerator = referers.AppendSlot();
+            ReferenceList.ReferenceEnumerator enumerator = referers.GetEnumerator();
             while (enumerator.MoveNext())
             {
                WeakImageReference weaklyHeldReferer = enumerator.CurrentReference() as WeakImageReference;
@@ -403,7 +403,7 @@ namespace Belvefen.Drawing
       {
          bool sendBaseElementIsClean = true;
 
-         ReferenceList.ReferenceEnumerator enumerator = referers.AppendSlot();
+         ReferenceList.ReferenceEnumerator enumerator = referers.GetEnumerator();
          while (enumerator.MoveNext())
          {
             IImageDataReference currentReferer = enumerator.CurrentReference();
@@ -424,7 +424,7 @@ namespace Belvefen.Drawing
          // Dead referers are gathered first and removed afterwards, because removing them during
          // the enumeration would change the list being enumerated.
          ReferenceList deadReferers = null;
-         ReferenceList.ReferenceEnumerator enumerator = referers.AppendSlot();
+         ReferenceList.ReferenceEnumerator enumerator = referers.GetEnumerator();
          while (enumerator.MoveNext())
          {
             IImageDataReference currentReferer = enumerator.CurrentReference();
@@ -444,7 +444,7 @@ namespace Belvefen.Drawing
             return;
          }
 
-         enumerator = deadReferers.AppendSlot();
+         enumerator = deadReferers.GetEnumerator();
          while (enumerator.MoveNext())
          {
             IImageDataReference referer = enumerator.CurrentReference();
@@ -527,7 +527,7 @@ namespace Belvefen.Drawing
 
          /// <summary>Gets a strongly typed enumerator over the references.</summary>
          /// <returns>The ReferenceList.ReferenceEnumerator.</returns>
-         new public ReferenceEnumerator AppendSlot()
+         public ReferenceEnumerator GetEnumerator()
          {
             return new ReferenceEnumerator(this);
          }

@@ -200,7 +200,7 @@ namespace Belvefen.Drawing
       /// <summary>Removes all images elements from the ImageDataCollection.
       ///	Called when the Picture is being disposed, which will break the usual
       /// link with the data.</summary> 
-      internal new void AppendSlot()
+      internal void ClearAndDispose()
       {
          int count = Count;
          while (count-- > 0)

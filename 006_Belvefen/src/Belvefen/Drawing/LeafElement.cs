@@ -103,14 +103,14 @@ namespace Belvefen.Drawing
                 bool clips = formatState.IsErrorFlagged();
                 if (formatState.IsPathBased())
                 {
-                    // The clip is added only when the element is path based, yet it is removed
-                    // whenever the flag is set, whether or not it was added.
+                    // The clip rectangle is added only when the element is path based; the outer
+                    // one is added whenever the flag is set.
                     if (clips)
                         context.AddClipRectangle(this.pixelBounds);
                     RenderBody(context);
                 }
                 if (clips)
-                    context.RemoveClipRectangle(this.pixelBounds);
+                    context.AddOuterClipRectangle(this.pixelBounds);
             }
             finally
             {

@@ -183,18 +183,17 @@ namespace Belvefen.Drawing
         internal int BinarySearchItem(object value)
         {
             // This only gives a correct result after the used range has been sorted, for example
-            // by the AppendSlot method in this class.
+            // by the Sort method in this class.
             return Array.BinarySearch<object>(items, 0, Count, value);
         }
 
         /// <summary>
         /// Sorts the contained objects.
         /// </summary>
-        internal new void AppendSlot()
+        internal void Sort()
         {
-            // This hides ListBase.AppendSlot and sorts the used range instead; ListBase code still
-            // reserves slots through its own method, and the sort throws InvalidOperationException
-            // when an item does not implement IComparable.
+            // The sort throws InvalidOperationException when an item does not implement
+            // IComparable.
             Array.Sort<object>(items, 0, Count);
         }
 

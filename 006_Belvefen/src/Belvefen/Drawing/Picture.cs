@@ -2323,7 +2323,7 @@ namespace Belvefen.Drawing
 					{
 						dc.AddClipRectangle(pixelBounds);
 					}
-					dc.RemoveClipRectangle(this.PaintData_EraseRect(dc));
+					dc.AddOuterClipRectangle(this.PaintData_EraseRect(dc));
 				}
 				if (flags.IsOuterBoundary())
 				{
