@@ -53,7 +53,7 @@ namespace Belvefen.Drawing
     private bool strokeShouldApplyScaling;
     private Stack brushStack = new Stack();
     private Brush brush;
-    private bool brushMustBeDisposed;
+    private bool brushIsShared;
     private Stack renderAppearanceStack = new Stack();
     private PixelSnapMode pixelSnapMode = PixelSnapMode.None;
 
@@ -746,7 +746,7 @@ namespace Belvefen.Drawing
     }
 
     /// <summary>
-    /// Built lazily; a parent-owned fill rebuilds the brush on every read. brushMustBeDisposed is
+    /// Built lazily; a parent-owned fill rebuilds the brush on every read. brushIsShared is
     /// set by the fill when the brush is created.
     /// </summary>
     public Brush Brush
@@ -768,7 +768,7 @@ namespace Belvefen.Drawing
           }
           else
           {
-            this.brush = fill.CreateBrush(this, BoundsSource.ElementFill, out this.brushMustBeDisposed);
+            this.brush = fill.CreateBrush(this, BoundsSource.ElementFill, out this.brushIsShared);
           }
         }
 
@@ -828,16 +828,16 @@ namespace Belvefen.Drawing
     /// </summary>
     private void ResetBrush()
     {
-      if (brush != null && !brushMustBeDisposed && brush != defaultBrush)
+      if (brush != null && !brushIsShared && brush != defaultBrush)
       {
         brush.Dispose();
       }
 
       brush = null;
 
-      if (brushMustBeDisposed)
+      if (brushIsShared)
       {
-        brushMustBeDisposed = false;
+        brushIsShared = false;
       }
     }
 

@@ -26,7 +26,7 @@ namespace Belvefen.Drawing.Styles
 
 		public abstract bool Equivalent(Fill fill);
 		internal abstract Fill ResolveFill(Fill inheritedFill, DrawContextBase context);
-		internal abstract Brush CreateBrush(DrawContext context, BoundsSource source, out bool useClone);
+		internal abstract Brush CreateBrush(DrawContext context, BoundsSource source, out bool shared);
 
 		protected Fill()
 			: base()
@@ -161,11 +161,11 @@ namespace Belvefen.Drawing.Styles
 
 		public Brush ToBrush()
 		{
-			bool clone;
-			Brush brush = this.CreateBrush(null, BoundsSource.DefaultRectangle, out clone);
-			// The brush from CreateBrush may be shared; when useClone is set, the caller gets a
-			// copy that it can dispose.
-			if (clone)
+			bool shared;
+			Brush brush = this.CreateBrush(null, BoundsSource.DefaultRectangle, out shared);
+			// The brush from CreateBrush may be shared; then the caller gets a copy that it can
+			// dispose.
+			if (shared)
 			{
 				return (Brush)brush.Clone();
 			}
@@ -177,9 +177,9 @@ namespace Belvefen.Drawing.Styles
 
 		public virtual Brush ToBrush(FRectangle rectangle)
 		{
-			bool clone;
-			Brush brush = this.CreateBrush(null, BoundsSource.CurrentRectangle, out clone);
-			if (clone)
+			bool shared;
+			Brush brush = this.CreateBrush(null, BoundsSource.CurrentRectangle, out shared);
+			if (shared)
 			{
 				return (Brush)brush.Clone();
 			}

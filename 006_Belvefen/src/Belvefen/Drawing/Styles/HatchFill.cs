@@ -509,11 +509,10 @@ namespace Belvefen.Drawing.Styles
 		/// A new brush is created on every call, built from the stored values even when they are
 		/// not marked as set.
 		/// </summary>
-		internal override Brush CreateBrush(DrawContext context, BoundsSource appearance, out bool disposable)
+		internal override Brush CreateBrush(DrawContext context, BoundsSource appearance, out bool shared)
 		{
-			// Reports the brush as not disposable even though a new HatchBrush is returned, so the
-			// caller does not dispose it.
-			disposable = false;
+			// A new HatchBrush is returned, so it is not shared and the caller disposes it.
+			shared = false;
 			return new HatchBrush(HatchStyle, foreColor, backColor);
 		}
 		#endregion Brush

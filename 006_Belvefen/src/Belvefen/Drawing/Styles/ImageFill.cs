@@ -665,9 +665,9 @@ namespace Belvefen.Drawing.Styles
 		/// Fills that follow the element are mapped from relative Bounds into stroke or fill bounds
 		/// of the context; others use Bounds as given.
 		/// </summary>
-		internal override Brush CreateBrush(DrawContext context, BoundsSource coordinateSystem, out bool containsCoordinates)
+		internal override Brush CreateBrush(DrawContext context, BoundsSource coordinateSystem, out bool shared)
 		{
-			containsCoordinates = false;
+			shared = false;
 
 			if(!IsParentOwned() || context == null)
 				return Brush(Bounds, context);

@@ -782,16 +782,16 @@ namespace Belvefen.Drawing.Styles
 			// Passes the rectangle to CreateBrush through the static field, since CreateBrush gets
 			// no draw context here.
 			staticRelativeToBounds = rectangle;
-			bool bounds;
+			bool shared;
 
-			// The scale flag is not needed by this caller.
-			return CreateBrush(null, BoundsSource.Explicit, out bounds);
+			// The brush is never shared, so it is returned as it is.
+			return CreateBrush(null, BoundsSource.Explicit, out shared);
 		}
 
 		/// <exclude/>
-		internal override Brush CreateBrush(DrawContext dc, BoundsSource relativeTo, out bool setScale)
+		internal override Brush CreateBrush(DrawContext dc, BoundsSource relativeTo, out bool shared)
 		{
-			setScale = false;
+			shared = false;
 
 			float startAngle = Angle;
 			GradientAngleType angleType = AngleType;

@@ -598,17 +598,17 @@ namespace Belvefen.Drawing.Styles
             // The rectangle is passed through a static field that ResolvePageBounds reads for
             // BoundsSource.Explicit. This is not reentrant across threads.
             elementBounds = rectangle;
-            bool isSpecTex;
-            System.Drawing.Brush brush = this.CreateBrush ((DrawContext)null, BoundsSource.Explicit, out isSpecTex);
+            bool shared;
+            System.Drawing.Brush brush = this.CreateBrush ((DrawContext)null, BoundsSource.Explicit, out shared);
             // A texture brush from the cache is shared. It is cloned so that the caller can
             // dispose its own copy without disposing the cached one.
-            if (!isSpecTex) return brush;
+            if (!shared) return brush;
             return (System.Drawing.Brush)brush.Clone ();
         }
 
-        internal override System.Drawing.Brush CreateBrush (DrawContext context, BoundsSource source, out bool isTemporary)
+        internal override System.Drawing.Brush CreateBrush (DrawContext context, BoundsSource source, out bool shared)
         {
-            isTemporary = false;
+            shared = false;
 
             FRectangle pr = ResolvePageBounds (context, source);
 
@@ -693,7 +693,7 @@ namespace Belvefen.Drawing.Styles
                 System.Drawing.TextureBrush textureBrush = this.TextureBrush (context, pr, pth, source);
                 // The texture brush belongs to the render cache, so the caller is told it is
                 // temporary. ToBrush clones it for that reason.
-                if (textureBrush != null) { isTemporary = true; return textureBrush; }
+                if (textureBrush != null) { shared = true; return textureBrush; }
             }
 
             return this.PathGradientBrush (ResolveFocusPoint (pr), pth);

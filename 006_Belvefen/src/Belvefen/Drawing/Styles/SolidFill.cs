@@ -350,12 +350,11 @@ namespace Belvefen.Drawing.Styles
 		}
 
 		internal override Brush CreateBrush( DrawContext drawContext,
-			BoundsSource root, out bool recreate )
+			BoundsSource root, out bool shared )
 		{
-			// A solid brush depends only on the color, so it never needs to be rebuilt for a new
-			// context.
-			recreate = false;
-			// A new brush is created on every call, and the caller must dispose it.
+			// A new brush is created on every call, so it is not shared and the caller must
+			// dispose it.
+			shared = false;
 			return new SolidBrush( this.color );
 		}
 

@@ -1234,17 +1234,17 @@ namespace Belvefen.Drawing.Styles
 				}
 				else
 				{
-					bool editorDependent;
-					var brush = Fill.CreateBrush(context, request, out editorDependent);
+					bool shared;
+					var brush = Fill.CreateBrush(context, request, out shared);
 					try
 					{
 						pen = new System.Drawing.Pen(brush, actualWidth);
 					}
 					finally
 					{
-						// Some brushes are still needed by the editor after the pen is built, so
-						// only independent brushes are disposed here.
-						if (!editorDependent)
+						// Shared brushes are still in use after the pen is built, so only brushes
+						// that are not shared are disposed here.
+						if (!shared)
 							brush.Dispose();
 					}
 				}
