@@ -141,7 +141,7 @@ namespace Belvefen.Drawing {
             return base.GetDisplayedStroke2(root);
         }
 
-        FRectangle IAppearanceSampler.MeasureSampleBounds(System.Drawing.Graphics graphics, FRectangle bounds, Picture root, out ScalingTranslation scaling)
+        FRectangle IAppearanceSampler.RenderSample(System.Drawing.Graphics graphics, FRectangle bounds, Picture root, out ScalingTranslation scaling)
         {
             return Element.RenderStroke(this, graphics, ref bounds, root, out scaling);
         }
@@ -179,7 +179,7 @@ namespace Belvefen.Drawing {
             return base.GetDisplayedFill2(root);
         }
 
-        FRectangle FillHost.MeasureSampleBounds(System.Drawing.Graphics graphics, FRectangle bounds, Picture root, out ScalingTranslation scaling)
+        FRectangle FillHost.RenderSample(System.Drawing.Graphics graphics, FRectangle bounds, Picture root, out ScalingTranslation scaling)
         {
             return Element.RenderFill(this, graphics, ref bounds, root, out scaling);
         }

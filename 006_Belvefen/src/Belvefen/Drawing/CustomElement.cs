@@ -146,7 +146,7 @@ namespace Belvefen.Drawing
 			return this.GetDisplayedStroke2(root);
 		}
 
-		FRectangle IAppearanceSampler.MeasureSampleBounds(Graphics g, FRectangle bounds, Picture root, out ScalingTranslation t)
+		FRectangle IAppearanceSampler.RenderSample(Graphics g, FRectangle bounds, Picture root, out ScalingTranslation t)
 		{
 			return Element.RenderStroke(this, g, ref bounds, root, out t);
 		}
@@ -184,7 +184,7 @@ namespace Belvefen.Drawing
 			return this.GetDisplayedFill2(root);
 		}
 
-		FRectangle FillHost.MeasureSampleBounds(Graphics g, FRectangle bounds, Picture root, out ScalingTranslation t)
+		FRectangle FillHost.RenderSample(Graphics g, FRectangle bounds, Picture root, out ScalingTranslation t)
 		{
 			return Element.RenderFill(this, g, ref bounds, root, out t);
 		}

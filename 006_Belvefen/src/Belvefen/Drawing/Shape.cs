@@ -233,9 +233,9 @@ namespace Belvefen.Drawing
 			return this.GetDisplayedStroke2(root);
 		}
 
-		FRectangle IAppearanceSampler.MeasureSampleBounds(Graphics g, FRectangle bounds, Picture docRoot, out ScalingTranslation shearAngle)
+		FRectangle IAppearanceSampler.RenderSample(Graphics g, FRectangle bounds, Picture docRoot, out ScalingTranslation scaling)
 		{
-			return LeafElement.FitTextToBounds((ElementSource)this, TextFlags.Stroke, g, bounds, docRoot, true, out shearAngle);
+			return LeafElement.FitTextToBounds((ElementSource)this, TextFlags.Stroke, g, bounds, docRoot, true, out scaling);
 		}
 
 		/// <summary>
@@ -283,9 +283,9 @@ namespace Belvefen.Drawing
 			return this.GetDisplayedFill2(root);
 		}
 
-		FRectangle FillHost.MeasureSampleBounds(Graphics g, FRectangle bounds, Picture docRoot, out ScalingTranslation shearAngle)
+		FRectangle FillHost.RenderSample(Graphics g, FRectangle bounds, Picture docRoot, out ScalingTranslation scaling)
 		{
-			return LeafElement.FitTextToBounds((ElementSource)this, TextFlags.Fill, g, bounds, docRoot, true, out shearAngle);
+			return LeafElement.FitTextToBounds((ElementSource)this, TextFlags.Fill, g, bounds, docRoot, true, out scaling);
 		}
 
 		FRectangle ElementSource.GetShapeMeasuredBounds(TextFlags boundsMethod, Graphics g, FRectangle bounds, Picture docRoot, bool includeTransformations, out ScalingTranslation transform)

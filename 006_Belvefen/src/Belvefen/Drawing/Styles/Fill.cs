@@ -142,7 +142,7 @@ namespace Belvefen.Drawing.Styles
 			}
 			else
 			{
-				return ((FillHost)this.parent).MeasureSampleBounds(graphics, destination, root, out transformation);
+				return ((FillHost)this.parent).RenderSample(graphics, destination, root, out transformation);
 			}
 		}
 

@@ -18,6 +18,6 @@ namespace Belvefen.Drawing.Styles
 		/// Draws a sample of the displayed fill into bounds and returns the area drawn, in the
 		/// units of the graphics before the picture scaling.
 		/// </summary>
-		FRectangle MeasureSampleBounds(Graphics graphics, FRectangle bounds, Picture root, out ScalingTranslation scaling);
+		FRectangle RenderSample(Graphics graphics, FRectangle bounds, Picture root, out ScalingTranslation scaling);
 	}
 }

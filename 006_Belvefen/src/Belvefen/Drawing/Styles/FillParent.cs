@@ -70,7 +70,7 @@ namespace Belvefen.Drawing.Styles
 		/// <summary>
 		/// Draws a sample of the displayed fill; see <see cref="Fill.DrawFillSample"/>.
 		/// </summary>
-		internal abstract FRectangle MeasureSampleBounds(Graphics graphics, FRectangle destination, Picture root, out ScalingTranslation scaling);
+		internal abstract FRectangle RenderSample(Graphics graphics, FRectangle destination, Picture root, out ScalingTranslation scaling);
 
 		/// <summary>
 		/// Gets or sets the fill. Null means not set, so the fill is inherited. A fill owned by
@@ -314,9 +314,9 @@ namespace Belvefen.Drawing.Styles
 			this.NotifyChanged(ChangeKind.FillAppearance);
 		}
 
-		FRectangle FillHost.MeasureSampleBounds(Graphics graphics, FRectangle bounds, Picture root, out ScalingTranslation scaling)
+		FRectangle FillHost.RenderSample(Graphics graphics, FRectangle bounds, Picture root, out ScalingTranslation scaling)
 		{
-			return this.MeasureSampleBounds(graphics, bounds, root, out scaling);
+			return this.RenderSample(graphics, bounds, root, out scaling);
 		}
 
 		void IAppearanceParent.ChildChanged(ChangeKind change)

@@ -770,11 +770,11 @@ namespace Belvefen.Drawing.Styles
 		}
 
 		#region AppearanceParent Overrides
-		internal override FRectangle MeasureSampleBounds(Graphics graphics, FRectangle clipArea, Picture ownerPicture, out ScalingTranslation scalingTranslation)
+		internal override FRectangle RenderSample(Graphics graphics, FRectangle clipArea, Picture ownerPicture, out ScalingTranslation scalingTranslation)
 		{
 			scalingTranslation = ScalingTranslation.Identity;
 			if (parent != null)
-				return ((IAppearanceSampler)parent).MeasureSampleBounds(graphics, clipArea, ownerPicture, out scalingTranslation);
+				return ((IAppearanceSampler)parent).RenderSample(graphics, clipArea, ownerPicture, out scalingTranslation);
 			// With no parent this draws its own preview. The sample square takes 60% of the clip
 			// height and is centered. Example: clip 100x50 at (0,0) gives a 30x30 square at
 			// (35,10).

@@ -677,7 +677,7 @@ namespace Belvefen.Drawing.Styles
 			this.NotifyListeners(ChangeKind.Appearance);
 		}
 
-		FRectangle FillHost.MeasureSampleBounds(Graphics graphics, FRectangle bounds, Picture root, out ScalingTranslation scaling)
+		FRectangle FillHost.RenderSample(Graphics graphics, FRectangle bounds, Picture root, out ScalingTranslation scaling)
 		{
 			return Element.RenderFill(this, graphics, ref bounds, root, out scaling);
 		}
@@ -688,7 +688,7 @@ namespace Belvefen.Drawing.Styles
 			this.NotifyListeners(ChangeKind.Appearance);
 		}
 
-		FRectangle IAppearanceSampler.MeasureSampleBounds(Graphics graphics, FRectangle bounds, Picture root, out ScalingTranslation scaling)
+		FRectangle IAppearanceSampler.RenderSample(Graphics graphics, FRectangle bounds, Picture root, out ScalingTranslation scaling)
 		{
 			return Element.RenderStroke(this, graphics, ref bounds, root, out scaling);
 		}

@@ -1317,7 +1317,7 @@ namespace Belvefen.Drawing.Styles
 			}
 			return ( (ITextAppearanceDisplay)_parent ).GetDisplayedTextAppearance( root );
 		}
-        internal override FRectangle MeasureSampleBounds( Graphics graphics, FRectangle destination, Picture root, out ScalingTranslation toGraphicsUnit )
+        internal override FRectangle RenderSample( Graphics graphics, FRectangle destination, Picture root, out ScalingTranslation toGraphicsUnit )
         {
             // When the owner is an element source, it draws its real text. Otherwise a sample word
             // is drawn with the resolved style.
@@ -1334,7 +1334,7 @@ namespace Belvefen.Drawing.Styles
                     true, out toGraphicsUnit );
             }
         }
-        FRectangle IAppearanceSampler.MeasureSampleBounds( Graphics graphics, FRectangle destination, Picture root, out ScalingTranslation toGraphicsUnit )
+        FRectangle IAppearanceSampler.RenderSample( Graphics graphics, FRectangle destination, Picture root, out ScalingTranslation toGraphicsUnit )
         {
             var source = _parent as ElementSource;
             if( source != null )
