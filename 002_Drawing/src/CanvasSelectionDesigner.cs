@@ -283,7 +283,7 @@ internal sealed class CanvasSelectionDesigner : ShapeTool
                 return;
             case ControlID.EditPoints:
                 cmd.Checked = true;
-                this.SwitchTo(SelectionStateId);
+                this.SwitchTo(PointEditStateId);
                 return;
             case ControlID.SplitPath:
                 base.NotifyPointsChanged();
@@ -1191,18 +1191,18 @@ internal sealed class CanvasSelectionDesigner : ShapeTool
             if (action.GetPrimary() == HandleKind.Rotate)
             {
                 Check.Operation(handle != null);
-                this.designer.SetScaleX(handle.GetRotation());
-                this.SwitchTo(TextEditStateId);
+                this.designer.SetSelectionRotation(handle.GetRotation());
+                this.SwitchTo(RotateStateId);
                 return;
             }
             if (action.GetPrimary() == HandleKind.Shear)
             {
                 Check.Operation(handle != null);
-                this.SwitchTo(KeyboardStateId);
+                this.SwitchTo(ShearStateId);
                 return;
             }
         }
-        this.SwitchTo(PlacementStateId);
+        this.SwitchTo(RubberBandStateId);
     }
 
     /// <summary>
@@ -1228,7 +1228,7 @@ internal sealed class CanvasSelectionDesigner : ShapeTool
     {
         if (item != null)
         {
-            this.SwitchTo(ContextMenuStateId);
+            this.SwitchTo(ToolboxStateId);
         }
     }
 

@@ -20,38 +20,38 @@ abstract class DesignState {
 
 	/// <summary>
 	/// The ids depend on the order of these field initializers, which run before InitializeStates
-	/// uses counter as the array length. Adding an id after SelectionStateId or reordering them
+	/// uses counter as the array length. Adding an id after PointEditStateId or reordering them
 	/// changes every index.
 	/// </summary>
 	static int counter = 0;
 
 	public static readonly int IdleStateId = counter++;
-	public static readonly int ToolboxStateId = counter++;
-	public static readonly int PlacementStateId = counter++;
+	public static readonly int SelectStateId = counter++;
+	public static readonly int RubberBandStateId = counter++;
 	public static readonly int MoveStateId = counter++;
 	public static readonly int ResizeStateId = counter++;
-	public static readonly int TextEditStateId = counter++;
-	public static readonly int KeyboardStateId = counter++;
-	public static readonly int ContextMenuStateId = counter++;
-	public static readonly int LayoutStateId = counter++;
-	public static readonly int MouseStateId = counter++;
-	public static readonly int SelectionStateId = counter++;
+	public static readonly int RotateStateId = counter++;
+	public static readonly int ShearStateId = counter++;
+	public static readonly int ToolboxStateId = counter++;
+	public static readonly int CreateShapeStateId = counter++;
+	public static readonly int CreateMultiPointStateId = counter++;
+	public static readonly int PointEditStateId = counter++;
 
 	public static void InitializeStates(RootDesigner designer) {
 
 		var array = new DesignState[counter];
 
 		array[IdleStateId] = new DefaultTool(designer);
-		array[ToolboxStateId] = new CanvasSelectionDesigner(designer);
-		array[PlacementStateId] = new RubberBandSelectTool(designer);
+		array[SelectStateId] = new CanvasSelectionDesigner(designer);
+		array[RubberBandStateId] = new RubberBandSelectTool(designer);
 		array[MoveStateId] = new DragDropTool(designer);
 		array[ResizeStateId] = new ResizeTool(designer);
-		array[TextEditStateId] = new RotateTool(designer);
-		array[KeyboardStateId] = new ShearTool(designer);
-		array[ContextMenuStateId] = new ToolboxSelectTool(designer);
-		array[LayoutStateId] = new ShapeCreateTool(designer);
-		array[MouseStateId] = new MultiPointCreateTool(designer);
-		array[SelectionStateId] = new PointEditTool(designer);
+		array[RotateStateId] = new RotateTool(designer);
+		array[ShearStateId] = new ShearTool(designer);
+		array[ToolboxStateId] = new ToolboxSelectTool(designer);
+		array[CreateShapeStateId] = new ShapeCreateTool(designer);
+		array[CreateMultiPointStateId] = new MultiPointCreateTool(designer);
+		array[PointEditStateId] = new PointEditTool(designer);
 
 		designer.SetDesignerStates(array);
 		SwitchTo(designer, IdleStateId);

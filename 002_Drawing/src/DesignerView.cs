@@ -740,8 +740,8 @@ internal sealed partial class DesignerView : RootDesignerViewBase
             {
                 this.combinedElementTransformManipulator.BindToElement(element);
                 this.rootDesigner.SetDragOffset(this.combinedElementTransformManipulator.GetAnchor());
-                this.rootDesigner.SetScaleX(this.combinedElementTransformManipulator.GetRotation());
-                this.rootDesigner.SetScaleY(this.combinedElementTransformManipulator.GetShear());
+                this.rootDesigner.SetSelectionRotation(this.combinedElementTransformManipulator.GetRotation());
+                this.rootDesigner.SetSelectionShear(this.combinedElementTransformManipulator.GetShear());
                 this.AddAdornment(this.combinedElementTransformManipulator, e);
             }
 
@@ -793,8 +793,8 @@ internal sealed partial class DesignerView : RootDesignerViewBase
                         break;
                 }
 
-                this.rootDesigner.SetScaleX(this.combinedElementTransformManipulator.GetRotation());
-                this.rootDesigner.SetScaleY(this.combinedElementTransformManipulator.GetShear());
+                this.rootDesigner.SetSelectionRotation(this.combinedElementTransformManipulator.GetRotation());
+                this.rootDesigner.SetSelectionShear(this.combinedElementTransformManipulator.GetShear());
                 this.AddAdornment(this.combinedElementTransformManipulator, e);
             }
 

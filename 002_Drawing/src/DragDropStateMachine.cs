@@ -185,7 +185,7 @@ internal sealed class DragDropTool : ContinuousTool {
 
 		// Shadow elements created for a copy preview are disposed whatever the outcome.
 		this.GetShadowElements().DisposeAll();
-		this.SwitchTo(ToolboxStateId);
+		this.SwitchTo(SelectStateId);
 	}
 
 	/// <summary>

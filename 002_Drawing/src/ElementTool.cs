@@ -247,11 +247,11 @@ internal abstract class ElementTool : DesignState
 				designer.GetToolboxService().SelectedToolboxItemUsed();
 				if (designer.GetToolboxService().GetSelectedToolboxItem() == null)
 				{
-					base.SwitchTo(ToolboxStateId);
+					base.SwitchTo(SelectStateId);
 				}
 				else
 				{
-					base.SwitchTo(ContextMenuStateId);
+					base.SwitchTo(ToolboxStateId);
 				}
 			}
 			catch (Exception ex)

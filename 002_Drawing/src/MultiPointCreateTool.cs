@@ -184,17 +184,17 @@ sealed class MultiPointCreateTool : MultiPointShapeTool
 
 		if( designer.GetToolboxService().GetSelectedToolboxItem() == null )
 		{
-			((DesignState) this).SwitchTo( ToolboxStateId );
+			((DesignState) this).SwitchTo( SelectStateId );
 			return;
 		}
 		
-		((DesignState) this).SwitchTo( ContextMenuStateId );
+		((DesignState) this).SwitchTo( ToolboxStateId );
 	}
 
 	void Complete()
 	{
 		Shutdown();
-		((DesignState) this).SwitchTo( SelectionStateId );
+		((DesignState) this).SwitchTo( PointEditStateId );
 	}
 	
 	void Shutdown()

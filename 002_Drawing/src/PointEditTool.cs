@@ -224,7 +224,7 @@ internal sealed class PointEditTool : MultiPointShapeTool
 	{
 		OnDeactivate();
 		shape = null;
-		((DesignState)this).SwitchTo(ToolboxStateId);
+		((DesignState)this).SwitchTo(SelectStateId);
 	}
 
 	/// <summary>

@@ -35,14 +35,14 @@ sealed class ResizeTool : TransformToolBase
 	{
 		base.OnActivate();
 		
-		// In Bounds edit mode the drag offset and grid scale are moved with the resize, so their
+		// In Bounds edit mode the drag offset and bounds angle are moved with the resize, so their
 		// starting values are kept here and put back on deactivation.
 		rotationIsSet = designer.GetEditMode() == EditMode.Bounds;
 		if( rotationIsSet )
 		{
 			designer.SetSnapSuspended( false );
 			designer.SetLastDragPoint( designer.GetDragOffset() );
-			rotationAngle = designer.GetGridScale();
+			rotationAngle = designer.GetBoundsAngle();
 		}
 		
 		// A zero width or height means the selection is a line along that axis; that axis is then
@@ -126,7 +126,7 @@ sealed class ResizeTool : TransformToolBase
 		if( rotationIsSet )
 		{
 			designer.SetDragOffset( transformation.TransformPoint( designer.GetLastDragPoint() ) );
-			designer.SetGridScale( transformation.TransformAngle( rotationAngle ) );
+			designer.SetBoundsAngle( transformation.TransformAngle( rotationAngle ) );
 		}
 
 		designer.GetDesignSurface().RefreshControl();
@@ -257,12 +257,12 @@ sealed class ResizeTool : TransformToolBase
 	
 	public override void OnDeactivate()
 	{
-		// Puts back the drag offset and grid scale captured on activation, undoing the live
+		// Puts back the drag offset and bounds angle captured on activation, undoing the live
 		// preview of them.
 		if( rotationIsSet )
 		{
 			designer.SetDragOffset( designer.GetLastDragPoint() );
-			designer.SetGridScale( rotationAngle );
+			designer.SetBoundsAngle( rotationAngle );
 		}
 		base.OnDeactivate();
 	}

@@ -16,11 +16,11 @@ sealed class RotateTool : TransformToolBase
 	
 	
 	/// <summary>
-	/// The angle counts as changed once the grid scale differs from the value read at activation.
+	/// The angle counts as changed once the bounds angle differs from the value read at activation.
 	/// </summary>
 	protected override bool HasAngleChanged()
 	{
-		return designer.GetGridScale() != rotation;
+		return designer.GetBoundsAngle() != rotation;
 	}
 	
 	bool overObject;
@@ -44,7 +44,7 @@ sealed class RotateTool : TransformToolBase
 		designer.GetDesignSurface().Cursor = Cursors.Cross;
 		
 		old = designer.GetDragOffset();
-		rotation = designer.GetScaleX();
+		rotation = designer.GetSelectionRotation();
 	}
 	
 	Vector old;
@@ -57,11 +57,11 @@ sealed class RotateTool : TransformToolBase
 		if( delta.IsEmpty )
 			return;
 		
-		designer.SetGridScale( (float) delta.DegreeAngle );
+		designer.SetBoundsAngle( (float) delta.DegreeAngle );
 
 		// Angles within about half a degree of a multiple of 90 snap to it; Shift snaps to 15
 		// degree steps. For example 89.6 becomes 90.
-		if( Math.Abs( (designer.GetGridScale() + 0.25f) % 90f ) <= 0.5f )
+		if( Math.Abs( (designer.GetBoundsAngle() + 0.25f) % 90f ) <= 0.5f )
 			ConstrainTransformation( 90 );
 		else if( (Control.ModifierKeys & Keys.Shift) != 0 )
 			ConstrainTransformation( 15 );
@@ -83,9 +83,9 @@ sealed class RotateTool : TransformToolBase
 	
 	void ConstrainTransformation( float constrainValue )
 	{
-		float constrainedAngle = CoordMath.Round( designer.GetGridScale() / constrainValue ) * constrainValue;
+		float constrainedAngle = CoordMath.Round( designer.GetBoundsAngle() / constrainValue ) * constrainValue;
 		delta = new Vector( 1, 0 ).Rotate( constrainedAngle );
-		designer.SetGridScale( constrainedAngle );
+		designer.SetBoundsAngle( constrainedAngle );
 	}
 	
 	protected override void ApplyElementTransformation( Element element, Transformation transformation ) 

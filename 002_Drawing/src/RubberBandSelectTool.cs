@@ -153,7 +153,7 @@ internal sealed class RubberBandSelectTool : ShapeTool
 		this.selectedElements.Clear();
 		designer.GetDesignSurface().InvalidateView();
 
-		SwitchTo(ToolboxStateId);
+		SwitchTo(SelectStateId);
 	}
 
 	/// <summary>

@@ -240,10 +240,10 @@ sealed class ShapeCreateTool : ElementCreationTool
 
 		if( designer.GetToolboxService().GetSelectedToolboxItem() == null )
 		{
-			SwitchTo( ToolboxStateId );
+			SwitchTo( SelectStateId );
 			return;
 		}
 		
-		SwitchTo( ContextMenuStateId );
+		SwitchTo( ToolboxStateId );
 	}
 }

@@ -45,8 +45,8 @@ sealed class ShearTool : TransformToolBase
 		
 		// The base axis follows the selection angle; the starting skew is the Y angle measured
 		// against it.
-		baseVector = new Vector( 1, 0 ).Rotate( designer.GetScaleX() );
-		baseSkew = new Vector( 1, 0 ).Rotate( designer.GetScaleY() ).GetShear( baseVector );
+		baseVector = new Vector( 1, 0 ).Rotate( designer.GetSelectionRotation() );
+		baseSkew = new Vector( 1, 0 ).Rotate( designer.GetSelectionShear() ).GetShear( baseVector );
 
 		deltaSkew = 0;
 	}
@@ -107,7 +107,7 @@ sealed class ShearTool : TransformToolBase
 			overObject = true;
 
 		FMatrix transform = element.Matrix * parentAncestor;
-		if( !overObject && (float) transform.RotationAngle != designer.GetScaleX() )
+		if( !overObject && (float) transform.RotationAngle != designer.GetSelectionRotation() )
 			overObject = true;
 		
 		if( overObject )
@@ -115,9 +115,9 @@ sealed class ShearTool : TransformToolBase
 			FMatrix relShear = FMatrix.Identity;
 	
 			relShear = relShear.Translate( - designer.GetDragOffset() );
-			relShear = relShear.Rotate( -designer.GetScaleX() );
+			relShear = relShear.Rotate( -designer.GetSelectionRotation() );
 			relShear = relShear.Shear( deltaSkew, 0 );
-			relShear = relShear.Rotate( designer.GetScaleX() );
+			relShear = relShear.Rotate( designer.GetSelectionRotation() );
 			relShear = relShear.Translate( designer.GetDragOffset() );
 			
 			element.TransformByRelativeMatrix( relShear, designer.Picture );	

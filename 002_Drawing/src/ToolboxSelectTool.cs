@@ -34,9 +34,9 @@ sealed class ToolboxSelectTool : ElementCreationTool
 		// Multi-point items go to the point-by-point state; all others to the drag-to-size layout
 		// state.
 		if( toolboxItem.MultiPoint )
-			SwitchTo( MouseStateId );
+			SwitchTo( CreateMultiPointStateId );
 		else
-			SwitchTo( LayoutStateId );
+			SwitchTo( CreateShapeStateId );
 	}
 	
 	public override void OnEnter()
@@ -45,6 +45,6 @@ sealed class ToolboxSelectTool : ElementCreationTool
 		
 		// With no toolbox item left selected, control returns to the toolbox state.
 		if( designer.GetToolboxService().GetSelectedToolboxItem() == null )
-			SwitchTo( ToolboxStateId );
+			SwitchTo( SelectStateId );
 	}
 }

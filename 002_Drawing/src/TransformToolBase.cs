@@ -197,7 +197,7 @@ internal abstract class TransformToolBase : ContinuousTool
 	{
 		OnDeactivate();
 		designer.GetDesignSurface().InvalidateView();
-		SwitchTo(ToolboxStateId);
+		SwitchTo(SelectStateId);
 	}
 
 	/// <summary>

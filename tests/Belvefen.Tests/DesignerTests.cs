@@ -76,7 +76,7 @@ public class DesignerTests
 		Run(host =>
 		{
 			Assert.Same(host.Picture, host.Selection.PrimarySelection);
-			Assert.True(host.State.IsCurrent(DesignState.ToolboxStateId));
+			Assert.True(host.State.IsCurrent(DesignState.SelectStateId));
 			Assert.NotNull(host.Tool("Rectangle"));
 			Assert.NotNull(host.Toolbox.GetToolboxItems().Cast<ToolboxItem>().OfType<PictureToolboxItem>().Single().Bitmap);
 		});
@@ -154,7 +154,7 @@ public class DesignerTests
 			host.Drag(from.X, from.Y, to.X, to.Y);
 			Assert.Equal(2, host.Selection.SelectionCount);
 			Assert.True(host.Selection.GetComponentSelected(a) && host.Selection.GetComponentSelected(b));
-			Assert.True(host.State.IsCurrent(DesignState.ToolboxStateId));
+			Assert.True(host.State.IsCurrent(DesignState.SelectStateId));
 		});
 	}
 
@@ -170,7 +170,7 @@ public class DesignerTests
 			AssertBounds(new FRectangle(50, 50, 100, 60), created.Bounds);
 			Assert.Same(created, host.Selection.PrimarySelection);
 			Assert.NotNull(created.Site);
-			Assert.True(host.State.IsCurrent(DesignState.ToolboxStateId));
+			Assert.True(host.State.IsCurrent(DesignState.SelectStateId));
 		});
 	}
 
@@ -299,7 +299,7 @@ public class DesignerTests
 			RealDrag(host, Device(host, 90, 80), Device(host, 120, 120));
 			AssertBounds(new FRectangle(90, 100, 120, 80), rectangle.Bounds);
 			Assert.Same(rectangle, host.Selection.PrimarySelection);
-			Assert.True(host.State.IsCurrent(DesignState.ToolboxStateId));
+			Assert.True(host.State.IsCurrent(DesignState.SelectStateId));
 		});
 	}
 
@@ -312,7 +312,7 @@ public class DesignerTests
 			Point a = Device(host, 40, 40), b = Device(host, 140, 60), c = Device(host, 150, 100);
 			host.Drag(a.X, a.Y, b.X, b.Y);
 			var created = (Polyline)host.Picture.Elements[0];
-			Assert.True(host.State.IsCurrent(DesignState.SelectionStateId));
+			Assert.True(host.State.IsCurrent(DesignState.PointEditStateId));
 			host.Paint();
 			Assert.True(host.View.HitTestHandle(b, out int index) == ElementKind.SecondaryNine);
 			host.Drag(b.X, b.Y, c.X, c.Y);

@@ -144,14 +144,14 @@ namespace Belvefen.Drawing.Design
         private EditMode editMode;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        private float scaleX;
+        private float selectionRotation;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        private float scaleY;
+        private float selectionShear;
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private bool snapSuspended;
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        private float gridScale;
+        private float boundsAngle;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private readonly PointCollection originPoints;
@@ -473,7 +473,7 @@ namespace Belvefen.Drawing.Design
             // Load completion is handled once per designer.
             GetDesignerHost().LoadComplete -= OnLoadComplete;
 			TraceMessage("RootDesigner: LoadComplete begin");
-			GetDesignerState().SwitchTo(DesignState.ToolboxStateId);
+			GetDesignerState().SwitchTo(DesignState.SelectStateId);
 			TraceMessage("RootDesigner: LoadComplete: ShowCommandBar");
 			
 			ThreadHelper.ThrowIfNotOnUIThread("LoadComplete");
@@ -1135,24 +1135,24 @@ namespace Belvefen.Drawing.Design
 			lastBounds = value;
 		}
 
-		internal float GetScaleX()
+		internal float GetSelectionRotation()
 		{
-			return scaleX;
+			return selectionRotation;
 		}
 
-		internal void SetScaleX(float value)
+		internal void SetSelectionRotation(float value)
 		{
-			scaleX = value;
+			selectionRotation = value;
 		}
 
-		internal float GetScaleY()
+		internal float GetSelectionShear()
 		{
-			return scaleY;
+			return selectionShear;
 		}
 
-		internal void SetScaleY(float value)
+		internal void SetSelectionShear(float value)
 		{
-			scaleY = value;
+			selectionShear = value;
 		}
 
 		internal bool IsSnapSuspended()
@@ -1165,14 +1165,14 @@ namespace Belvefen.Drawing.Design
 			snapSuspended = value;
 		}
 
-		internal float GetGridScale()
+		internal float GetBoundsAngle()
 		{
-			return gridScale;
+			return boundsAngle;
 		}
 
-		internal void SetGridScale(float value)
+		internal void SetBoundsAngle(float value)
 		{
-			gridScale = value;
+			boundsAngle = value;
 		}
 
 		internal PointCollection GetOriginPoints()
@@ -2338,7 +2338,7 @@ namespace Belvefen.Drawing.Design
 
 		private void EditStatus(MenuCommand command)
 		{
-			if (!GetDesignerState().IsCurrent(DesignState.ToolboxStateId) || Picture.Elements.Count == 0)
+			if (!GetDesignerState().IsCurrent(DesignState.SelectStateId) || Picture.Elements.Count == 0)
 			{
 				command.Enabled = false;
 				return;
@@ -2410,7 +2410,7 @@ namespace Belvefen.Drawing.Design
 			inSelectionStatus = true;
 			try
 			{
-				if (!GetDesignerState().IsCurrent(DesignState.ToolboxStateId))
+				if (!GetDesignerState().IsCurrent(DesignState.SelectStateId))
 				{
 					command.Enabled = false;
 				}
@@ -2899,7 +2899,7 @@ namespace Belvefen.Drawing.Design
 		}
 		private void KeyStatus(MenuCommand command)
 		{
-            command.Enabled = GetDesignerState().IsCurrent(DesignState.ToolboxStateId) && GetSelectedComponents2().Count != 0;
+            command.Enabled = GetDesignerState().IsCurrent(DesignState.SelectStateId) && GetSelectedComponents2().Count != 0;
         }
 		private void KeyNudgeLeft(object sender, EventArgs e)
 		{
