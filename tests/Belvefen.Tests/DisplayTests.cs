@@ -53,7 +53,7 @@ public class DisplayTests
         return form;
     }
 
-    // Job 6: a property change marks the picture dirty; the Display timer repaints it, only while animation runs.
+    // A property change marks the picture dirty; the Display timer repaints it, only while animation runs.
     [Fact]
     public void ChangedPictureIsRepaintedByTheDisplayTimer()
     {
@@ -95,7 +95,7 @@ public class DisplayTests
         }
     }
 
-    // Job 7: Mono has no layered windows, so the form shows the picture as a plain window, sized to it.
+    // Mono has no layered windows, so the form shows the picture as a plain window, sized to it.
     [Fact]
     public void TranslucentFormWithoutLayeredWindowsIsAPlainWindow()
     {
@@ -119,7 +119,7 @@ public class DisplayTests
         }
     }
 
-    // Job 7: each resize corner, dragged out and back in through the form's own mouse handling,
+    // Each resize corner, dragged out and back in through the form's own mouse handling,
     // resizes the form about the opposite corner.
     [Fact]
     public void TranslucentFormResizesFromEachCorner()
@@ -162,7 +162,7 @@ public class DisplayTests
         }
     }
 
-    // ---- Job 4: this edition loads and repairs VG.net streams; it does not save them.
+    // ---- This edition loads and repairs picture streams; it does not save them.
 
     [Fact]
     public void SavingIsNotInThisEdition()
@@ -235,7 +235,7 @@ public class DisplayTests
         return stream;
     }
 
-    // Job 4: what the stream holds is read; types without a handler and missing files are listed, not thrown.
+    // What the stream holds is read; types without a handler and missing files are listed, not thrown.
     [Fact]
     public void LoadReadsThePictureAndListsWhatIsMissing()
     {

@@ -66,7 +66,7 @@ public class DrawingTests
         return b;
     }
 
-    // Job 1: each element kind with each fill kind, a stroke, text, opacity and transformations, drawn as
+    // Each element kind with each fill kind, a stroke, text, opacity and transformations, drawn as
     // its code describes; Canvas zoom, auto size with padding and alignment, and auto scroll change what is shown.
     [Fact]
     public void PictureOnACanvasDrawsItsElementsAndTheCanvasPlacesIt()

@@ -25,7 +25,7 @@ public class StyleTestTheme : Theme
     }
 }
 
-// Jobs 3 (styles and themes), 5 (images) and 8 (property-grid converters). The drawing tests share
+// Styles and themes, images and property-grid converters. The drawing tests share
 // the Display timer, so they run in its collection.
 [Collection("Display")]
 public class StyleTests
@@ -74,7 +74,7 @@ public class StyleTests
 
     static Color C(Color color) { return Color.FromArgb(color.ToArgb()); }
 
-    // Job 3: elements take their fill from the named style and from a referenced Theme; changing
+    // Elements take their fill from the named style and from a referenced Theme; changing
     // the style repaints them on the Canvas, also one added while shown; removing the style
     // returns them to their own appearance.
     [Fact]
@@ -150,7 +150,7 @@ public class StyleTests
         }
     }
 
-    // Job 5: named images drawn by Image elements and image fills, from the Picture and a Theme;
+    // Named images drawn by Image elements and image fills, from the Picture and a Theme;
     // a changed image repaints its users; an image element and an image fill naming a missing image
     // draw the blank placeholders.
     [Fact]
@@ -190,7 +190,7 @@ public class StyleTests
         }
     }
 
-    // Job 8: values shown as text parse back, and designer code rebuilds them.
+    // Values shown as text parse back, and designer code rebuilds them.
     [Fact]
     public void ConvertersShowParseAndDescribeValues()
     {
@@ -248,7 +248,7 @@ public class StyleTests
         public object GetService(Type type) { return type == typeof(IDesignerHost) ? Host : null; }
     }
 
-    // Job 8: style and image names are offered from the root Picture and its Themes; a style is
+    // Style and image names are offered from the root Picture and its Themes; a style is
     // not offered the styles that derive from it.
     [Fact]
     public void NameConvertersOfferThePictureNames()

@@ -114,7 +114,7 @@ public class ToolbarTests : IDisposable
         readonly ToolbarTests t = new ToolbarTests();
         public void Dispose() => t.Dispose();
 
-        // The question of issue 9: the package is created and sited by the shell on demand, and its
+        // The package is created and sited by the shell on demand, and its
         // own menu command service is the SDK's OleMenuCommandService.
         [Fact]
         public void TheShellLoadsThePackageWhenItIsAskedFor()
