@@ -9,8 +9,8 @@ internal sealed class ColorNameComparer: IComparer {
 
     public int Compare(object left, object right)
     {
-        // Null sorts before any color; if both are null, -1 is still returned.
-        if(ReferenceEquals(left, null)) return -1;
+        // Null sorts before any color; two nulls are equal.
+        if(ReferenceEquals(left, null)) return ReferenceEquals(right, null) ? 0 : -1;
         if(ReferenceEquals(right, null)) return 1;
         var xcolor = (Color)left;
         var ycolor = (Color)right;
