@@ -90,7 +90,7 @@ namespace Belvefen.Drawing.Styles.Design.ColorEditing
         {
           if (registryKey == null)
             return colorArray;
-          str = registryKey.GetValue("Colors", (object) "") as string;
+          str = registryKey.GetValue("Colors", "") as string;
         }
         if (string.IsNullOrEmpty(str))
           return colorArray;
@@ -142,7 +142,7 @@ namespace Belvefen.Drawing.Styles.Design.ColorEditing
         {
           if (registryKey == null)
             return;
-          registryKey.SetValue("Colors", (object) str);
+          registryKey.SetValue("Colors", str);
         }
       }
       catch
@@ -159,7 +159,7 @@ namespace Belvefen.Drawing.Styles.Design.ColorEditing
       if (ColorUI.webColors == null)
       {
         ColorUI.webColors = ColorUI.GetStaticColors(typeof (Color));
-        Array.Sort((Array) ColorUI.webColors, (IComparer) new global::ColorComparer());
+        Array.Sort(ColorUI.webColors, new global::ColorComparer());
       }
       return ColorUI.webColors;
     }
@@ -171,7 +171,7 @@ namespace Belvefen.Drawing.Styles.Design.ColorEditing
       if (ColorUI.systemColors == null)
       {
         ColorUI.systemColors = ColorUI.GetStaticColors(typeof (SystemColors));
-        Array.Sort((Array) ColorUI.systemColors, (IComparer) new global::ColorNameComparer());
+        Array.Sort(ColorUI.systemColors, new global::ColorNameComparer());
       }
       return ColorUI.systemColors;
     }
@@ -190,7 +190,7 @@ namespace Belvefen.Drawing.Styles.Design.ColorEditing
         {
           MethodInfo getMethod = property.GetGetMethod();
           if (!(getMethod == (MethodInfo) null) && (getMethod.Attributes & methodAttributes) == methodAttributes)
-            arrayList.Add(property.GetValue((object) null, (object[]) null));
+            arrayList.Add(property.GetValue(null, null));
         }
       }
       return (Color[]) arrayList.ToArray(typeof (Color));
@@ -240,42 +240,33 @@ namespace Belvefen.Drawing.Styles.Design.ColorEditing
       this.tabControl.SelectedIndexChanged += new EventHandler(this.OnSelectedTabChanged);
       this.tabControl.Dock = DockStyle.Fill;
       this.tabControl.Resize += new EventHandler(this.OnTabControlResize);
-      this.systemList = (ListBox) new ColorUI.ColorListBox();
-      ListBox systemListBox = this.systemList;
-      EventHandler eventHandler1 = new EventHandler(this.OnListClick);
-      systemListBox.Click += eventHandler1;
-      DrawItemEventHandler drawItemEventHandler = new DrawItemEventHandler(this.OnDrawColorItem);
-      systemListBox.DrawItem += drawItemEventHandler;
-      KeyEventHandler keyEventHandler = new KeyEventHandler(this.OnListKeyDown);
-      systemListBox.KeyDown += keyEventHandler;
-      EventHandler eventHandler2 = new EventHandler(this.OnListFontChanged);
-      systemListBox.FontChanged += eventHandler2;
-      this.webList = (ListBox) new ColorUI.ColorListBox();
-      ListBox webListBox = this.webList;
-      EventHandler eventHandler3 = new EventHandler(this.OnListClick);
-      webListBox.Click += eventHandler3;
-      DrawItemEventHandler webDrawItemHandler = new DrawItemEventHandler(this.OnDrawColorItem);
-      webListBox.DrawItem += webDrawItemHandler;
-      KeyEventHandler webKeyDownHandler = new KeyEventHandler(this.OnListKeyDown);
-      webListBox.KeyDown += webKeyDownHandler;
+      this.systemList = new ColorUI.ColorListBox();
+      this.systemList.Click += new EventHandler(this.OnListClick);
+      this.systemList.DrawItem += new DrawItemEventHandler(this.OnDrawColorItem);
+      this.systemList.KeyDown += new KeyEventHandler(this.OnListKeyDown);
+      this.systemList.FontChanged += new EventHandler(this.OnListFontChanged);
+      this.webList = new ColorUI.ColorListBox();
+      this.webList.Click += new EventHandler(this.OnListClick);
+      this.webList.DrawItem += new DrawItemEventHandler(this.OnDrawColorItem);
+      this.webList.KeyDown += new KeyEventHandler(this.OnListKeyDown);
       // Created before the lists are filled and the pages laid out, because LayoutColorList
       // positions each list under one of these buttons.
       this.systemNotSetButton = this.CreateNotSetButton();
       this.webNotSetButton = this.CreateNotSetButton();
       object[] items1 = new object[ColorUI.GetWebColors().Length];
-      ColorUI.GetWebColors().CopyTo((Array) items1, 0);
+      ColorUI.GetWebColors().CopyTo(items1, 0);
       this.webList.Items.AddRange(items1);
       object[] items2 = new object[ColorUI.GetSystemColors().Length];
-      ColorUI.GetSystemColors().CopyTo((Array) items2, 0);
+      ColorUI.GetSystemColors().CopyTo(items2, 0);
       this.systemList.Items.AddRange(items2);
       this.palette = new global::ColorPalette(this, ColorUI.GetCustomColors());
       this.palette.AddSelectionChanged(new EventHandler(this.OnPaletteColorChanged));
-      this.customPage.Controls.Add((Control) this.palette);
-      this.systemPage.Controls.Add((Control) this.systemList);
-      this.systemPage.Controls.Add((Control) this.systemNotSetButton);
-      this.webPage.Controls.Add((Control) this.webList);
-      this.webPage.Controls.Add((Control) this.webNotSetButton);
-      this.Controls.Add((Control) this.tabControl);
+      this.customPage.Controls.Add(this.palette);
+      this.systemPage.Controls.Add(this.systemList);
+      this.systemPage.Controls.Add(this.systemNotSetButton);
+      this.webPage.Controls.Add(this.webList);
+      this.webPage.Controls.Add(this.webNotSetButton);
+      this.Controls.Add(this.tabControl);
     }
 
     private global::ChoiceRadioButton CreateNotSetButton()
@@ -374,7 +365,7 @@ namespace Belvefen.Drawing.Styles.Design.ColorEditing
     protected override void OnGotFocus(EventArgs e)
     {
       base.OnGotFocus(e);
-      this.OnSelectedTabChanged((object) this, EventArgs.Empty);
+      this.OnSelectedTabChanged(this, EventArgs.Empty);
     }
 
     private void OnNotSetChanged(object sender, EventArgs e)
@@ -412,7 +403,7 @@ namespace Belvefen.Drawing.Styles.Design.ColorEditing
       EventHandler selectedColorChanged = this.SelectedColorChanged;
       if (selectedColorChanged == null)
         return;
-      selectedColorChanged((object) this, EventArgs.Empty);
+      selectedColorChanged(this, EventArgs.Empty);
     }
 
     private void OnDrawColorItem(object sender, DrawItemEventArgs e)
@@ -484,9 +475,9 @@ namespace Belvefen.Drawing.Styles.Design.ColorEditing
     /// Each page is laid out against the other page's not-set button. Both buttons share the same
     /// bounds, so the result is the same.
     /// </summary>
-    private void OnWebPageLayout(object sender, LayoutEventArgs e) => this.LayoutColorList(this.webPage, (Control) this.systemNotSetButton, this.webList);
+    private void OnWebPageLayout(object sender, LayoutEventArgs e) => this.LayoutColorList(this.webPage, this.systemNotSetButton, this.webList);
 
-    private void OnSystemPageLayout(object sender, LayoutEventArgs e) => this.LayoutColorList(this.systemPage, (Control) this.webNotSetButton, this.systemList);
+    private void OnSystemPageLayout(object sender, LayoutEventArgs e) => this.LayoutColorList(this.systemPage, this.webNotSetButton, this.systemList);
 
     private void LayoutColorList(TabPage page, Control button, ListBox listBox)
     {
@@ -583,7 +574,7 @@ namespace Belvefen.Drawing.Styles.Design.ColorEditing
       {
         if (colors[index] == this.selectedColor)
         {
-          listBox.SelectedItem = (object) this.selectedColor;
+          listBox.SelectedItem = this.selectedColor;
           this.tabControl.SelectedTab = page;
           return true;
         }
