@@ -168,15 +168,15 @@ sealed class ColorPalette : Control
     {
         if (value == null)
             return;
-        var eventHandler = _colorSelected;
-        EventHandler eventHandler1;
+        var current = _colorSelected;
+        EventHandler expected;
         do
         {
-            eventHandler1 = eventHandler;
-            var eventHandler2 = (EventHandler)Delegate.Combine(eventHandler1, value);
-            eventHandler = System.Threading.Interlocked.CompareExchange(ref _colorSelected, eventHandler2, eventHandler1);
+            expected = current;
+            var changed = (EventHandler)Delegate.Combine(expected, value);
+            current = System.Threading.Interlocked.CompareExchange(ref _colorSelected, changed, expected);
         }
-        while (eventHandler != eventHandler1);
+        while (current != expected);
     }
 
     /// <summary>
@@ -186,15 +186,15 @@ sealed class ColorPalette : Control
     {
         if (value == null)
             return;
-        var eventHandler = _colorSelected;
-        EventHandler eventHandler1;
+        var current = _colorSelected;
+        EventHandler expected;
         do
         {
-            eventHandler1 = eventHandler;
-            var eventHandler2 = (EventHandler)Delegate.Remove(eventHandler1, value);
-            eventHandler = System.Threading.Interlocked.CompareExchange(ref _colorSelected, eventHandler2, eventHandler1);
+            expected = current;
+            var changed = (EventHandler)Delegate.Remove(expected, value);
+            current = System.Threading.Interlocked.CompareExchange(ref _colorSelected, changed, expected);
         }
-        while (eventHandler != eventHandler1);
+        while (current != expected);
     }
 
     protected override void Dispose(bool disposing)

@@ -675,7 +675,7 @@ internal sealed partial class DesignerView : RootDesignerViewBase
 
         if (this.HasActiveGroup())
         {
-            this.AddAdornment(new GroupFrameAdornment((Group)(object)this.rootDesigner.GetCurrentParent()), e);
+            this.AddAdornment(new GroupFrameAdornment((Group)this.rootDesigner.GetCurrentParent()), e);
         }
 
         IComponent primaryElement;

@@ -147,7 +147,7 @@ namespace Belvefen.Drawing
 
          // An item already in this collection is moved instead of inserted, so it is never listed
          // twice.
-         if ((object)imageData.GetParentCollection() == (object)this)
+         if (imageData.GetParentCollection() == this)
          {
             MoveToIndex(imageData, index);
          }
@@ -172,7 +172,7 @@ namespace Belvefen.Drawing
          // base Remove found it.
          bool result = base.Remove(imageData);
 
-         if ((object)imageData.GetParentCollection() == (object)this)
+         if (imageData.GetParentCollection() == this)
          {
             imageData.SetParentCollection(null);
          }

@@ -751,7 +751,7 @@ namespace Belvefen.Drawing
 
          // The element registers once per ImageData, so Changed and Unbind callbacks can reach it.
          // The old registration is removed first so no callback goes to a stale binding.
-         if ((object)this.imageData != (object)localImageData)
+         if (this.imageData != localImageData)
          {
             if (this.imageData != null)
             {

@@ -77,6 +77,6 @@ namespace Belvefen.Drawing.Design
       return (Element) theme;
     }
 
-    private void ThrowThemeNotLoaded() => throw new InvalidOperationException(string.Format((IFormatProvider) CultureInfo.InvariantCulture, "The Theme '{0}' could not be loaded.  Ensure that the library containing the Theme has been built and a project reference has been made to the library containing the Theme.  If you have changed the name of the Theme, close and re-open the Theme's designer to update the toolbox item.", (object) this.TypeName));
+    private void ThrowThemeNotLoaded() => throw new InvalidOperationException(string.Format(CultureInfo.InvariantCulture, "The Theme '{0}' could not be loaded.  Ensure that the library containing the Theme has been built and a project reference has been made to the library containing the Theme.  If you have changed the name of the Theme, close and re-open the Theme's designer to update the toolbox item.", this.TypeName));
   }
 }
