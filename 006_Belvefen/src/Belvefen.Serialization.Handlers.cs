@@ -267,10 +267,10 @@ internal class ElementTransform : ElementLinkedNode
         this.referenceDirty = true;
     }
 
-    public ElementTransform(ElementTransform a)
+    public ElementTransform(ElementTransform source)
     {
-        this.transformation = a.transformation;
-        this.reference = a.reference;
+        this.transformation = source.transformation;
+        this.reference = source.reference;
         // The copy also re-resolves, against the bounds of the element it ends up attached to.
         this.referenceDirty = true;
     }
@@ -291,26 +291,26 @@ internal class ElementTransform : ElementLinkedNode
         return this.transformation.Translation;
     }
 
-    public void SetTranslation(Belvefen.Drawing.Vector a)
+    public void SetTranslation(Belvefen.Drawing.Vector translation)
     {
         // An equal value returns early, so no change notice is raised.
-        if (this.transformation.Translation == a)
+        if (this.transformation.Translation == translation)
             return;
-        this.ApplyTranslation(a);
+        this.ApplyTranslation(translation);
     }
 
-    protected virtual void ApplyTranslation(Belvefen.Drawing.Vector a)
+    protected virtual void ApplyTranslation(Belvefen.Drawing.Vector translation)
     {
-        this.transformation.Translation = a;
+        this.transformation.Translation = translation;
         this.NotifyChange(ChangeKind.Transformation);
     }
 
     /// <summary>
     /// Raises no notice; the caller must raise its own.
     /// </summary>
-    protected void SetTranslationSilently(Belvefen.Drawing.Vector a)
+    protected void SetTranslationSilently(Belvefen.Drawing.Vector translation)
     {
-        this.transformation.Translation = a;
+        this.transformation.Translation = translation;
     }
 
     public Belvefen.Drawing.Scaling GetScaling()
@@ -318,11 +318,11 @@ internal class ElementTransform : ElementLinkedNode
         return this.transformation.Scaling;
     }
 
-    public void SetScaling(Belvefen.Drawing.Scaling a)
+    public void SetScaling(Belvefen.Drawing.Scaling scaling)
     {
-        if (this.transformation.Scaling == a)
+        if (this.transformation.Scaling == scaling)
             return;
-        this.transformation.Scaling = a;
+        this.transformation.Scaling = scaling;
         this.NotifyChange(ChangeKind.Transformation);
     }
 
@@ -331,11 +331,11 @@ internal class ElementTransform : ElementLinkedNode
         return this.transformation.Shearing;
     }
 
-    public void SetShearing(float a)
+    public void SetShearing(float shearing)
     {
-        if (this.transformation.Shearing == a)
+        if (this.transformation.Shearing == shearing)
             return;
-        this.transformation.Shearing = a;
+        this.transformation.Shearing = shearing;
         this.NotifyChange(ChangeKind.Transformation);
     }
 
@@ -344,11 +344,11 @@ internal class ElementTransform : ElementLinkedNode
         return this.transformation.Rotation;
     }
 
-    public void SetRotation(float a)
+    public void SetRotation(float rotation)
     {
-        if (this.transformation.Rotation == a)
+        if (this.transformation.Rotation == rotation)
             return;
-        this.transformation.Rotation = a;
+        this.transformation.Rotation = rotation;
         this.NotifyChange(ChangeKind.Transformation);
     }
 
@@ -357,11 +357,11 @@ internal class ElementTransform : ElementLinkedNode
         return this.transformation;
     }
 
-    public void SetTransformation(Belvefen.Drawing.Transformation a)
+    public void SetTransformation(Belvefen.Drawing.Transformation value)
     {
-        if (this.transformation == a)
+        if (this.transformation == value)
             return;
-        this.transformation = a;
+        this.transformation = value;
         this.NotifyChange(ChangeKind.Transformation);
     }
 
@@ -383,20 +383,20 @@ internal class ElementTransform : ElementLinkedNode
         return this.reference;
     }
 
-    public void SetReference(Belvefen.Drawing.TransformationReference a)
+    public void SetReference(Belvefen.Drawing.TransformationReference value)
     {
         // Returns early when the type is unchanged and, for Absolute or Relative, so is the
         // location. For other types the given location is ignored because it is recomputed from
         // bounds.
-        if (this.reference.Type == a.Type && (a.Type != Belvefen.Drawing.TransformationReferenceType.Absolute && a.Type != Belvefen.Drawing.TransformationReferenceType.Relative || !(a.Location != this.reference.Location)))
+        if (this.reference.Type == value.Type && (value.Type != Belvefen.Drawing.TransformationReferenceType.Absolute && value.Type != Belvefen.Drawing.TransformationReferenceType.Relative || !(value.Location != this.reference.Location)))
             return;
         // Absolute and Relative locations are taken as given. Any other type copies only the type
         // and resolves the location from the current bounds.
-        if (a.Type == Belvefen.Drawing.TransformationReferenceType.Relative || a.Type == Belvefen.Drawing.TransformationReferenceType.Absolute)
-            this.reference = a;
+        if (value.Type == Belvefen.Drawing.TransformationReferenceType.Relative || value.Type == Belvefen.Drawing.TransformationReferenceType.Absolute)
+            this.reference = value;
         else
         {
-            this.reference.Type = a.Type;
+            this.reference.Type = value.Type;
             this.ResolveReference();
         }
         this.NotifyChange(ChangeKind.Transformation);
@@ -447,38 +447,38 @@ internal class ElementTransform : ElementLinkedNode
         return !this.referenceDirty && this.reference.Type != Belvefen.Drawing.TransformationReferenceType.Absolute && (this.transformation.IsScaled || this.transformation.IsSheared || this.transformation.IsRotated);
     }
 
-    public void ApplyMatrix(Belvefen.Drawing.FMatrix a)
+    public void ApplyMatrix(Belvefen.Drawing.FMatrix matrix)
     {
-        if (a.IsIdentity)
+        if (matrix.IsIdentity)
             return;
-        this.transformation.Append(a, this.GetReferencePoint());
+        this.transformation.Append(matrix, this.GetReferencePoint());
         this.NotifyChange(ChangeKind.Transformation);
     }
 
-    public void RotateAround(float a, Belvefen.Drawing.Vector b)
+    public void RotateAround(float angle, Belvefen.Drawing.Vector center)
     {
         // A zero angle is a no-op and raises no notice.
-        if (a == 0f)
+        if (angle == 0f)
             return;
-        this.transformation.Rotate(a, b, this.GetReferencePoint());
+        this.transformation.Rotate(angle, center, this.GetReferencePoint());
         this.NotifyChange(ChangeKind.Transformation);
     }
 
-    public void ScaleAround(Belvefen.Drawing.Scaling a, Belvefen.Drawing.Vector b)
+    public void ScaleAround(Belvefen.Drawing.Scaling scaling, Belvefen.Drawing.Vector center)
     {
-        if (a.IsIdentity)
+        if (scaling.IsIdentity)
             return;
-        this.transformation.Scale(a, b, this.GetReferencePoint());
+        this.transformation.Scale(scaling, center, this.GetReferencePoint());
         this.NotifyChange(ChangeKind.Transformation);
     }
 
-    protected internal override void Rescale(Belvefen.Drawing.Scaling a)
+    protected internal override void Rescale(Belvefen.Drawing.Scaling scaling)
     {
         // Only translation and an Absolute location are rescaled. A Relative location is a
         // fraction of the bounds and needs no change; rotation, shearing and scaling are kept.
-        this.transformation.Translation *= a;
+        this.transformation.Translation *= scaling;
         if (this.reference.Type == Belvefen.Drawing.TransformationReferenceType.Absolute)
-            this.reference.Location *= a;
+            this.reference.Location *= scaling;
         this.NotifyChange(ChangeKind.Transformation);
     }
 
@@ -486,41 +486,41 @@ internal class ElementTransform : ElementLinkedNode
     /// Layout pushes a transform only when not identity, and Arrange pops under the same test.
     /// Identity must not change between the two calls or the stack goes out of step.
     /// </summary>
-    protected override void Layout(Belvefen.Drawing.DrawContext a)
+    protected override void Layout(Belvefen.Drawing.DrawContext context)
     {
         if (!this.IsIdentityTransform())
-            a.ApplyTransformInfo(this);
+            context.ApplyTransformInfo(this);
     }
 
-    protected override void Arrange(Belvefen.Drawing.DrawContext a)
+    protected override void Arrange(Belvefen.Drawing.DrawContext context)
     {
         if (this.IsIdentityTransform())
             return;
-        a.PopTransformation();
+        context.PopTransformation();
     }
 
-    protected internal virtual Belvefen.Drawing.FMatrix ApplyToMatrix(System.Drawing.Drawing2D.Matrix a, Belvefen.Drawing.FMatrix b)
+    protected internal virtual Belvefen.Drawing.FMatrix ApplyToMatrix(System.Drawing.Drawing2D.Matrix gdiMatrix, Belvefen.Drawing.FMatrix matrix)
     {
         // Translate-only fast path: prepending makes the translation apply before whatever the
-        // matrices already hold. An empty translation returns b untouched.
+        // matrices already hold. An empty translation returns the matrix untouched.
         if (this.transformation.IsTranslatedOnly)
         {
             Belvefen.Drawing.Vector translation = this.transformation.Translation;
             if (translation.IsEmpty)
-                return b;
+                return matrix;
             else
             {
-                a.Translate(translation.X, translation.Y, System.Drawing.Drawing2D.MatrixOrder.Prepend);
-                return b.PrependTranslate(translation);
+                gdiMatrix.Translate(translation.X, translation.Y, System.Drawing.Drawing2D.MatrixOrder.Prepend);
+                return matrix.PrependTranslate(translation);
             }
         }
         else
         {
             // The general case updates the GDI+ matrix around the reference point and returns this
-            // element's matrix times b; the order of the product matters.
-            this.transformation.PrependTo(a, this.GetReferencePoint());
+            // element's matrix times the given one; the order of the product matters.
+            this.transformation.PrependTo(gdiMatrix, this.GetReferencePoint());
             Belvefen.Drawing.FMatrix fMatrix = this.GetMatrix();
-            return fMatrix * b;
+            return fMatrix * matrix;
         }
     }
 }
@@ -538,11 +538,11 @@ internal sealed class BoundedElementTransform : ElementTransform
         this.boundsTransform = Belvefen.Drawing.ScalingTranslation.Identity;
     }
 
-    public BoundedElementTransform(BoundedElementTransform a)
-        : base(a)
+    public BoundedElementTransform(BoundedElementTransform source)
+        : base(source)
     {
         // baseBounds is not copied; it stays at its default until SetBounds is called.
-        this.boundsTransform = a.boundsTransform;
+        this.boundsTransform = source.boundsTransform;
     }
 
     [System.Runtime.CompilerServices.SpecialName]
@@ -563,18 +563,18 @@ internal sealed class BoundedElementTransform : ElementTransform
     /// Returns whether anything changed and raises no notice itself. An unrecognised change kind
     /// returns false.
     /// </summary>
-    public bool SetBoundsPart(Belvefen.Drawing.FRectangle a, Belvefen.Drawing.BoundsChanges b)
+    public bool SetBoundsPart(Belvefen.Drawing.FRectangle bounds, Belvefen.Drawing.BoundsChanges changes)
     {
-        switch (b)
+        switch (changes)
         {
             case Belvefen.Drawing.BoundsChanges.Location:
-                return this.TrySetLocation(a.Location);
+                return this.TrySetLocation(bounds.Location);
 
             case Belvefen.Drawing.BoundsChanges.Size:
-                return this.TrySetSize(a.Size);
+                return this.TrySetSize(bounds.Size);
 
             case Belvefen.Drawing.BoundsChanges.All:
-                return this.TrySetBounds(a);
+                return this.TrySetBounds(bounds);
 
             default:
                 return false;
@@ -590,10 +590,10 @@ internal sealed class BoundedElementTransform : ElementTransform
     /// Moves by adding the difference to the mapping's translation, keeping its scale. Going from
     /// (10,10) to (15,10) adds (5,0).
     /// </summary>
-    private bool TrySetLocation(Belvefen.Drawing.Vector a)
+    private bool TrySetLocation(Belvefen.Drawing.Vector location)
     {
         Belvefen.Drawing.FRectangle fRectangle = this.boundsTransform * this.baseBounds;
-        Belvefen.Drawing.Vector translation = a - fRectangle.Location;
+        Belvefen.Drawing.Vector translation = location - fRectangle.Location;
         if (translation.IsEmpty)
             return false;
         this.boundsTransform.Translate(translation);
@@ -612,20 +612,20 @@ internal sealed class BoundedElementTransform : ElementTransform
         return this.boundsTransform.TransformRectangleNoTranslation(this.baseBounds).Size;
     }
 
-    private bool TrySetSize(Belvefen.Drawing.FSize a)
+    private bool TrySetSize(Belvefen.Drawing.FSize size)
     {
         Belvefen.Drawing.FSize fSize = this.GetScaledSize();
         // A zero width or height means "keep the current one", unless the current one is itself
         // zero. Asking for 0x40 at a current 80x30 gives 80x40.
-        if (a.Width == 0f && fSize.Width != 0f)
-            a.Width = fSize.Width;
-        if (a.Height == 0f && fSize.Height != 0f)
-            a.Height = fSize.Height;
-        if (a == fSize)
+        if (size.Width == 0f && fSize.Width != 0f)
+            size.Width = fSize.Width;
+        if (size.Height == 0f && fSize.Height != 0f)
+            size.Height = fSize.Height;
+        if (size == fSize)
             return false;
         // The mapping is rebuilt onto a rectangle at the current scaled location, so resizing
         // never moves the element.
-        this.boundsTransform = new Belvefen.Drawing.ScalingTranslation(this.baseBounds, new Belvefen.Drawing.FRectangle(this.GetScaledLocation(), a));
+        this.boundsTransform = new Belvefen.Drawing.ScalingTranslation(this.baseBounds, new Belvefen.Drawing.FRectangle(this.GetScaledLocation(), size));
         return true;
     }
 
@@ -641,16 +641,16 @@ internal sealed class BoundedElementTransform : ElementTransform
         return this.boundsTransform * this.baseBounds;
     }
 
-    private bool TrySetBounds(Belvefen.Drawing.FRectangle a)
+    private bool TrySetBounds(Belvefen.Drawing.FRectangle bounds)
     {
         // Same zero-means-keep rule, but here it tests the base width and height rather than the
         // scaled ones.
-        if (a.Width == 0f && this.baseBounds.Width != 0f)
-            a.Width = this.GetScaledBounds().Width;
-        if (a.Height == 0f && this.baseBounds.Height != 0f)
-            a.Height = this.GetScaledBounds().Height;
+        if (bounds.Width == 0f && this.baseBounds.Width != 0f)
+            bounds.Width = this.GetScaledBounds().Width;
+        if (bounds.Height == 0f && this.baseBounds.Height != 0f)
+            bounds.Height = this.GetScaledBounds().Height;
         // Comparing the rebuilt mapping with the current one detects a no-op.
-        Belvefen.Drawing.ScalingTranslation scalingTranslation = new Belvefen.Drawing.ScalingTranslation(this.baseBounds, a);
+        Belvefen.Drawing.ScalingTranslation scalingTranslation = new Belvefen.Drawing.ScalingTranslation(this.baseBounds, bounds);
         if (scalingTranslation == this.boundsTransform)
             return false;
         this.boundsTransform = scalingTranslation;
@@ -674,15 +674,15 @@ internal sealed class BoundedElementTransform : ElementTransform
     /// <summary>
     /// New base bounds only mark the reference for re-resolving; no change notice is raised here.
     /// </summary>
-    internal void SetBounds(Belvefen.Drawing.FRectangle a)
+    internal void SetBounds(Belvefen.Drawing.FRectangle bounds)
     {
-        if (this.baseBounds == a)
+        if (this.baseBounds == bounds)
             return;
-        this.baseBounds = a;
+        this.baseBounds = bounds;
         base.GetElement();
     }
 
-    protected override void ApplyTranslation(Belvefen.Drawing.Vector a)
+    protected override void ApplyTranslation(Belvefen.Drawing.Vector translation)
     {
         Belvefen.Drawing.Picture picture = (Belvefen.Drawing.Picture)((ElementLinkedNode)this).GetElement();
         // While the picture initializes, outside Accurate scrolling mode and not in
@@ -690,7 +690,7 @@ internal sealed class BoundedElementTransform : ElementTransform
         // that returns true, and raises Scrolling rather than Transformation.
         if (picture.IsInitializingInternal() && picture.ScrollingMode != Belvefen.Drawing.ScrollingMode.Accurate && !Belvefen.Drawing.Display.ManagedCodeOnly)
         {
-            Belvefen.Drawing.Vector delta = a - base.GetTranslation();
+            Belvefen.Drawing.Vector delta = translation - base.GetTranslation();
             if (picture.TryRoundTranslation(ref delta))
             {
                 this.SetTranslationSilently(base.GetTranslation() + delta);
@@ -698,7 +698,7 @@ internal sealed class BoundedElementTransform : ElementTransform
             }
         }
         else
-            base.ApplyTranslation(a);
+            base.ApplyTranslation(translation);
     }
 
     /// <summary>
@@ -718,24 +718,24 @@ internal sealed class BoundedElementTransform : ElementTransform
         return new BoundedElementTransform(this);
     }
 
-    protected internal override void Rescale(Belvefen.Drawing.Scaling a)
+    protected internal override void Rescale(Belvefen.Drawing.Scaling scaling)
     {
-        base.Rescale(a);
+        base.Rescale(scaling);
         // The bounds mapping's translation is rescaled too, and its scale is kept. Base raises
         // Transformation, and this adds Bounds.
-        this.boundsTransform.Translation *= a;
+        this.boundsTransform.Translation *= scaling;
         this.NotifyChange(ChangeKind.Bounds);
     }
 
     /// <summary>
     /// The inherited transformation goes in first, then the bounds mapping on top of its result.
     /// </summary>
-    protected internal sealed override Belvefen.Drawing.FMatrix ApplyToMatrix(System.Drawing.Drawing2D.Matrix a, Belvefen.Drawing.FMatrix b)
+    protected internal sealed override Belvefen.Drawing.FMatrix ApplyToMatrix(System.Drawing.Drawing2D.Matrix gdiMatrix, Belvefen.Drawing.FMatrix matrix)
     {
-        Belvefen.Drawing.FMatrix fMatrix = base.ApplyToMatrix(a, b);
+        Belvefen.Drawing.FMatrix fMatrix = base.ApplyToMatrix(gdiMatrix, matrix);
         if (this.boundsTransform.IsIdentity)
             return fMatrix;
-        this.boundsTransform.PrependTo(a);
+        this.boundsTransform.PrependTo(gdiMatrix);
         return (Belvefen.Drawing.FMatrix)this.boundsTransform * fMatrix;
     }
 }
@@ -780,16 +780,16 @@ internal sealed class ControlHost : ElementLinkedNode
     /// The field is set before the picture is told, and the previous control is detached before the
     /// new one is attached.
     /// </summary>
-    public void SetControl(System.Windows.Forms.Control a)
+    public void SetControl(System.Windows.Forms.Control control)
     {
-        if (this.control == a)
+        if (this.control == control)
             return;
         System.Windows.Forms.Control previous = this.control;
-        this.control = a;
+        this.control = control;
         Belvefen.Drawing.Picture picture = base.GetElement() as Belvefen.Drawing.Picture;
         // Display.ReleaseAnimation runs when the control is cleared, and AcquireAnimation only when a control is set
         // where none was. Swapping one control for another calls neither.
-        if (a == null)
+        if (control == null)
             Belvefen.Drawing.Display.ReleaseAnimation();
         else if (previous == null)
             Belvefen.Drawing.Display.AcquireAnimation();
@@ -808,7 +808,7 @@ internal sealed class ControlHost : ElementLinkedNode
             }
         }
         // Clearing the control keeps the last DPI scaling rather than resetting it.
-        if (a == null)
+        if (control == null)
             return;
         // The Graphics is disposed straight away; only its resolution is kept. A display at 100%
         // scaling reports 96 by 96, and one at 150% reports 144 by 144.
@@ -849,9 +849,9 @@ internal sealed class PictureDefaultHolder : LinkedNode
     /// <summary>
     /// The copy refers to the same PictureDefault as the source.
     /// </summary>
-    private PictureDefaultHolder(PictureDefaultHolder a)
+    private PictureDefaultHolder(PictureDefaultHolder source)
     {
-        this.pictureDefault = a.pictureDefault;
+        this.pictureDefault = source.pictureDefault;
     }
 
     public override void Dispose()
@@ -870,9 +870,9 @@ internal sealed class PictureDefaultHolder : LinkedNode
         return this.pictureDefault;
     }
 
-    public void SetPictureDefault(Belvefen.Drawing.PictureDefault a)
+    public void SetPictureDefault(Belvefen.Drawing.PictureDefault pictureDefault)
     {
-        this.pictureDefault = a;
+        this.pictureDefault = pictureDefault;
     }
 
     public override LinkedNode Duplicate()
@@ -959,26 +959,26 @@ internal sealed class ElementContainer : LinkedNode
     /// Lock-free add: if another thread replaced the field between the read and the swap,
     /// CompareExchange returns that newer value and the loop retries with it.
     /// </summary>
-    public void AddRemovedHandler(System.EventHandler a)
+    public void AddRemovedHandler(System.EventHandler handler)
     {
         System.EventHandler eventHandler = this.removed;
         while (true)
         {
             System.EventHandler comparand = eventHandler;
-            eventHandler = System.Threading.Interlocked.CompareExchange<System.EventHandler>(ref this.removed, (System.EventHandler)System.Delegate.Combine(comparand, a), comparand);
+            eventHandler = System.Threading.Interlocked.CompareExchange<System.EventHandler>(ref this.removed, (System.EventHandler)System.Delegate.Combine(comparand, handler), comparand);
             // A returned value equal to the comparand means the swap went through.
             if (eventHandler == comparand)
                 break;
         }
     }
 
-    public void RemoveRemovedHandler(System.EventHandler a)
+    public void RemoveRemovedHandler(System.EventHandler handler)
     {
         System.EventHandler eventHandler = this.removed;
         while (true)
         {
             System.EventHandler comparand = eventHandler;
-            eventHandler = System.Threading.Interlocked.CompareExchange<System.EventHandler>(ref this.removed, (System.EventHandler)System.Delegate.Remove(comparand, a), comparand);
+            eventHandler = System.Threading.Interlocked.CompareExchange<System.EventHandler>(ref this.removed, (System.EventHandler)System.Delegate.Remove(comparand, handler), comparand);
             if (eventHandler == comparand)
                 break;
         }
@@ -995,22 +995,22 @@ internal sealed class ElementContainer : LinkedNode
         return this.site;
     }
 
-    public void SetSite(System.ComponentModel.ISite a)
+    public void SetSite(System.ComponentModel.ISite site)
     {
-        this.site = a;
+        this.site = site;
     }
 
     /// <summary>
     /// The element leaves the site's design-time container first. Removed handlers fire afterwards,
     /// with the element as sender.
     /// </summary>
-    public void RaiseRemoved(Belvefen.Drawing.Element a)
+    public void RaiseRemoved(Belvefen.Drawing.Element element)
     {
         if (this.site != null && this.site.Container != null)
-            this.site.Container.Remove(a);
+            this.site.Container.Remove(element);
         if (this.removed == null)
             return;
-        this.removed(a, System.EventArgs.Empty);
+        this.removed(element, System.EventArgs.Empty);
         // Handlers are dropped after firing, so each subscription hears at most one removal.
         this.removed = null;
     }
@@ -1026,14 +1026,14 @@ internal abstract class RectangleElement : LinkedNode
 {
     private Belvefen.Drawing.FRectangle bounds;
 
-    protected RectangleElement(Belvefen.Drawing.FRectangle a)
+    protected RectangleElement(Belvefen.Drawing.FRectangle bounds)
     {
-        this.bounds = a;
+        this.bounds = bounds;
     }
 
-    protected RectangleElement(RectangleElement a)
+    protected RectangleElement(RectangleElement source)
     {
-        this.bounds = a.bounds;
+        this.bounds = source.bounds;
     }
 
     public Belvefen.Drawing.FRectangle GetBounds()
@@ -1041,9 +1041,9 @@ internal abstract class RectangleElement : LinkedNode
         return this.bounds;
     }
 
-    public void SetBounds(Belvefen.Drawing.FRectangle a)
+    public void SetBounds(Belvefen.Drawing.FRectangle bounds)
     {
-        this.bounds = a;
+        this.bounds = bounds;
     }
 }
 
@@ -1264,8 +1264,8 @@ internal sealed class EmptyRectangleElement : RectangleElement
     /// <summary>
     /// Keeps the source's bounds rather than resetting them to empty.
     /// </summary>
-    public EmptyRectangleElement(RectangleElement a)
-        : base(a)
+    public EmptyRectangleElement(RectangleElement source)
+        : base(source)
     {
     }
 
@@ -1335,13 +1335,13 @@ internal sealed class DelegateList : LinkedNode
     /// A key already present gets b combined onto its existing handler, so one key never holds two
     /// slots.
     /// </summary>
-    public void AddDelegate(int a, System.Delegate b)
+    public void AddDelegate(int key, System.Delegate handler)
     {
         for (int index = 0; index < this.count; ++index)
         {
-            if (this.entries[index].key == a)
+            if (this.entries[index].key == key)
             {
-                this.entries[index].handler = System.Delegate.Combine(this.entries[index].handler, b);
+                this.entries[index].handler = System.Delegate.Combine(this.entries[index].handler, handler);
                 return;
             }
         }
@@ -1353,17 +1353,17 @@ internal sealed class DelegateList : LinkedNode
             System.Array.Copy(this.entries, 0, grown, 0, length);
             this.entries = grown;
         }
-        this.entries[this.count++] = new DelegateList.KeyedDelegate(a, b);
+        this.entries[this.count++] = new DelegateList.KeyedDelegate(key, handler);
     }
 
-    public void RemoveDelegate(int a, System.Delegate b)
+    public void RemoveDelegate(int key, System.Delegate handler)
     {
-        int index = this.IndexOf(a);
+        int index = this.IndexOf(key);
         if (index == -1)
             return;
-        // Delegate.Remove takes out the last matching entry of b's invocation list. It returns
+        // Delegate.Remove takes out the last matching entry of handler's invocation list. It returns
         // null once nothing is left, and only then is the key dropped.
-        this.entries[index].handler = System.Delegate.Remove(this.entries[index].handler, b);
+        this.entries[index].handler = System.Delegate.Remove(this.entries[index].handler, handler);
         if (this.entries[index].handler != null)
             return;
         --this.count;
@@ -1377,22 +1377,22 @@ internal sealed class DelegateList : LinkedNode
         this.entries[this.count] = new DelegateList.KeyedDelegate(0, null);
     }
 
-    private int IndexOf(int a)
+    private int IndexOf(int key)
     {
         for (int index = 0; index < this.count; ++index)
         {
-            if (this.entries[index].key == a)
+            if (this.entries[index].key == key)
                 return index;
         }
         return -1;
     }
 
-    internal System.Delegate this[int a]
+    internal System.Delegate this[int key]
     {
         get
         {
             // An unknown key yields null, the same as a key whose handlers were all removed.
-            int index = this.IndexOf(a);
+            int index = this.IndexOf(key);
             if (index == -1)
                 return null;
             return this.entries[index].handler;
