@@ -133,11 +133,11 @@ public sealed class Arc : ArcPieBase, ICloseable
 	void DrawArc(GraphicsPath path, FRectangle bounds){AddArcPath(path, StartAngle, SweepAngle, bounds);path.CloseFigure();}
 
 	internal static void AddArcPath(GraphicsPath path, float startAngle, float sweepAngle, FRectangle bounds){
-		// A 90 degree sweep starting at 90 or 270 is swapped for Rectangle.iy before GDI+ draws
+		// A 90 degree sweep starting at 90 or 270 is swapped for Rectangle.QuarterSweep before GDI+ draws
 		// the arc.
 		if(sweepAngle == 90f)
 			if(startAngle == 270f || startAngle == 90f)
-				sweepAngle = Belvefen.Drawing.Rectangle.iy;
+				sweepAngle = Belvefen.Drawing.Rectangle.QuarterSweep;
 
 		path.AddArc((System.Drawing.RectangleF)bounds, startAngle, sweepAngle);
 	}

@@ -38,7 +38,7 @@ public sealed class Pie : ArcPieBase
 	internal static void AddPiePath(GraphicsPath path, float startAngle, float sweepAngle, FRectangle bounds){
 		if(sweepAngle == 90f)
 			if(startAngle == 270f || startAngle == 90f)
-				sweepAngle = Belvefen.Drawing.Rectangle.iy;
+				sweepAngle = Belvefen.Drawing.Rectangle.QuarterSweep;
 
 		path.AddPie(bounds.X, bounds.Y, bounds.Width, bounds.Height, startAngle, sweepAngle);
 	}

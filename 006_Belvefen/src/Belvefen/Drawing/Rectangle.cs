@@ -9,7 +9,7 @@ public sealed class Rectangle : BoundedShape
 	/// <summary>
 	/// Sweep used in place of exactly 90 degrees for arcs that start at 90 or 270 degrees.
 	/// </summary>
-	internal const float iy = 90.0001f;
+	internal const float QuarterSweep = 90.0001f;
 
 	/// <summary>The radius given to both corner axes when Rounded is switched on.</summary>
 	const float DefaultCornerRadius = 10f;
