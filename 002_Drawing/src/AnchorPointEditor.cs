@@ -363,21 +363,21 @@ internal sealed class AnchorPointEditor : ElementHitTestBase
 		if (HasPrev && HitTest(device, PrevControlPoint))
 		{
 			point = GetSelectedIndex();
-			return ElementKind.SecondaryTen;
+			return ElementKind.PreviousControlPoint;
 		}
 		if (HasNext && HitTest(device, NextControlPoint))
 		{
 			point = GetSelectedIndex();
-			return ElementKind.SecondaryEleven;
+			return ElementKind.NextControlPoint;
 		}
 		for (int i = 0; i < PointCollection.Count; ++i)
 			if (HitTest(device, i))
 			{
 				point = i;
-				return ElementKind.SecondaryNine;
+				return ElementKind.AnchorPoint;
 			}
-		// PrimaryZero means nothing under the cursor; point stays -1.
-		return ElementKind.PrimaryZero;
+		// None means nothing under the cursor; point stays -1.
+		return ElementKind.None;
 	}
 	
 	private bool HitTest(Point device, int index)

@@ -205,7 +205,7 @@ internal sealed class AntiAliasCanvas : UserControl
 			if (actor != null)
 			{
 				var hitTest = actor.HitTest(point);
-				if (hitTest != ElementKind.PrimaryZero)
+				if (hitTest != ElementKind.None)
 				{
 					// A handle hit has the Resize kind (its cursor state tells which handle), as
 					// the PointHandle of the path gradient samples gives; it is dragged too.
@@ -217,7 +217,7 @@ internal sealed class AntiAliasCanvas : UserControl
 				}
 			}
 		}
-		return ElementKind.PrimaryZero;
+		return ElementKind.None;
 	}
 
 	/// <summary>

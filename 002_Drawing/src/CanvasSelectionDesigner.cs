@@ -1151,7 +1151,7 @@ internal sealed class CanvasSelectionDesigner : ShapeTool
         // Holding Alt skips hit testing and behaves as a click on empty space.
         if (RootDesigner.IsAltPressed())
         {
-            action = ElementKind.PrimaryZero;
+            action = ElementKind.None;
             renderer = null;
             left = true;
         }
@@ -1164,12 +1164,12 @@ internal sealed class CanvasSelectionDesigner : ShapeTool
         // applies, the tool switches to the placement state.
         if (this.designer.GetSelectionCount() > 0)
         {
-            if (action == ElementKind.PrimaryFive)
+            if (action == ElementKind.Element)
             {
                 this.mouse_down = true;
                 return;
             }
-            if (action == ElementKind.PrimaryOne)
+            if (action == ElementKind.Adorner)
             {
                 // A press on an element or adorner arms a move only when it is movable; the move
                 // itself starts in OnMouseLeave once the drag threshold is crossed.
@@ -1273,7 +1273,7 @@ internal sealed class CanvasSelectionDesigner : ShapeTool
         ArrayList nested;
         Belvefen.Drawing.Composite parent;
         ElementKind result = this.UpdateCursor(p, out hit, out renderer, out left);
-        if (result == ElementKind.PrimaryZero)
+        if (result == ElementKind.None)
         {
             // Clicking empty space selects the root unless Shift, Ctrl or keepSelection ask to
             // keep the current selection.
@@ -1399,7 +1399,7 @@ internal sealed class CanvasSelectionDesigner : ShapeTool
         {
             renderer = null;
             hit = null;
-            result = ElementKind.PrimaryZero;
+            result = ElementKind.None;
         }
         else
         {

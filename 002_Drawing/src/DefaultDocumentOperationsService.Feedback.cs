@@ -171,8 +171,8 @@ internal sealed class TransformHandleAdorner: ElementHitTestBase {
     // The tests run in order, so the rotation line takes priority over the shear line where the
     // two overlap. A line is hit within its outline pen's width (Mono's GraphicsPath.Widen does
     // nothing, so the lines are not widened into paths).
-    if(IsNearLine(point, point1, RotationKnobDevice, raPen2.Width)) return ElementKind.PrimaryThree;
-    if(IsNearLine(point, point1, ReferenceKnobDevice, sa_pen2.Width)) return ElementKind.PrimaryFour;
+    if(IsNearLine(point, point1, RotationKnobDevice, raPen2.Width)) return ElementKind.Rotate;
+    if(IsNearLine(point, point1, ReferenceKnobDevice, sa_pen2.Width)) return ElementKind.Shear;
     pr_path.Reset();
     FRectangle rect = ReferenceKnobPosition;
     pr_path.AddEllipse(rect);
@@ -180,8 +180,8 @@ internal sealed class TransformHandleAdorner: ElementHitTestBase {
     // inside hittable too.
     pr_path.Widen(raPen2);
     pr_path.AddEllipse(rect);
-    if(pr_path.IsVisible(point)) return ElementKind.PrimaryThree;
-    return ElementKind.PrimaryZero;
+    if(pr_path.IsVisible(point)) return ElementKind.Rotate;
+    return ElementKind.None;
   }
 
   private static bool IsNearLine(Point point, Vector start, Vector end, float distance)

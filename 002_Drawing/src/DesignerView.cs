@@ -939,7 +939,7 @@ internal sealed partial class DesignerView : RootDesignerViewBase
             }
 
             ElementKind result = selectionAdornment.HitTest(p);
-            if (result == ElementKind.PrimaryZero)
+            if (result == ElementKind.None)
             {
                 continue;
             }
@@ -965,10 +965,10 @@ internal sealed partial class DesignerView : RootDesignerViewBase
         if (hitTestResult.Element != null)
         {
             element = hitTestResult.Element;
-            return ElementKind.PrimaryFive;
+            return ElementKind.Element;
         }
 
-        return ElementKind.PrimaryZero;
+        return ElementKind.None;
     }
 
     public ElementKind HitTestHandle(Point p, out int handleIndex)
@@ -983,12 +983,12 @@ internal sealed partial class DesignerView : RootDesignerViewBase
             }
 
             ElementKind result = selectionAdornment.HitTest(p, out handleIndex);
-            if (result != ElementKind.PrimaryZero)
+            if (result != ElementKind.None)
             {
                 return result;
             }
         }
 
-        return ElementKind.PrimaryZero;
+        return ElementKind.None;
     }
 }

@@ -28,41 +28,41 @@ internal readonly struct ElementKind {
 	}
 
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public static readonly ElementKind PrimaryZero = new ElementKind(HandleKind.None);
+	public static readonly ElementKind None = new ElementKind(HandleKind.None);
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public static readonly ElementKind PrimaryOne = new ElementKind(HandleKind.Adorner);
+	public static readonly ElementKind Adorner = new ElementKind(HandleKind.Adorner);
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public static readonly ElementKind PrimaryFive = new ElementKind(HandleKind.Element);
+	public static readonly ElementKind Element = new ElementKind(HandleKind.Element);
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public static readonly ElementKind PrimarySix = new ElementKind(HandleKind.Transform);
+	public static readonly ElementKind Transform = new ElementKind(HandleKind.Transform);
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public static readonly ElementKind PrimaryThree = new ElementKind(HandleKind.Rotate);
+	public static readonly ElementKind Rotate = new ElementKind(HandleKind.Rotate);
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public static readonly ElementKind PrimaryFour = new ElementKind(HandleKind.Shear);
+	public static readonly ElementKind Shear = new ElementKind(HandleKind.Shear);
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public static readonly ElementKind SecondaryOne = new ElementKind(CursorState.TopLeft);
+	public static readonly ElementKind TopLeft = new ElementKind(CursorState.TopLeft);
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public static readonly ElementKind SecondaryTwo = new ElementKind(CursorState.Top);
+	public static readonly ElementKind Top = new ElementKind(CursorState.Top);
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public static readonly ElementKind SecondaryThree = new ElementKind(CursorState.TopRight);
+	public static readonly ElementKind TopRight = new ElementKind(CursorState.TopRight);
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public static readonly ElementKind SecondaryFour = new ElementKind(CursorState.Left);
+	public static readonly ElementKind Left = new ElementKind(CursorState.Left);
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public static readonly ElementKind SecondaryFive = new ElementKind(CursorState.Right);
+	public static readonly ElementKind Right = new ElementKind(CursorState.Right);
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public static readonly ElementKind SecondarySix = new ElementKind(CursorState.BottomLeft);
+	public static readonly ElementKind BottomLeft = new ElementKind(CursorState.BottomLeft);
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public static readonly ElementKind SecondarySeven = new ElementKind(CursorState.Bottom);
+	public static readonly ElementKind Bottom = new ElementKind(CursorState.Bottom);
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public static readonly ElementKind SecondaryEight = new ElementKind(CursorState.BottomRight);
+	public static readonly ElementKind BottomRight = new ElementKind(CursorState.BottomRight);
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public static readonly ElementKind SecondaryNine = new ElementKind(CursorState.AnchorPoint);
+	public static readonly ElementKind AnchorPoint = new ElementKind(CursorState.AnchorPoint);
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public static readonly ElementKind SecondaryTen = new ElementKind(CursorState.PreviousControlPoint);
+	public static readonly ElementKind PreviousControlPoint = new ElementKind(CursorState.PreviousControlPoint);
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public static readonly ElementKind SecondaryEleven = new ElementKind(CursorState.NextControlPoint);
+	public static readonly ElementKind NextControlPoint = new ElementKind(CursorState.NextControlPoint);
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public static readonly ElementKind SecondaryTwelve = new ElementKind(CursorState.MovePoint);
+	public static readonly ElementKind MovePoint = new ElementKind(CursorState.MovePoint);
 
 	public HandleKind GetPrimary() {
 		return this.primary;

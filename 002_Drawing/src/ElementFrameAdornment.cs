@@ -64,10 +64,10 @@ internal class ElementFrameAdornment : Adorner
 		outer.Inflate(3, 3);
 		if (!outer.Contains(point))
 		{
-			return ElementKind.PrimaryZero;
+			return ElementKind.None;
 		}
 		Rectangle inner = bounds;
 		inner.Inflate(-3, -3);
-		return inner.Contains(point) ? ElementKind.PrimaryZero : ElementKind.PrimaryOne;
+		return inner.Contains(point) ? ElementKind.None : ElementKind.Adorner;
 	}
 }

@@ -25,11 +25,11 @@ internal abstract class ElementHitTestBase : ItemRendererBase
     }
 
     /// <summary>
-    /// By default every point gives PrimaryZero; subclasses override this to report which part was
+    /// By default every point gives None; subclasses override this to report which part was
     /// hit.
     /// </summary>
     public virtual ElementKind HitTest(Point point)
     {
-        return ElementKind.PrimaryZero;
+        return ElementKind.None;
     }
 }

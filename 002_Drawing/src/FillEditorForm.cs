@@ -127,9 +127,9 @@ internal sealed class FillEditorForm : DesignerFormBase {
 		ItemRendererBase step;
 		ElementKind kind = sender.HitTest(new Point(e!.X, e.Y), out step);
 
-		// Only the SecondaryTwelve element kind gets the move cursor; every other hit, and a miss,
+		// Only the MovePoint element kind gets the move cursor; every other hit, and a miss,
 		// gets the cross.
-		sender.Cursor = kind == ElementKind.SecondaryTwelve ? DesignerView.MovePointCursor : Cursors.Cross;
+		sender.Cursor = kind == ElementKind.MovePoint ? DesignerView.MovePointCursor : Cursors.Cross;
 
 		return step;
 	}

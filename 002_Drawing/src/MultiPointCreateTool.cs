@@ -55,7 +55,7 @@ sealed class MultiPointCreateTool : MultiPointShapeTool
 		int locIndex;
 		// A hit on this handle kind marks a control step, handled on the next move instead of
 		// adding a point.
-		if( designer.GetDesignSurface().HitTestHandle( newMouseLocation, out locIndex ) == ElementKind.SecondaryNine )
+		if( designer.GetDesignSurface().HitTestHandle( newMouseLocation, out locIndex ) == ElementKind.AnchorPoint )
 		{
 			control = true;
 			SwitchTo( 0 );

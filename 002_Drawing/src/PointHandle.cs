@@ -112,11 +112,11 @@ internal sealed class PointHandle : ElementHitTestBase
         g.SmoothingMode = sm;
     }
 
-    // Returns SecondaryTwelve if (coord) is within 7.5 units of the center of the handle, PrimaryZero otherwise.
+    // Returns MovePoint if (coord) is within 7.5 units of the center of the handle, None otherwise.
     public override ElementKind HitTest(Point coord)
     {
         // The hit radius of 7.5 is wider than the drawn disc, so the handle is easier to grab.
-        return ((Vector) coord - _center).Length <= 7.5f ? ElementKind.SecondaryTwelve : ElementKind.PrimaryZero;
+        return ((Vector) coord - _center).Length <= 7.5f ? ElementKind.MovePoint : ElementKind.None;
     }
 
     #endregion

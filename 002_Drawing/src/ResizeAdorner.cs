@@ -110,36 +110,36 @@ internal class ResizeAdorner : Adorner
     /// </summary>
     public override ElementKind HitTest(Point p)
     {
-        if (!GetBoundsRect().Contains(p)) return ElementKind.PrimaryZero;
+        if (!GetBoundsRect().Contains(p)) return ElementKind.None;
         var r = bounds;
         r.Inflate(-3, -3);
         // Points well inside the frame belong to the element, not the frame.
-        if (r.Contains(p)) return ElementKind.PrimaryZero;
+        if (r.Contains(p)) return ElementKind.None;
 
         // On the band but with handles hidden, this reports the frame itself.
-        if (!IsResizable()) return ElementKind.PrimaryOne;
+        if (!IsResizable()) return ElementKind.Adorner;
 
         if (AreaControlsEnabled)
         {
-            if (GetArea1().Contains(p)) return ElementKind.SecondaryOne;
-            if (GetArea2().Contains(p)) return ElementKind.SecondaryThree;
-            if (GetArea3().Contains(p)) return ElementKind.SecondarySix;
-            if (GetArea4().Contains(p)) return ElementKind.SecondaryEight;
+            if (GetArea1().Contains(p)) return ElementKind.TopLeft;
+            if (GetArea2().Contains(p)) return ElementKind.TopRight;
+            if (GetArea3().Contains(p)) return ElementKind.BottomLeft;
+            if (GetArea4().Contains(p)) return ElementKind.BottomRight;
         }
 
         if (WidthControlEnabled)
         {
-            if (GetWidth1().Contains(p)) return ElementKind.SecondaryFour;
-            if (GetWidth2().Contains(p)) return ElementKind.SecondaryFive;
+            if (GetWidth1().Contains(p)) return ElementKind.Left;
+            if (GetWidth2().Contains(p)) return ElementKind.Right;
         }
 
         if (HeightControlEnabled)
         {
-            if (GetHeight1().Contains(p)) return ElementKind.SecondaryTwo;
-            if (GetHeight2().Contains(p)) return ElementKind.SecondarySeven;
+            if (GetHeight1().Contains(p)) return ElementKind.Top;
+            if (GetHeight2().Contains(p)) return ElementKind.Bottom;
         }
 
-        return ElementKind.PrimaryOne;
+        return ElementKind.Adorner;
     }
 
     private Rectangle GetArea1()

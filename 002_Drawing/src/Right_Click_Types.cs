@@ -440,9 +440,9 @@ internal abstract class MultiPointShapeTool : ElementCreationTool {
         int nodeIndex;
 		filter = designer.GetDesignSurface().HitTestHandle(screenPt, out nodeIndex);
         designer.GetDesignSurface().Cursor = 
-            (filter == ElementKind.SecondaryNine ||
-             filter == ElementKind.SecondaryTen ||
-             filter == ElementKind.SecondaryEleven)
+            (filter == ElementKind.AnchorPoint ||
+             filter == ElementKind.PreviousControlPoint ||
+             filter == ElementKind.NextControlPoint)
                 ? DesignerView.MovePointCursor
                 : Cursors.Cross;
 	}

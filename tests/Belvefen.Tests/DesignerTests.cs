@@ -314,7 +314,7 @@ public class DesignerTests
 			var created = (Polyline)host.Picture.Elements[0];
 			Assert.True(host.State.IsCurrent(DesignState.PointEditStateId));
 			host.Paint();
-			Assert.True(host.View.HitTestHandle(b, out int index) == ElementKind.SecondaryNine);
+			Assert.True(host.View.HitTestHandle(b, out int index) == ElementKind.AnchorPoint);
 			host.Drag(b.X, b.Y, c.X, c.Y);
 			Assert.Equal(new Vector(150, 100), created.Points[1]);
 			Assert.Equal(new Vector(40, 40), created.Points[0]);
