@@ -706,9 +706,9 @@ namespace Belvefen.Drawing {
 		/// last Segment is now the first; all segments in between get their directions reversed and their order reversed, too.
 		/// </summary>
 		public void Reverse() {
-			// The index is invalidated here, so the map is rebuilt for the new order.
+			// The points report the change themselves, which also rebuilds the index for the new
+			// order.
 			points.Reverse();
-			MarkIndexDirty(true);
 		}
 		
 		/// <summary>
