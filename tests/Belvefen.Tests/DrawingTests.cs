@@ -164,6 +164,22 @@ public class DrawingTests
         });
     }
 
+    // Resetting a context pops the clip frames still pushed and gives the surface its clip back.
+    [Fact]
+    public void ResetContextRestoresTheClipOfItsSurface()
+    {
+        using (var bitmap = new Bitmap(100, 100))
+        using (var g = Graphics.FromImage(bitmap))
+        {
+            var context = new DrawContext();
+            context.PushGraphics(g);
+            context.PushClip(System.Drawing.Rectangle.Empty, new FRectangle(0, 0, 10, 10));
+            context.PushClip(System.Drawing.Rectangle.Empty, new FRectangle(0, 0, 5, 5));
+            context.ResetState();
+            Assert.True(g.IsVisible(50, 50));
+        }
+    }
+
     // A segment inserted into a path widens what is drawn, and a custom dash style whose pattern is
     // still empty draws as a plain line instead of failing the paint.
     [Fact]

@@ -119,7 +119,7 @@ namespace Belvefen.Drawing
     /// <summary>
     /// Clears every stack and cache back to defaults. Each reset runs under its own try, so one
     /// failure does not stop the others. The matrix reset runs first because the later resets use
-    /// the cached matrices.
+    /// the cached matrices, and the clip frames are popped while the surface is still held.
     /// </summary>
     internal override void ResetState()
     {
@@ -127,8 +127,8 @@ namespace Belvefen.Drawing
 
       try { ResetMatrix(); } catch { }
       try { ResetPageUnitScale(); } catch { }
-      try { ResetGraphics(); } catch { }
       try { ResetClip(); } catch { }
+      try { ResetGraphics(); } catch { }
       try { ResetFlags(); } catch { }
       try { ResetParentPixelBounds(); } catch { }
       try { ResetStroke(); } catch { }
