@@ -99,6 +99,11 @@ public class StyleTests
             Assert.Equal(C(Color.Cyan), shown.At(50, 160));
             ((SolidFill)red.Fill).Color = Color.Yellow;
             Assert.Equal(C(Color.Yellow), shown.At(50, 50));
+            // A reset colour set again to the value it kept is set, and repaints.
+            ((SolidFill)red.Fill).ResetColor();
+            Assert.NotEqual(C(Color.Yellow), shown.At(50, 50));
+            ((SolidFill)red.Fill).Color = Color.Yellow;
+            Assert.Equal(C(Color.Yellow), shown.At(50, 50));
 
             picture.Styles.Remove(red);
             Assert.NotEqual(C(Color.Yellow), shown.At(50, 50));
@@ -162,6 +167,10 @@ public class StyleTests
         picture.ImageDataObjects.Add(red);
         picture.ImageDataObjects.Add(blue);
         picture.ImageDataObjects.Add(new ImageData("yellow", Solid(Color.Yellow)));
+        // An ImageData of another collection is refused, and the collection is left as it was.
+        var other = new ImageDataCollection();
+        Assert.ThrowsAny<Exception>(() => other.Insert(0, blue));
+        Assert.Empty(other);
         picture.ThemeReferences.Add(new ThemeReference(typeof(StyleTestTheme)));
         var image = new BImage("red") { Bounds = new FRectangle(10, 10, 100, 80) };
         picture.Elements.Add(image);

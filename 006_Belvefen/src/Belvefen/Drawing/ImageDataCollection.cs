@@ -153,8 +153,10 @@ namespace Belvefen.Drawing
          }
          else
          {
-            base.Insert(index, imageData);
+            // As in Add, the parent is set first, so an ImageData of another collection throws
+            // without changing this one.
             imageData.SetParentCollection(this);
+            base.Insert(index, imageData);
          }
 
          InvokeListChanged();

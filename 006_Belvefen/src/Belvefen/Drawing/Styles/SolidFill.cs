@@ -84,15 +84,12 @@ namespace Belvefen.Drawing.Styles
 			}
 			set
 			{
-				// Assigning always marks the color as set. The notification fires only if
-				// TryUpdateColor reports a change, so assigning the current color sets the
-				// flag silently.
-				if( !this.colorSet )
-				{
-					this.colorSet = true;
-				}
+				// Assigning always marks the color as set. The notification fires if the flag
+				// was unset or TryUpdateColor reports a change.
+				bool changed = !this.colorSet;
+				this.colorSet = true;
 
-				if( ColorUtility.TryUpdateColor( value, ref this.color ) )
+				if( ColorUtility.TryUpdateColor( value, ref this.color ) || changed )
 				{
 					this.NotifyChildChanged( ChangeKind.SolidFillColor );
 				}
