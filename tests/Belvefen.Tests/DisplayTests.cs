@@ -186,9 +186,9 @@ public class DisplayTests
     // A stream as the full edition writes it: a Picture holding a Rectangle "r" (bounds, red SolidFill)
     // and an element of a type that no longer exists, whose fill is of another such type; the header
     // names the file "gone.png". In diagnostic mode a marker stands before each count, reference and type.
-    static MemoryStream SavedPicture(SerializationDiagnosticMode mode = SerializationDiagnosticMode.Off)
+    static MemoryStream SavedPicture(SerializationDiagnosticMode mode = SerializationDiagnosticMode.Off, string root = "Belvefen.Drawing.Picture")
     {
-        string[] types = { "Belvefen.Drawing.Picture", "Belvefen.Drawing.Rectangle", OldShape, "Belvefen.Drawing.Styles.SolidFill", OldFill };
+        string[] types = { root, "Belvefen.Drawing.Rectangle", OldShape, "Belvefen.Drawing.Styles.SolidFill", OldFill };
         string[] strings = { "Elements", "Name", "Bounds", "Fill", "Color", "r" };
         Func<Action<Writer>, byte[]> bytes = write => { var s = new MemoryStream(); using (var w = new Writer(null, s)) { w.SetDiagnosticMode(mode); write(w); } return s.ToArray(); };
         Func<uint, Action<Writer>> reference = id => w => { w.WriteMarker(Marker.Reference); w.Write7BitEncodedUInt32(id); };
@@ -249,6 +249,7 @@ public class DisplayTests
         Assert.Equal("test", deserializer.Metadata.Single(m => m.Name == "Author").Value);
         Assert.Equal(new[] { OldShape, OldFill }, deserializer.MissingHandlers.Select(m => m.Type));
         Assert.Equal("gone.png", deserializer.MissingFiles.Single().Name);
+        Assert.IsType<Theme>(deserializer.Load(SavedPicture(root: "Belvefen.Drawing.Theme")));
     }
 
     // A FindSerializationHandler subscriber supplies a handler by name; a type it does not answer stays missing.

@@ -14,5 +14,15 @@ namespace Belvefen.Drawing.Serialization
 		public ThemeSerializationHandler()
 		{
 		}
+
+		/// <summary>
+		/// Creates an instance of the type handled by this SerializationHandler.
+		/// </summary>
+		/// <param name="reader">The Reader used to restore the object.</param>
+		/// <returns>The created object instance.</returns>
+		public override object Create(Reader reader)
+		{
+			return new Theme();
+		}
 	}
 }
