@@ -441,12 +441,11 @@ namespace Belvefen.Drawing
       /// <summary>Drops the cached image so that it is looked up again.</summary>
       private void MaybeCacheImageData()
       {
-         ClearImage();
-
-         // The system image is cleared only for named images. A directly assigned image has no
-         // name and cannot be looked up again, so it is kept.
+         // The system image, and any copy made for animation, is cleared only for named images. A
+         // directly assigned image has no name and cannot be looked up again, so it is kept.
          if (!string.IsNullOrEmpty(imageDataName))
          {
+            ClearImage();
             systemImage = null;
          }
 
