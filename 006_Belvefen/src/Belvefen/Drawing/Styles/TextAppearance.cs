@@ -2670,12 +2670,13 @@ namespace Belvefen.Drawing.Styles
             // Winding fill keeps overlapping glyph contours filled instead of leaving gaps.
             path.FillMode = FillMode.Winding;
             bool result = AddGraphicsPath( path, drawContext, text, location );
-            // The draw bounds are recorded even when the text produced no usable path.
-            drawContext.SetDrawTextBounds( (FRectangle)path.GetBounds() );
+            // The draw bounds are recorded only for a usable path, because GraphicsPath.GetBounds()
+            // throws an OverflowException if the path contains less than 2 points.
             if( result == false )
             {
                 return null;
             }
+            drawContext.SetDrawTextBounds( (FRectangle)path.GetBounds() );
             return path;
         }
         private GraphicsPath GetTextPath( DrawContext drawContext, string text, Vector location )
@@ -2683,11 +2684,11 @@ namespace Belvefen.Drawing.Styles
             var path = StaticCachedPath();
             path.FillMode = FillMode.Winding;
             bool result = AddGraphicsPath( path, drawContext, text, location );
-            drawContext.SetDrawTextBounds( (FRectangle)path.GetBounds() );
             if( result == false )
             {
                 return null;
             }
+            drawContext.SetDrawTextBounds( (FRectangle)path.GetBounds() );
             return path;
         }
         private bool AddGraphicsPath( GraphicsPath path, DrawContext drawContext, string text, Vector location )
