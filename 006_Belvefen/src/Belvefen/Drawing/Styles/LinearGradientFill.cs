@@ -481,7 +481,7 @@ namespace Belvefen.Drawing.Styles
 					}
 				}
 
-				// An unchanged value clears the Angle flag rather than keeping it.
+				// SetFlag sets the Angle flag either way, and notifies when the value or the flag changed.
 				SetFlag(SetFlags.Angle, modified);
 			}
 		}
