@@ -211,6 +211,10 @@ public class DesignerCommandTests
 			Host.Pump(300);
 			Assert.Equal(new[] { ToolbarUtility.None, ToolbarUtility.NewGroup, group.Name }, host.Toolbar.Query(Commands.ActiveGroupGetList));
 			Assert.Equal(group.Name, host.Toolbar.Query(Commands.ActiveGroup));
+
+			// A group that is scaled in the grid is no longer translation-only and is left.
+			TypeDescriptor.GetProperties(group)["Scaling"].SetValue(group, new Scaling(2, 1));
+			Assert.Equal(ToolbarUtility.None, host.Designer.ActiveGroup);
 		});
 	}
 

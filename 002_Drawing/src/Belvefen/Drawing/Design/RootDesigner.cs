@@ -2012,9 +2012,9 @@ namespace Belvefen.Drawing.Design
 						case "Name":
 							topGroupsValid = false;
 							break;
-						case "Scale":
+						case "Scaling":
 						case "Rotation":
-						case "Shear":
+						case "Shearing":
 							topGroupsValid = false;
 							// An active group that stops being translation-only is deactivated,
 							// because only such groups can be active.
@@ -2043,9 +2043,9 @@ namespace Belvefen.Drawing.Design
 					case "Location":
 					case "Size":
 					case "Bounds":
-					case "Scale":
+					case "Scaling":
 					case "Rotation":
-					case "Shear":
+					case "Shearing":
 					case "Translation":
 						// Moving or transforming an element leaves Transform mode, unless the
 						// current state is locked.
