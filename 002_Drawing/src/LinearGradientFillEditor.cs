@@ -243,17 +243,11 @@ internal sealed class LinearGradientFillEditor : GradientFillControl {
             return;
         }
 
-        // Back in bounds mode, the full type list is restored and the point types mapped back to
-        // the bounds ones.
+        // Back in bounds mode, the full type list is restored and shows the fill's own type: the
+        // mode switch has given the fill its bounds type back.
         if (!this.fill.DefinedByPoints && this.pointAngleTypesOnly) {
-            GradientAngleType d = (GradientAngleType)this.angleTypeBox.EnumValue;
             this.angleTypeBox.EnumType = typeof(GradientAngleType);
-            if (d == GradientAngleType.ScaledRelativeToElement) {
-                d = GradientAngleType.ScaledRelativeToBounds;
-            } else if (d == GradientAngleType.Normal) {
-                d = GradientAngleType.Global;
-            }
-            this.angleTypeBox.EnumValue = d;
+            this.angleTypeBox.EnumValue = this.fill.AngleType;
 
             this.pointAngleTypesOnly = false;
         }

@@ -140,6 +140,20 @@ public class FillEditorTests
 		Assert.Equal(30f, angled.Angle);
 		Assert.False(angled.DefinedByPoints);
 
+		// Points and back to bounds: the angle type shown is the one the fill has again.
+		var toggled = new Belvefen.Drawing.Ellipse { Fill = RotatedGradient() };
+		object shownType = null;
+		new Grid(toggled, form =>
+		{
+			var page = Find<TabPage>(form, "_linearGradientPage");
+			Find<TabControl>(form, "_tabControl").SelectedTab = page;
+			Find<RadioButton>(page, "_pointsRadio").Checked = true;
+			Find<RadioButton>(page, "_boundsRadio").Checked = true;
+			shownType = ((EnumComboBox)Find<Control>(page, "_angleTypeBox")).EnumValue;
+			return DialogResult.OK;
+		}).Edit();
+		Assert.Equal(((LinearGradientFill)toggled.Fill).AngleType, shownType);
+
 		var points = new LinearGradientFill { StartPoint = new Belvefen.Drawing.Vector(0, 0), EndPoint = new Belvefen.Drawing.Vector(3, 4) };
 		var longer = Assert.IsType<LinearGradientFill>(edit(points, "_lengthBox", "10"));
 		Assert.True(longer.DefinedByPoints);
